@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ShopInfoMessage : MonoBehaviour
+{
+	/// <summary>
+	/// The last message is kept here so that Start and OnEnable can show it again.
+	/// </summary>
+	private string _msg = string.Empty;
+	private void Start()
+	{
+		SetText(_msg, 12);
+	}
+
+	private void OnEnable()
+	{
+		SetText(_msg, 12);
+	}
+
+	/// <summary>
+	/// Sets the message and the y position of the child object "text". If that child or its Text
+	/// component is missing, only _msg is stored.
+	/// </summary>
+	public void SetText(string msg = "", int posY = 12)
+	{
+		_msg = msg;
+		Transform transform = base.transform.Find("text");
+		if (transform != null && transform.GetComponent<Text>() != null)
+		{
+			Text component = transform.GetComponent<Text>();
+			component.text = _msg;
+			Vector3 localPosition = transform.localPosition;
+			localPosition.y = posY;
+			transform.localPosition = localPosition;
+		}
+	}
+}

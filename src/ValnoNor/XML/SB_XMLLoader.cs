@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace ValnoNor.XML
+{
+	using Base;
+	using Data;
+	using Utils;
+	using LitJson;
+
+	/// <summary>
+	/// Holds no members of its own.
+	/// </summary>
+	public class SB_XMLLoader : ScriptableObject 
+	{
+		
+	}
+}
