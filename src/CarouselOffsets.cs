@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ValnoNor.ObjectDataVOs;
 
 [System.Serializable]
 public class CarouselOffsets

@@ -2,18 +2,12 @@ using System.Collections;
 using UnityEngine;
 using ValnoNor.Scenes;
 using ValnoNor.Controls;
-using ValnoNor.PopUps.Base;
 using ValnoNor.Cam;
 using ValnoNor.CALVOZO;
 using ValnoNor.Games.Colouring;
-using ValnoNor.Tutorial;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
-using ValnoNor.PopUps.Base.Childeren;
-using ValnoNor.Events;
-using ValnoNor.Network;
 using ValnoNor.Data;
-using ValnoNor.Users;
 
 public class DrawingScene : SB_GameScene {
 

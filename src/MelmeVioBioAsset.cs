@@ -4,7 +4,6 @@ using ValnoNor;
 using ValnoNor.Utils;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.InAppPurchasing.Shop;
-using SimpleJSON;
 
 public class MelmeVioBioAsset : MelmeVioPackAsset
 {

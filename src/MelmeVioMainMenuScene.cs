@@ -1,5 +1,4 @@
 using ValnoNor.Base;
-using ValnoNor.Events;
 using ValnoNor.Controls;
 using ValnoNor.Utils;
 using ValnoNor.Sound;

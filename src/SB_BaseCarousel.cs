@@ -2,11 +2,9 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ValnoNor.Base;
-using ValnoNor.Managers;
 using ValnoNor.Controls;
 using ValnoNor.Tweening;
 using ValnoNor.Sound;
-using ValnoNor.Locale;
 using ValnoNor.Utils;
 
 public class SB_BaseCarousel : SB_Base 

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using ValnoNor;
 using ValnoNor.Base;
-using ValnoNor.SceneManager;
-using component;
 
 public class SB_EmptyLoader : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using ValnoNor;
 using ValnoNor.Utils;
-using ValnoNor.Pooling;
 
 /// <summary>
 /// Runs one tween per component and destroys itself when done; a new call replaces the previous

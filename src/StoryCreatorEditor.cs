@@ -17,7 +17,6 @@ using ValnoNor.Data;
 using ValnoNor.Cam;
 using ValnoNor.Sound;
 using ValnoNor.CALVOZO;
-using ValnoNor.Input;
 using ValnoNor.Popups;
 using ValnoNor.Tweening;
 

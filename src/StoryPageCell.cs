@@ -8,7 +8,6 @@ using ValnoNor.CALVOZO;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
 
-using ValnoNor.MelmeVio.Net;
 
 using ValnoNor.MelmeVio.Games;
 using ValnoNor.MelmeVio.Games.StoryCreator;

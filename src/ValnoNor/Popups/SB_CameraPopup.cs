@@ -1,7 +1,6 @@
 using UnityEngine;
 using ValnoNor.Utils;
 using ValnoNor.Controls;
-using ValnoNor.Beasty;
 using ValnoNor.Base;
 
 namespace ValnoNor.Popups

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ValnoNor.Base;
-using ValnoNor.Events;
 using ValnoNor.Controls;
 using ValnoNor.Utils;
 using ValnoNor.Sound;

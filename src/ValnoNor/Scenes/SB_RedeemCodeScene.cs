@@ -1,10 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ValnoNor.Analytics;
 using ValnoNor.Controls;
 using ValnoNor.Data;
-using ValnoNor.Input;
 using ValnoNor.User;
 using ValnoNor.Utils;
 using ValnoNor.Base;

@@ -15,14 +15,14 @@ namespace ValnoNor.Scenes
     {
         //---------------------------------//
 
-        private int _currentSlide=0;
+        private int _currentSlide=1;
 
         //---------------------------------//
 
         protected override void Start()
         {
             // These state names must match the clips the base animation controller plays.
-            _animationStates = new List<string>(new string[] { "Intro", "Outro", "Slide1", "Slide2" });
+            _animationStates = new List<string>(new string[] { "Intro", "Outro", "Slide1", "Slide2", "Slide3" });
 
             base.Start();
 

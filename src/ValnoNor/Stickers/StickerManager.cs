@@ -3,9 +3,7 @@ using System.Collections;
 using System.Xml;
 using ValnoNor;
 using ValnoNor.Tweening;
-using ValnoNor.Pooling;
 using ValnoNor.User;
-using ValnoNor.Constants;
 
 namespace ValnoNor.Stickers
 {

@@ -4,7 +4,6 @@ using System.Collections;
 
 using ValnoNor;
 using ValnoNor.Utils;
-using ValnoNor.Pooling;
 
 namespace ValnoNor.Tweening
 {

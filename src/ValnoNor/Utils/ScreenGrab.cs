@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Launchpad.CustomExtensions;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -2,7 +2,6 @@ using System;
 using ValnoNor.Utils;
 using ValnoNor.Appstore;
 
-using component;
 using UnityEngine;
 using System.Collections;
 

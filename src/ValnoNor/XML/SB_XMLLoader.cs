@@ -5,7 +5,6 @@ namespace ValnoNor.XML
 	using Base;
 	using Data;
 	using Utils;
-	using LitJson;
 
 	/// <summary>
 	/// Holds no members of its own.

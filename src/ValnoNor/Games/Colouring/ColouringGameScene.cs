@@ -14,9 +14,7 @@ using ValnoNor.MelmeVio.Games.StoryCreator;
 
 namespace ValnoNor.Games.Colouring
 {
-	using Drawing;
     using ValnoNor.Data;
-	using Launchpad.CustomExtensions;
 
     public class ColouringGameScene : DrawingScene
     {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ValnoNor.Data.KeyValue;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.Utils;
-using ValnoNor.Data.Management;
 
 namespace ValnoNor.Games.Common
 {

@@ -1,7 +1,6 @@
 using ValnoNor.Base;
 using ValnoNor.Controls;
 using ValnoNor.Data;
-using ValnoNor.MelmeVio.Shop;
 using ValnoNor.InAppPurchasing.Local;
 using ValnoNor.InAppPurchasing.Shop;
 using ValnoNor.UI.SwipeMenu;

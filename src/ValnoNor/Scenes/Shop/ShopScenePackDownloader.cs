@@ -5,7 +5,6 @@ using ValnoNor.InAppPurchasing.Local;
 using ValnoNor.InAppPurchasing.Shop;
 using ValnoNor.Controls;
 using ValnoNor.User;
-using ValnoNor.MelmeVio.Shop;
 using ValnoNor.Data;
 using ValnoNor.UI.SwipeMenu;
 using ValnoNor.Base;

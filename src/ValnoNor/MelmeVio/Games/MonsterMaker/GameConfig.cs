@@ -1,9 +1,5 @@
 using System.Xml;
 using ValnoNor.Data;
-using ValnoNor.SceneChange;
-using ValnoNor.Localisation;
-using ValnoNor.Data.UserData;
-using ValnoNor.Audio;
 
 namespace ValnoNor.MelmeVio.Games.MonsterMaker
 {

@@ -3,9 +3,6 @@ using ValnoNor.Scenes;
 using UnityEngine;
 using ValnoNor.Controls;
 using ValnoNor.CALVOZO;
-using ValnoNor.Audio;
-using ValnoNor.Localisation;
-using ValnoNor.Data.UserData;
 using ValnoNor.Data;
 using ValnoNor.MelmeVio;
 

@@ -7,13 +7,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using ValnoNor.DynamicSprites;
 using ValnoNor.UI.SwipeMenu;
 
 using ValnoNor.Popups;
 using ValnoNor.Data;
 using ValnoNor.Utils;
-using ValnoNor.DynamicText;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 
 namespace ValnoNor.MelmeVio.Games.MonsterMaker

@@ -1,8 +1,4 @@
 using ValnoNor.Data;
-using ValnoNor.Data.KeyValue;
-using ValnoNor.Data.Users;
-using ValnoNor.Mangement;
-using ValnoNor.Mangement.RoomConfigs;
 using ValnoNor.UI.SwipeMenu;
 using ValnoNor.Utils;
 using ValnoNor.CALVOZO;

@@ -5,17 +5,14 @@ using System.Linq;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
-using DynamicText;
 
 using ValnoNor.Base;
 using ValnoNor.UI.SwipeMenu;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
 using ValnoNor.Controls;
-using ValnoNor.EditController;
 using ValnoNor.Popups;
 using ValnoNor.InAppPurchasing.Local;
-using ValnoNor.InAppPurchasing;
 using ValnoNor.User;
 using ValnoNor.Data;
 using ValnoNor.MelmeVio.Games.MonsterMaker;

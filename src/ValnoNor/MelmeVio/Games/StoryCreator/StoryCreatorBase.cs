@@ -6,15 +6,12 @@ using System.Collections.Generic;
 
 using ValnoNor.Sound;
 using ValnoNor.UI.SwipeMenu;
-using ValnoNor.Media;
 using ValnoNor.Utils;
 using ValnoNor.Base;
 using ValnoNor.Controls;
-using ValnoNor.EditController;
 using ValnoNor.Popups;
 using ValnoNor.InAppPurchasing.Local;
 using ValnoNor.Data;
-using ValnoNor.InAppPurchasing;
 
 namespace ValnoNor.MelmeVio.Games.StoryCreator
 {

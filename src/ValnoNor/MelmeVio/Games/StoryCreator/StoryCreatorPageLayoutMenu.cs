@@ -8,7 +8,6 @@ using ValnoNor.History;
 using ValnoNor.Data;
 using ValnoNor.MelmeVio.Games.Story;
 using ValnoNor.UI.SwipeMenu;
-using ValnoNor.Persistence;
 using ValnoNor.User;
 using ValnoNor.Utils;
 

@@ -7,17 +7,12 @@ using System.Xml.Serialization;
 using ValnoNor.Base;
 using ValnoNor.Controls;
 using ValnoNor.Data;
-using ValnoNor.Drawing;
 using ValnoNor.MelmeVio.Games.Story;
 using ValnoNor.History;
 using ValnoNor.Popups;
 using ValnoNor.UI.SwipeMenu;
-using ValnoNor.Persistence;
-using ValnoNor.Services;
-using ValnoNor.Tracking;
 using ValnoNor.Utils;
 using ValnoNor.User;
-using ValnoNor.Audio;
 using ValnoNor.MelmeVio.Games.StoryReader;
 
 namespace ValnoNor.MelmeVio.Games.StoryCreator

@@ -10,11 +10,8 @@ using ValnoNor.MelmeVio.Games.Story;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.Controls;
 using ValnoNor.Popups;
-using ValnoNor.Popup;
-using ValnoNor.Display;
 using ValnoNor.CALVOZO;
 using ValnoNor.Tweening;
-using ValnoNor.Timers;
 using ValnoNor.Utils;
 
 namespace ValnoNor.MelmeVio.Games.StoryReader

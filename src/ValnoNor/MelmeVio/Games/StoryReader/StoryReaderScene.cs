@@ -11,15 +11,11 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 	using ValnoNor.Controls;
 	using ValnoNor.Data;
 	using ValnoNor.Utils;
-	using ValnoNor.Success;
 	using ValnoNor.Tweening;
-	using ValnoNor.Audio;
 	using ValnoNor.Popups;
-	using ValnoNor.Account;
 	using ValnoNor.InAppPurchasing.Shop;
 	using System.IO;
 	using UnityEngine.UI;
-	using ValnoNor.Language;
 
 	public class StoryReaderScene:StoryReaderBase
 	{

@@ -1,0 +1,33 @@
+// Stand-in for OpenIAB's OnePF.Inventory (the answer to an inventory query): it holds the store details of the SKUs
+// that the query asked for.
+using System.Collections.Generic;
+
+namespace OnePF
+{
+	/// <summary>
+	/// SKU details by SKU.
+	/// </summary>
+	public class Inventory
+	{
+		private Dictionary<string, SkuDetails> _skuDetails = new Dictionary<string, SkuDetails>();
+
+		internal void AddSkuDetails(string sku, SkuDetails details)
+		{
+			_skuDetails[sku] = details;
+		}
+
+		public bool HasDetails(string sku)
+		{
+			return _skuDetails.ContainsKey(sku);
+		}
+
+		/// <summary>
+		/// The details of sku, or null when the query did not return it.
+		/// </summary>
+		public SkuDetails GetSkuDetails(string sku)
+		{
+			SkuDetails details;
+			return _skuDetails.TryGetValue(sku, out details) ? details : null;
+		}
+	}
+}
