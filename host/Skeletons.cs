@@ -1,6 +1,9 @@
 // What the scene and prefab files would hold, as far as a job's code counts or probes it (DESIGN.md: Skeletons).
 using System;
 using UnityEngine;
+using UnityEngine.UI;
+using ValnoNor.Controls;
+using ValnoNor.Utils;
 
 namespace Host
 {
@@ -10,12 +13,52 @@ namespace Host
 		public static Skeleton ForScene(string scene, Type script)
 		{
 			Skeleton skeleton = new Skeleton(script);
+			switch (scene)
+			{
+				case "TitleMenu":
+					// Buttons: the five menu buttons in a row below the centre, apart, so that the scene's
+					// own hit test on each Button/Sprite collider tells them apart.
+					string[] titleButtons = { "StoryReader", "StoryCreator", "FactFiles", "MonsterMaker", "Shop" };
+					for (int i = 0; i < titleButtons.Length; i++)
+					{
+						Vector3 position = new Vector3((i - 2) * 200f, -200f, 0f);
+						string button = "Buttons/" + titleButtons[i];
+						skeleton.Add(button, go => go.transform.localPosition = position)
+							.Add(button + "/Button/Sprite", typeof(BoxCollider2D))
+							.Add(button + "/Button/Sprite/TextHolder/Text", typeof(Text));
+					}
+					skeleton.Add("Buttons/Shop/Button/NewItemIndicator");
+					break;
+			}
 			return skeleton;
 		}
 
 		/// <summary>Prefabs whose root script or children the code expects.</summary>
 		public static void RegisterPrefabs()
 		{
+			// The parents' gate: the warning step, and the sum step with its question, answer and keys.
+			Skeleton gate = new Skeleton(typeof(MelmeVioGatingPopup))
+				.Add("panel/text/title", typeof(Text))
+				.Add("panel/text/body", typeof(Text))
+				.Add("panel/close_btn", typeof(SB_Button))
+				.Add("panel/step1/text/body", typeof(Text))
+				.Add("panel/step1/step1_tick_btn", typeof(SB_Button))
+				.Add("panel/step2/text/body", typeof(Text))
+				.Add("panel/step2/question/num1", typeof(Text))
+				.Add("panel/step2/question/num2", typeof(Text))
+				.Add("panel/step2/question/operator/divide")
+				.Add("panel/step2/question/operator/multiply")
+				.Add("panel/step2/input_sum", typeof(Text))
+				.Add("panel/step2/tick_btn", typeof(SB_Button))
+				.Add("panel/step2/delete_btn", typeof(SB_Button));
+			for (int i = 0; i < 10; i++)
+			{
+				gate.Add("panel/step2/input_buttons/input_" + i, typeof(SB_Button))
+					.Add("panel/step2/input_buttons/input_" + i + "/label", typeof(SB_TextField));
+			}
+			Engine.RegisterPrefab("Prefabs/SB_GatingPopup_Prefab", gate);
+
+			Engine.RegisterPrefab("Prefabs/SB_AlertPopup_Prefab", new Skeleton(typeof(SB_AlertPopup)));
 		}
 	}
 }

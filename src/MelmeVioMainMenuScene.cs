@@ -23,13 +23,13 @@ public class MelmeVioMainMenuScene : SB_MainMenuScene
 	}
 	
 	/// <summary>
-	/// Back from this menu clears history and returns to "Title", instead of the base menu's
+	/// Back from this menu clears history and returns to "TitleMenu", instead of the base menu's
 	/// "ProfileSelection".
 	/// </summary>
 	protected override void OnBackButton()
 	{
 		SB_SceneHistory.instance.Reset();
-		PlayOutroAndLoad("Title");
+		PlayOutroAndLoad("TitleMenu");
 	}
 	
 	protected override void Init()

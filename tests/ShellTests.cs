@@ -27,7 +27,7 @@ namespace Tests
 			Run("tap .", "wait 0.5");
 			Assert.Equal("TitleMenu", SB_Globals.nextSceneName);
 			Assert.Equal(true, SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue("first"));
-			Assert.Equal(Engine.HasScene("TitleMenu") ? "TitleMenu" : "EmptyLoader", Engine.LoadedScene);
+			Assert.Equal("TitleMenu", Engine.LoadedScene);
 		}
 
 		[Fact]

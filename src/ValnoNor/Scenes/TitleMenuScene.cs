@@ -336,7 +336,7 @@ namespace ValnoNor.Scenes
 
                 error(_versionInfoVO.ToString());
 
-                SB_AlertPopupVO updatePopupVO = new SB_AlertPopupVO(popupType: (int)PopupTypes.APP_UPDATE, prefabName: "Prefabs/SB_AlertPopup_Prefab", message: _versionInfoVO.Message, title: string.Empty, useCloseBtn: true);
+                SB_AlertPopupVO updatePopupVO = new SB_AlertPopupVO(popupType: (int)PopupTypes.APP_UPDATE, prefabType: "Prefabs/SB_AlertPopup_Prefab", body: _versionInfoVO.Message, title: string.Empty, showCancelBtn: true);
                 ShowPopup((int)PopupTypes.APP_UPDATE, updatePopupVO);
             }
         }
