@@ -4,6 +4,7 @@ using ValnoNor.InAppPurchasing.Local;
 using ValnoNor.InAppPurchasing.Shop;
 using ValnoNor.CALVOZO;
 using ValnoNor.Utils;
+using ValnoNor.User;
 using System.IO;
 
 namespace ValnoNor.MelmeVio.Games.MonsterMaker
@@ -18,8 +19,8 @@ namespace ValnoNor.MelmeVio.Games.MonsterMaker
 		}
 		
 		/// <summary>
-		/// The image path must start with the local asset directory path, because that prefix
-		/// length is cut off to build the asset name.
+		/// The image path must lie in the current profile's folder: the asset name is the path
+		/// below it, which MelmeVioPackAsset.FileName resolves against that folder.
 		/// </summary>
 		public void SetMenuItem(string monsterID, string imagePath)
 		{
@@ -50,7 +51,7 @@ namespace ValnoNor.MelmeVio.Games.MonsterMaker
 			string shortPath = imagePath;
 			// Backslashes are turned into forward slashes so the stored name works as part of a
 			// file URL.
-			shortPath = shortPath.Substring(SB_ShopUtils.GetLocalAssetDirectoryPath().Length );
+			shortPath = shortPath.Substring(SB_UserProfileManager.instance.CurrentProfileFolder.Length + 1);
 		    shortPath = shortPath.Replace("\\", "/");
 
 		    assetData = new MelmeVioPackAsset {id=monsterID, type = MelmeVioAssetType.MonsterMakerCreations, assetName=shortPath};
