@@ -10,9 +10,10 @@ using ValnoNor;
 /// The comics on the device, one folder a story holding its XML (story.xml) and its page pictures
 /// (c_page&lt;N&gt;.jpg). The child's own stories live under the data folder (StoriesRootFolder) and are
 /// named "user_&lt;time&gt;"; the bundled (premade) ones ship in the streaming assets' "Stories" folder,
-/// one folder a chapter named "&lt;story&gt;_&lt;chapter number&gt;" (e.g. "story_1"), and may hold a
-/// locale sub-folder with a translated story.xml and a story_config.xml (see GetStoryConfig).
-/// A user story's id is its folder name; a premade story's id is "/" + its folder name.
+/// one folder a chapter named "&lt;story&gt;_&lt;chapter number&gt;" (e.g. "story_1"; the story's name
+/// holds no "_"), with a story_config.xml (see GetStoryConfig) and maybe a locale sub-folder holding a
+/// translated story.xml. A user story's id is its folder name; a premade story's id is "/" + its
+/// folder name.
 /// </summary>
 public class StoryManager
 {
