@@ -30,7 +30,7 @@ namespace ValnoNor.Scenes
 		private SB_Keyboard _keyboard;
 		
 		private string _lastKeyboardText = string.Empty;
-		private string _lastTested = string.Empty;
+		private string _lastTested = null;
 		
 		public SB_RedeemCodeScene():base()
 		{
