@@ -36,6 +36,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FirstRunFromSplashWaitsForTheDefaultPackThenPlaysTheIntroToTheReadyMenu()
+		{
+			Load("Splash");
+			Run("tap .", "tap .", "tap .", "wait 0.2");
+			Assert.Equal("TitleMenu", Engine.LoadedScene);
+			Assert.True(Program.Lookup("Loader").activeSelf);
+			Assert.False(Program.Lookup("skip_btn").activeSelf);
+
+			Run("wait 2");
+			Assert.True(MelmeVioPackManager.instance.DefaultPackInstalled());
+			Assert.True(File.Exists(Path.Combine(Data, "assets", "backgrounds", "bg_space.png")));
+			Assert.True(Program.Lookup("skip_btn").activeSelf);
+
+			Run("wait 12");
+			Assert.False(Program.Lookup("skip_btn").activeSelf);
+			Assert.Equal("TardisIdle", Program.Lookup("Tardis").GetComponent<Animator>().currentState);
+			Assert.Equal("TardisIdle", Program.Lookup("Title").GetComponent<Animator>().currentState);
+			string[] labels = { "Read Comics", "Make a Comic", "Fact Files", "Monster Maker", "Shop" };
+			Transform buttons = Program.Lookup("Buttons").transform;
+			for (int i = 0; i < labels.Length; i++)
+			{
+				Assert.Equal("On", buttons.GetChild(i).GetComponent<Animator>().currentState);
+				Assert.Equal(labels[i], buttons.GetChild(i).Find("Button/Sprite/TextHolder/Text").GetComponent<Text>().text);
+			}
+		}
+
+		[Fact]
 		public void ReadyMenuButtonsLoadTheirScenes()
 		{
 			string[,] buttons = { { "StoryReader", "StoryReader_PickStoryMenu" }, { "StoryCreator", "StoryCreator_PickStoryMenu" },
