@@ -1,3 +1,4 @@
+using System.Xml;
 using System.IO;
 using Host;
 using UnityEngine;
@@ -125,7 +126,10 @@ namespace Tests
 		[Fact]
 		public void ANewerBuildOnTheVersionServerIsPromptedAndOkOpensTheStoreLink()
 		{
-			File.WriteAllText(Path.Combine(Data, "version_check.xml"), "<version latest=\"1.1.0\" date=\"2016-06-01\"><message>Version 1.1 is out.</message></version>");
+			File.WriteAllText(Path.Combine(Data, "version.xml"), "<version latest=\"1.1.0\" date=\"2016-06-01\"><message>Version 1.1 is out.</message></version>");
+			XmlNode server = SB_Globals.CONFIG_XML.GetNode("config/links/link", "id", "version_check");
+			string shipped = server.InnerText;
+			server.InnerText = "file://" + Path.Combine(Data, "version.xml");
 			KeyValueObject config = new KeyValueObject();
 			config.SetKeyValue("first", true);
 			SB_BaseScene.SCENE_CONFIG_OBJECT = config;
@@ -135,6 +139,7 @@ namespace Tests
 			Assert.Equal("Version 1.1 is out.", Program.Lookup("SB_AlertPopup_Prefab(Clone)/panel/text/body").GetComponent<Text>().text);
 			Run("tap SB_AlertPopup_Prefab(Clone)/panel/ok_btn", "wait 1");
 			Assert.Equal(new[] { "https://play.google.com/store/apps/details?id=com.example.comiccreator" }, Engine.OpenedUrls);
+			server.InnerText = shipped;
 		}
 	}
 

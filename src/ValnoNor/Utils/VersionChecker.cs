@@ -9,8 +9,8 @@ namespace ValnoNor.Utils
 	/// <summary>
 	/// Asks the version server whether a newer build of the app exists and reports the answer through
 	/// OnEvent: UPDATE_REQUIRED or BUILD_UP_TO_DATE with the server's VersionInfoVO, or CHECK_FAILED
-	/// with none. The server is not rebuilt: its stand-in is the version file that config link
-	/// "version_check" names under the app's data folder, e.g.
+	/// with none. The server is config link "version_check": a URL, or a
+	/// folder beside the app (the stand-in server in stubs/VersionServer), answering a version file, e.g.
 	/// &lt;version latest="1.1.0" date="2016-06-01"&gt;&lt;message&gt;...&lt;/message&gt;&lt;/version&gt;.
 	/// The build's own version is config/build/text "version". The checker lives on an object kept
 	/// across scenes, made on first use.
@@ -59,7 +59,10 @@ namespace ValnoNor.Utils
 			string currentVersion = SB_Utils.GetNodeValueFromConfigXML("config/build/text", "version");
 			string versionFile = SB_Utils.GetNodeValueFromConfigXML("config/links/link", "version_check");
 
-			WWW www = new WWW("file://" + Path.Combine(Application.persistentDataPath, versionFile));
+			// A server with no scheme is a folder beside the app.
+			if (versionFile.IndexOf("://") < 0) versionFile = "file://" + Path.Combine(Application.dataPath, versionFile);
+
+			WWW www = new WWW(versionFile);
 			yield return www;
 
 			if (www.error != null)
