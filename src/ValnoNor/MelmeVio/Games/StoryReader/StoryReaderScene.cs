@@ -6,6 +6,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 	using System.Collections.Generic;
 	using System.Xml;
 	using ValnoNor.MelmeVio.Games.Story;
+	using ValnoNor.MelmeVio.Games.StoryCreator;
 	using ValnoNor.Base;
 	using ValnoNor.History;
 	using ValnoNor.Controls;
