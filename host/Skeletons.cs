@@ -44,6 +44,14 @@ namespace Host
 				case "Help":
 					skeleton.Add("prev_btn", typeof(SB_Button)).Add("next_btn", typeof(SB_Button));
 					break;
+				case "StoryReader":
+					// the cell buttons at the screen's sides, and the end popup's question and its yes and no below it
+					skeleton.Add("btn_previous_cell", go => go.transform.localPosition = new Vector3(-460f, -300f, 0f), typeof(SB_Button))
+						.Add("btn_next_cell", go => go.transform.localPosition = new Vector3(460f, -300f, 0f), typeof(SB_Button))
+						.Add("ConfirmPopup/PopupHolder/Text", typeof(Text))
+						.Add("ConfirmPopup/PopupHolder/ConfirmYesBtn", go => go.transform.localPosition = new Vector3(-80f, -100f, 0f), typeof(SB_Button))
+						.Add("ConfirmPopup/PopupHolder/ConfirmNoBtn", go => go.transform.localPosition = new Vector3(80f, -100f, 0f), typeof(SB_Button));
+					break;
 			}
 			return skeleton;
 		}
