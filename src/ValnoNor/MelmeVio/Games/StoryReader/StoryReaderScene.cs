@@ -839,7 +839,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 				warn("..ZoomToCell("+_currentStoryCellIndex+")");
 				ZoomToCell(_currentStoryCellIndex);
 			}
-			else if (_currentStoryPageIndex < _storyPages.Count)
+			else if (_currentStoryPageIndex < _storyPages.Count - 1)
 			{
 				_currentStoryPageIndex++;
 
