@@ -1,6 +1,10 @@
 // What the scene and prefab files would hold, as far as a job's code counts or probes it (DESIGN.md: Skeletons).
 using System;
 using UnityEngine;
+using UnityEngine.UI;
+using ValnoNor.Controls;
+using ValnoNor.Games.Common;
+using ValnoNor.Popups;
 
 namespace Host
 {
@@ -10,12 +14,58 @@ namespace Host
 		public static Skeleton ForScene(string scene, Type script)
 		{
 			Skeleton skeleton = new Skeleton(script);
+			switch (scene)
+			{
+				case "GameFinished":
+					// the won sticker on its star, and the buttons (found only through their presses)
+					skeleton.Add("Panel/StickerHolder/star", typeof(tk2dSprite))
+						.Add("Panel/StickerHolder/sticker", typeof(tk2dSprite))
+						.Add("Panel/menu_btn", typeof(SB_Button))
+						.Add("Panel/playagain_btn", typeof(SB_Button))
+						.Add("Panel/nextgame_btn", typeof(SB_Button));
+					break;
+			}
 			return skeleton;
 		}
 
 		/// <summary>Prefabs whose root script or children the code expects.</summary>
 		public static void RegisterPrefabs()
 		{
+			// the in-game popups: pause (its buttons are found by the code), quit (asks "are you sure")
+			Engine.RegisterPrefab("Prefabs/SB_GamePausedPopup_Prefab", new Skeleton(typeof(MelmeVioGamePausedPopup)));
+			Engine.RegisterPrefab("Prefabs/SB_GameQuitPopup_Prefab", new Skeleton(typeof(SB_GameQuitPopup))
+				.Add("panel/text/title", typeof(Text))
+				.Add("panel/text/body", typeof(Text))
+				.Add("panel/ok_btn", typeof(SB_Button))
+				.Add("panel/cancel_btn", typeof(SB_Button)));
+
+			// the help popups: the number of text lines on each page
+			Engine.RegisterPrefab("Prefabs/SB_HelpPopup_Prefab", HelpPopup(typeof(Help), 0));
+			Engine.RegisterPrefab("Games/Common/GenericSwipe_GameHelp_Prefab", HelpPopup(typeof(GenericSwipeHelp), 2));
+			Engine.RegisterPrefab("Games/Colouring/Colouring_GameHelp_Prefab", HelpPopup(typeof(ColouringHelp), 2));
+			Engine.RegisterPrefab("Games/MonsterMaker/MonsterMenu_GameHelp_Prefab", HelpPopup(typeof(MonsterMenuHelp), 2, 1));
+			// named after its siblings: the monster maker game that would open it has no script in this tree
+			Engine.RegisterPrefab("Games/MonsterMaker/MonsterMaker_GameHelp_Prefab", HelpPopup(typeof(MonsterMakerHelp), 1, 1, 1, 1, 4));
+			Engine.RegisterPrefab("Games/StoryCreator/PickStory_GameHelp_Prefab", HelpPopup(typeof(PickStoryHelp), 3, 1));
+			Engine.RegisterPrefab("Games/StoryCreator/PickPage_GameHelp_Prefab", HelpPopup(typeof(PickPageHelp), 3, 1));
+			Engine.RegisterPrefab("Games/StoryCreator/StoryCreator_GameHelp_Prefab", HelpPopup(typeof(StoryCreatorHelp), 1, 1, 1, 1, 5));
+			Engine.RegisterPrefab("Games/StoryReader/StoryReader_GameHelp_Prefab", HelpPopup(typeof(StoryReaderHelp), 2));
+		}
+
+		/// <summary>
+		/// A help popup: panel/Page1..N, each with a Title and Text1..TextM (M from texts), and the next, previous and
+		/// close buttons.
+		/// </summary>
+		static Skeleton HelpPopup(Type script, params int[] texts)
+		{
+			Skeleton skeleton = new Skeleton(script, go => ((Help)go.GetComponent(script)).maxScreens = texts.Length);
+			skeleton.Add("panel/text/title", typeof(Text)).Add("panel/text/body", typeof(Text));
+			for (int page = 1; page <= texts.Length; page++)
+			{
+				skeleton.Add("panel/Page" + page + "/Title", typeof(Text));
+				for (int text = 1; text <= texts[page - 1]; text++) skeleton.Add("panel/Page" + page + "/Text" + text, typeof(Text));
+			}
+			return skeleton.Add("panel/next_btn", typeof(SB_Button)).Add("panel/prev_btn", typeof(SB_Button)).Add("panel/close_btn", typeof(SB_Button));
 		}
 	}
 }

@@ -140,9 +140,8 @@ namespace ValnoNor.Scenes
 			StickerManager stickerManager = StickerManager.instance;
 			
 			char[] splitChar = {','};
-			// An empty collected string splits to one empty entry, which int.Parse rejects with a
-			// FormatException.
-			string[] userStickerStrs = SB_UserProfileManager.instance.CurrentProfile.collectedStickers.Split(splitChar);
+			// Empty entries are dropped, so an empty collected string gives no ids.
+			string[] userStickerStrs = SB_UserProfileManager.instance.CurrentProfile.collectedStickers.Split(splitChar, System.StringSplitOptions.RemoveEmptyEntries);
 			
 			for (int i=0; i<_stickerIDs.Length; i++)
 			{

@@ -10,7 +10,6 @@ using ValnoNor.Utils;
 using ValnoNor.Popups;
 using ValnoNor.Games.Common;
 using ValnoNor.Games.Common.VO;
-using ValnoNor.InAppPurchasing.Shop;
 
 namespace ValnoNor.Scenes
 {

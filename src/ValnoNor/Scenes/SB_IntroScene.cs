@@ -31,10 +31,10 @@ namespace ValnoNor.Scenes
 			
 			base.Start();
 			
-			// History is cleared and seeded with "Title" so back navigation starts from the title
+			// History is cleared and seeded with "TitleMenu" so back navigation starts from the title
 			// screen rather than returning to the intro.
 			SB_SceneHistory.instance.Reset();
-			SB_SceneHistory.instance.AddScene("Title");
+			SB_SceneHistory.instance.AddScene("TitleMenu");
 			
 			_skipButton = transform.Find("skip_button").GetComponent<SB_Button>();
 			
@@ -66,7 +66,7 @@ namespace ValnoNor.Scenes
 			
 			_skipped = true;
 			
-			PlayOutroAndLoad("Title");
+			PlayOutroAndLoad("TitleMenu");
 		}
 		
 		protected override void HandleOnPopupEvent(SB_BasePopup popup, string eventType)

@@ -15,12 +15,16 @@ namespace ValnoNor.Stickers
 	{
 		private StickerDataVO[]	_allStickers;
 		private BackgroundDataVO[] _allBackgrounds;
+		// The profile whose collected stickers were read; another current profile gets a new manager.
+		private SB_ProfileVO _profile;
 		
 		public StickerManager ()
 		{
 			// Stickers are kept in config order; int.Parse throws if the id or type attribute is
 			// missing or not a number.
 			XmlNodeList stickerList = SB_Globals.CONFIG_XML.GetNodeList("config/stickers/sticker");
+			_profile = SB_UserProfileManager.instance.CurrentProfile;
+			string profileStickers = _profile == null ? string.Empty : "," + _profile.collectedStickers + ",";
 			
 			_allStickers = new StickerDataVO[stickerList.Count];
 			int currSticker = 0;
@@ -35,6 +39,8 @@ namespace ValnoNor.Stickers
 				if(stickerElem.GetAttribute("collected") == "true") isCollected = true;
 				bool isEnabled = false;
 				if(stickerElem.GetAttribute("enabled") == "true") isEnabled = true;
+				// A sticker the current profile has collected is collected and enabled, as CollectSticker left it.
+				if(profileStickers.Contains("," + stickerID + ",")) isCollected = isEnabled = true;
 				int stickerType = int.Parse(stickerElem.GetAttribute("type"));
 				string stickerAnim = stickerElem.GetAttribute("anim"); 
 				StickerDataVO newStickerVO = new StickerDataVO(stickerID, stickerLabel, stickerAnim, isCollected, isEnabled, stickerType);
@@ -79,13 +85,14 @@ namespace ValnoNor.Stickers
 		
 		private static StickerManager _instance = null;
 		/// <summary>
-		/// Built lazily on first access, and this access parses the whole config.
+		/// Built lazily on first access, and again when the current profile changes; this access parses the whole
+		/// config.
 		/// </summary>
 		public static StickerManager instance
 		{
 			get 
 			{
-				if (_instance == null)
+				if (_instance == null || _instance._profile != SB_UserProfileManager.instance.CurrentProfile)
 				{
 					_instance = new StickerManager();
 				}
