@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -10,6 +11,7 @@ using ValnoNor.Data;
 using ValnoNor.Games.Common;
 using ValnoNor.Games.Common.Engines.Sticker;
 using ValnoNor.Games.Common.UI;
+using ValnoNor.Games.MainMenu;
 using ValnoNor.Popups;
 using ValnoNor.Scenes;
 using ValnoNor.Sound;
@@ -263,6 +265,33 @@ namespace Tests
 			Run("wait 1.1");
 			Assert.False(clock.transform.Find("half_left").gameObject.activeSelf);
 			Assert.Equal(0f, clock.transform.Find("hand").eulerAngles.z, 1f);
+		}
+
+		[Fact]
+		public void TheMenuItemTimerWigglesEachGroupInTurnFirstQuicklyThenSlowly()
+		{
+			MenuItemTimer timer = new GameObject("menu").AddComponent<MenuItemTimer>();
+			Animator first = new GameObject("first").AddComponent<Animator>();
+			Animator second = new GameObject("second").AddComponent<Animator>();
+			timer.AddItemGroup(new ArrayList { first.gameObject });
+			timer.AddItemGroup(new ArrayList { second.gameObject });
+			Run("wait 0.1");
+			timer.StartTimerWith(1, 2);
+
+			Run("wait 1.1");
+			Assert.Equal("Wiggle", first.currentState);
+			Run("wait 1");
+			Assert.Equal("Idle", first.currentState);
+			Assert.Equal("Wiggle", second.currentState);
+			Run("wait 1");
+			Assert.Equal("Wiggle", first.currentState);
+			Assert.Equal("Idle", second.currentState);
+
+			// after the first round the groups take turns at the second interval
+			Run("wait 1");
+			Assert.Equal("Idle", second.currentState);
+			Run("wait 1");
+			Assert.Equal("Wiggle", second.currentState);
 		}
 	}
 }
