@@ -52,6 +52,7 @@ namespace Tests
 	{
 		const string Paused = "SB_GamePausedPopup_Prefab(Clone)";
 		const string Quit = "SB_GameQuitPopup_Prefab(Clone)";
+		const string Gate = "SB_GatingPopup_Prefab(Clone)/panel/";
 
 		public GameShellTests()
 		{
@@ -76,57 +77,93 @@ namespace Tests
 
 		static string TextAt(string path) { return At(path).GetComponent<Text>().text; }
 
+		/// <summary>The answer to the question the gate shows.</summary>
+		int RightAnswer()
+		{
+			int num1 = int.Parse(TextAt(Gate + "step2/question/num1"));
+			int num2 = int.Parse(TextAt(Gate + "step2/question/num2"));
+			return At(Gate + "step2/question/operator/multiply").activeSelf ? num1 * num2 : num1 / num2;
+		}
+
+		/// <summary>Types the answer into the gate and ticks it.</summary>
+		void Answer(int answer)
+		{
+			foreach (char digit in answer.ToString()) Run("tap " + Gate + "step2/input_buttons/input_" + digit);
+			Run("tap " + Gate + "step2/tick_btn", "wait 0.2");
+		}
+
 		static GameDataVO SavedGame(int id) { return SB_UserProfileManager.instance.GetProfileVO(1).gameData.Find(g => g.id == id); }
+
+		/// <summary>The fact files menu, the smallest game scene, entered from the title menu as the child does.</summary>
+		void OpenFactFiles()
+		{
+			Load("TitleMenu");
+			Run("tap Buttons/FactFiles/Button/Sprite", "wait 2");
+			Assert.Equal("FactFiles_Menu", Engine.LoadedScene);
+		}
 
 		[Fact]
 		public void APlayIsCountedAndItsSecondsSavedWhenTheSceneEnds()
 		{
-			Load("TestGame");
-			Call(Scene<TestGameScene>(), "InitGame");
-			Run("wait 3.5", "scene Intro");
+			OpenFactFiles();
+			Call(Engine.SceneRoot.GetComponent<SB_GameScene>(), "InitGame");
+			Run("wait 3.5", "tap UIControls/ui_back_btn", "wait 0.5");
 
-			GameDataVO game = SavedGame(1);
+			Assert.Equal("TitleMenu", Engine.LoadedScene);
+			GameDataVO game = SavedGame(0);
 			Assert.True(game.hasBeenPlayed);
 			Assert.Equal(1, game.numberOfPlays);
 			Assert.Equal(3, game.totalSecsPlayed);
 		}
 
 		[Fact]
-		public void ThePausePopupTogglesTheSoundClosesOnContinueOpensOnBackgroundAndGoesToTheMenu()
+		public void ThePausePopupOpensOnBackgroundClosesOnContinueTogglesTheSoundAndGoesToTheMenu()
 		{
-			Load("TestGame");
-			Run("tap UIControls/ui_pause_btn", "wait 1");
-			Assert.Equal("Paused", TextAt(Paused + "/panel/text/title"));
-			Assert.Equal("Music", At(Paused + "/panel/music_btn/label").GetComponent<SB_TextField>().text);
-
-			Run("tap " + Paused + "/panel/music_btn", "wait 0.5");
-			Assert.True(SB_SoundManager.instance.muted);
-			Assert.Equal("ui_button_audio_off", At(Paused + "/panel/music_btn/Sprite").GetComponent<tk2dSprite>().CurrentSprite.name);
-			Assert.Equal("ui_button_audio_off", At("UIControls/SB_SoundToggleControls/Sprite").GetComponent<tk2dSprite>().CurrentSprite.name);
-
-			Run("tap " + Paused + "/panel/continue_btn", "wait 1");
-			Assert.Null(At(Paused));
-
+			OpenFactFiles();
 			// the app going to the background pauses once, however often it is told
 			Engine.ApplicationPause(true);
 			Engine.ApplicationPause(true);
 			Run("wait 1");
 			Assert.Single(Engine.SceneRoot.GetComponentsInChildren<SB_GamePausedPopup>());
+			Assert.Equal("Paused", TextAt(Paused + "/panel/text/title"));
+			Run("tap " + Paused + "/panel/continue_btn", "wait 1");
+			Assert.Null(At(Paused));
 
-			Run("tap " + Paused + "/panel/menu_btn", "wait 1.5");
-			Assert.Equal("TitleMenu", SB_Globals.nextSceneName);
+			Run("tap UIControls/ui_pause_btn", "wait 1", "tap " + Paused + "/panel/music_btn", "wait 0.5");
+			Assert.Equal("Music", At(Paused + "/panel/music_btn/label").GetComponent<SB_TextField>().text);
+			Assert.True(SB_SoundManager.instance.muted);
+			Assert.Equal("ui_button_audio_off", At(Paused + "/panel/music_btn/Sprite").GetComponent<tk2dSprite>().CurrentSprite.name);
+			Assert.Equal("ui_button_audio_off", At("UIControls/SB_SoundToggleControls/Sprite").GetComponent<tk2dSprite>().CurrentSprite.name);
+
+			Run("tap " + Paused + "/panel/menu_btn", "wait 2");
+			Assert.Equal("TitleMenu", Engine.LoadedScene);
+		}
+
+		[Fact]
+		public void GrownUpsInThePausePopupGoesThroughTheGateAndOnlyARightAnswerOpensTheShop()
+		{
+			OpenFactFiles();
+			Run("tap UIControls/ui_pause_btn", "wait 1", "tap " + Paused + "/panel/parentsarea_btn", "wait 1",
+				"tap " + Gate + "step1/step1_tick_btn");
+			Answer(RightAnswer() + 1);
+			Run("wait 1");
+			Assert.Equal("FactFiles_Menu", SB_Globals.nextSceneName);
+
+			Answer(RightAnswer());
+			Run("wait 1");
+			Assert.Equal("ShopScene_Menu", SB_Globals.nextSceneName);
 		}
 
 		[Fact]
 		public void TheQuitPopupAsksAndOnlyOkLeavesForTheMenu()
 		{
-			Load("TestGame");
+			Load("GameFinished");
 			Run("tap UIControls/ui_menu_btn", "wait 1");
 			Assert.Equal("Are you sure?", TextAt(Quit + "/panel/text/title"));
 
 			Run("tap " + Quit + "/panel/cancel_btn", "wait 1");
 			Assert.Null(At(Quit));
-			Assert.Equal("TestGame", Engine.LoadedScene);
+			Assert.Equal("GameFinished", Engine.LoadedScene);
 			Assert.Equal(string.Empty, SB_Globals.nextSceneName);
 
 			Run("tap UIControls/ui_menu_btn", "wait 1", "tap " + Quit + "/panel/ok_btn", "wait 1");

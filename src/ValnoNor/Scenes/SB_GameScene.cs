@@ -467,6 +467,9 @@ namespace ValnoNor.Scenes
 					
 				case "optionMenu":
 				
+					// The pause is over: game scenes skip their update while _userPausedGame is set,
+					// and the outro completes in the update.
+					_userPausedGame = false;
 					PlayOutroAndLoad("TitleMenu");
 					
 					break;
