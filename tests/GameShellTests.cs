@@ -106,14 +106,13 @@ namespace Tests
 		public void APlayIsCountedAndItsSecondsSavedWhenTheSceneEnds()
 		{
 			OpenFactFiles();
-			Call(Engine.SceneRoot.GetComponent<SB_GameScene>(), "InitGame");
 			Run("wait 3.5", "tap UIControls/ui_back_btn", "wait 0.5");
 
 			Assert.Equal("TitleMenu", Engine.LoadedScene);
 			GameDataVO game = SavedGame(0);
 			Assert.True(game.hasBeenPlayed);
 			Assert.Equal(1, game.numberOfPlays);
-			Assert.Equal(3, game.totalSecsPlayed);
+			Assert.Equal(4, game.totalSecsPlayed);
 		}
 
 		[Fact]

@@ -92,6 +92,7 @@ namespace ValnoNor.Scenes
 			else
 			{
 				_gameDataVO.hasBeenPlayed = true;
+				InitGame();
 			}
 			
 			warn("_isGameEndScreen: " + _isGameEndScreen);
