@@ -29,8 +29,59 @@ namespace Host
 				case "Help":
 					skeleton.Add("prev_btn", typeof(SB_Button)).Add("next_btn", typeof(SB_Button));
 					break;
+				case "ColouringGame":
+					skeleton = ColouringGame(script);
+					break;
 			}
 			return skeleton;
+		}
+
+		/// <summary>The colour swatches of the colouring scene, in the order of DrawingScene's colours.</summary>
+		static readonly string[] COLOURS = { "eraser", "skin", "orange", "sand", "purple", "red", "brown", "khaki", "leaf", "ocean", "sky", "black" };
+
+		/// <summary>
+		/// The colouring scene: the brush textures (Resources Games/Colouring/Brushes), the picture at the centre, four tools
+		/// in a column on the left and twelve swatches in two columns on the right, each a 100 x 100 collider with
+		/// "Colour" and "Select" sprites (the selection hidden), the tick at the bottom left and the ui buttons at the top
+		/// left, away from the picture: a press anywhere paints where it falls on the picture.
+		/// </summary>
+		static Skeleton ColouringGame(Type script)
+		{
+			const string brushes = "Games/Colouring/Brushes/";
+			Skeleton skeleton = new Skeleton(script, root =>
+			{
+				DrawingScene scene = root.GetComponent<DrawingScene>();
+				scene.textures = new Texture2D[4];
+				scene.lowTextures = new Texture2D[4];
+				for (int i = 0; i < 4; i++)
+				{
+					scene.textures[i] = Resources.Load<Texture2D>(brushes + "brush" + i);
+					scene.lowTextures[i] = Resources.Load<Texture2D>(brushes + "brush" + i + "_low");
+				}
+				scene.glitter = new[] { Resources.Load<Texture2D>(brushes + "glitter0") };
+				root.transform.Find("UIControls").localPosition = new Vector3(-450, 330, 0);
+			});
+			skeleton.Add("Game/background").Add("Game/Menu").Add("Game/Menu/Back/TickBtn", typeof(SB_Button))
+				.Add("Game/Drawing/DrawAreas/DrawingArea1/DrawingArea", typeof(SpriteRenderer), typeof(LoadedDrawingArea))
+				.Add("TickBtn", go => go.transform.localPosition = new Vector3(-450, -330, 0), typeof(SB_Button))
+				.Add("ColourMenuBtn", go => go.transform.localPosition = new Vector3(-330, -330, 0), typeof(SB_Button));
+			for (int i = 0; i < 4; i++)
+			{
+				AddSwatch(skeleton, "Game/Tools/Tool" + (i + 1), new Vector3(-420, 165 - i * 110, 0));
+			}
+			for (int i = 0; i < COLOURS.Length; i++)
+			{
+				AddSwatch(skeleton, "Game/Colours/" + COLOURS[i], new Vector3(i % 2 == 0 ? 350 : 460, 275 - i / 2 * 110, 0));
+			}
+			return skeleton;
+		}
+
+		/// <summary>A tool or a colour: a collider at position, with its "Colour" sprite and its hidden "Select" outline.</summary>
+		static void AddSwatch(Skeleton skeleton, string path, Vector3 position)
+		{
+			skeleton.Add(path, go => go.transform.localPosition = position, typeof(PolygonCollider2D))
+				.Add(path + "/Colour", typeof(tk2dSprite))
+				.Add(path + "/Select", go => go.SetActive(false), typeof(tk2dSprite));
 		}
 
 		/// <summary>The in-app keyboard at path: SB_Keyboard and one SB_Button a key, named as SB_Keyboard_Keys names them.</summary>

@@ -260,8 +260,9 @@ public class DrawingScene : SB_GameScene {
 	}
 
 
-	private void Update() {
+	protected override void Update() {
 
+		base.Update();
 		// Input is ignored while paused or while a popup is shown.
 		if (!_userPausedGame && _popupManager.CurrentPopupObject == null) {
 
@@ -337,7 +338,7 @@ public class DrawingScene : SB_GameScene {
 				// Fully opaque line pixels are copied unchanged.
 				if(_c2.a < 1) {
 					float _oa = 1-_c2.a;
-					Color _c3 = new Color(_oa * _c.r + _c2.a * _c2.r, _oa * _c.g + _c2.a * _c2.g, _oa * _c.b + _c2.a * _c2.b, _oa * _c.a + _c2.a * _c2.a);
+					Color _c3 = new Color(_oa * _c.r + _c2.a * _c2.r, _oa * _c.g + _c2.a * _c2.g, _oa * _c.b + _c2.a * _c2.b, _oa * _c.a + _c2.a);
 					fl_tex.SetPixel(x,y,_c3);
 				} else {
 					fl_tex.SetPixel(x,y,_c2);
