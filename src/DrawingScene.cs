@@ -303,9 +303,9 @@ public class DrawingScene : SB_GameScene {
 
 	protected void Pause() {
 		DrawingEnabled (false);
-		// Stores the current state so Unpause can restore it; pausing twice stores GSTATE_PAUSE
-		// and loses the earlier state.
-		_pauseState = _gameState;
+		// Stores the current state so Unpause can restore it; a pause while paused keeps the
+		// state stored first.
+		if (_gameState != GSTATE_PAUSE) _pauseState = _gameState;
 		_gameState = GSTATE_PAUSE;
 	}
 	#endregion PAUSE_GAME

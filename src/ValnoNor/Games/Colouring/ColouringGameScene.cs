@@ -117,7 +117,7 @@ namespace ValnoNor.Games.Colouring
 				break;
 			
 			case "popupClosed":
-				Unpause();
+				if (!_popupManager.PopupIsShowing) Unpause();
 				break;
 
 			case "popupStarted":
