@@ -20,6 +20,7 @@ namespace Host
 			{ "MainMenu", "MelmeVioMainMenuScene" },
 			{ "Intro", "ValnoNor.Scenes.SB_IntroScene" },
 			{ "ProfileSelection", "ValnoNor.Scenes.SB_ProfileSelectionScene" },
+			{ "ProfileNaming", "ValnoNor.Scenes.SB_ProfileNamingScene" },
 			{ "ProfilePicture", "ValnoNor.Scenes.SB_ProfilePictureScene" },
 			{ "ParentsArea", "ValnoNor.Scenes.SB_ParentsAreaScene" },
 			{ "MoreInfo", "ValnoNor.Scenes.SB_MoreInfoScene" },
@@ -59,6 +60,8 @@ namespace Host
 				if (script != null) Engine.RegisterScene(Scenes[i, 0], Skeletons.ForScene(Scenes[i, 0], script));
 			}
 			Skeletons.RegisterPrefabs();
+			// The project's script execution order: a carousel sets itself up before the scene that fills it.
+			Engine.SetExecutionOrder(typeof(SB_BaseCarousel), -100);
 		}
 
 		public static int Main(string[] args)

@@ -46,9 +46,9 @@ namespace ValnoNor.Scenes
 
 		protected override void Start()
 		{
-			// History is reset to just "Title", so going back from here leads to the title scene.
+			// History is reset to just "TitleMenu", so going back from here leads to the title scene.
 			SB_SceneHistory.instance.Reset();
-			SB_SceneHistory.instance.AddScene("Title");
+			SB_SceneHistory.instance.AddScene("TitleMenu");
 			base.Start();
 			_uiControls.ShowButtons(new List<string>(new string[3] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
 			_debugEnabled = false;

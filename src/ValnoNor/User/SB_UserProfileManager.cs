@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using UnityEngine;
+using ValnoNor.Cam;
 
 namespace ValnoNor.User
 {
@@ -77,6 +78,8 @@ namespace ValnoNor.User
 				{
 					profile.installedIAPPacks.SetKeyValue(pack.GetAttribute("id"), pack.GetAttribute("value"));
 				}
+				// a "custom" picture is the profile's photo, saved as "custom" plus the profile id
+				if (profile.avatarId == "custom") profile.customProfilePic = SB_CameraImage.LoadTexture("custom" + profileId);
 			}
 
 			AddMissingGames(profile);

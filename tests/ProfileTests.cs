@@ -1,0 +1,80 @@
+using System.IO;
+using Host;
+using UnityEngine;
+using ValnoNor;
+using ValnoNor.Cam;
+using ValnoNor.User;
+using ValnoNor.Utils;
+using Xunit;
+
+namespace Tests
+{
+	public class ProfileTests : HostTest
+	{
+		static SB_ProfileVO SaveProfile(int id, string name, string avatarId)
+		{
+			SB_ProfileVO profile = SB_UserProfileManager.instance.GetProfileVO(id);
+			profile.name = name;
+			profile.avatarId = avatarId;
+			SB_UserProfileManager.instance.SaveProfileData(profile);
+			return profile;
+		}
+
+		static GameObject At(string path) { return Program.Lookup(path); }
+
+		static string Text(string path) { return At(path).GetComponent<SB_TextField>().text; }
+
+		static string Sprite(string path) { return At(path).GetComponent<tk2dSprite>().CurrentSprite.name; }
+
+		[Fact]
+		public void TheSlotsShowTheSavedProfilesAndANamedOneLeadsToTheTitleMenu()
+		{
+			SaveProfile(2, "Ada", "profile_4");
+			Load("ProfileSelection");
+			Assert.False(At("btn_profile1").activeSelf);
+
+			Run("event . SetupUserProfile 1", "event . SetupUserProfile 2", "wait 0.5");
+			Assert.Equal("", Text("btn_profile1/name"));
+			Assert.Equal("profile_blank", Sprite("btn_profile1/pic"));
+			Assert.False(At("btn_profile1/btn_profile1_delete").activeSelf);
+			Assert.Equal("Ada", Text("btn_profile2/name"));
+			Assert.Equal("profile_4", Sprite("btn_profile2/pic"));
+			Assert.False(At("btn_profile3").activeSelf);
+
+			Run("tap btn_profile2", "wait 1");
+			Assert.Equal("Ada", SB_UserProfileManager.instance.CurrentProfile.name);
+			Assert.Equal("TitleMenu", SB_Globals.nextSceneName);
+		}
+
+		[Fact]
+		public void ProfilePictureWithoutACameraKeepsTheCameraButtonHidden()
+		{
+			Load("ProfilePicture");
+			Run("wait 2");
+			Assert.False(At("CameraButton").activeSelf);
+			Assert.True(At("ok_btn").activeSelf);
+		}
+
+		[Fact]
+		public void ASlotWithAPhotoShowsThePhotoInsteadOfTheSprite()
+		{
+			SaveProfile(3, "Bo", "custom");
+			File.WriteAllBytes(SB_CameraImage.GetImagePath("custom3"), new Texture2D(4, 6).EncodeToPNG());
+			Load("ProfileSelection");
+			Run("event . SetupUserProfile 3", "wait 0.5");
+
+			Assert.False(At("btn_profile3/pic").activeSelf);
+			Assert.True(At("btn_profile3/picture_border").activeSelf);
+			Texture photo = At("btn_profile3/custom_pic").GetComponent<MeshRenderer>().material.mainTexture;
+			Assert.Equal(6, photo.height);
+		}
+
+		[Fact]
+		public void BackFromTheProfilesGoesToTheTitleMenu()
+		{
+			Load("ProfileSelection");
+			Run("tap UIControls/ui_back_btn", "wait 0.2");
+			Assert.Equal("TitleMenu", SB_Globals.nextSceneName);
+		}
+	}
+}
