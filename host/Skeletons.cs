@@ -2,8 +2,10 @@
 using System;
 using UnityEngine;
 using ValnoNor.Controls;
+using ValnoNor.Games.Common;
 using ValnoNor.Popups;
 using ValnoNor.Utils;
+using ValnoNor.WebView;
 
 namespace Host
 {
@@ -28,6 +30,9 @@ namespace Host
 							.Add(slot + "/" + slot + "_delete", typeof(SB_Button));
 					}
 					break;
+				case "ProfileNaming":
+					AddKeyboard(skeleton, "Keyboard");
+					break;
 				case "ProfilePicture":
 					// the avatar carousel: a strip along the screen's width, 150 units high, on a 1200-wide background
 					skeleton.Add("Carousel", go => { SB_BaseCarousel carousel = go.GetComponent<SB_BaseCarousel>(); carousel.carouselOffsets = new CarouselOffsets(); carousel.scrollLimits = new ScrollLimits(); }, typeof(SB_BaseCarousel))
@@ -37,6 +42,34 @@ namespace Host
 						.Add("ok_btn", typeof(SB_Button))
 						.Add("CameraButton", typeof(SB_Button));
 					break;
+				case "ParentsArea":
+					// the promo web panel: the object tagged "WebView"
+					skeleton.Add("WebViewHolder", go => go.tag = "WebView", typeof(UniWebView), typeof(SB_WebViewHandler));
+					break;
+				case "WebViewGeneric":
+					skeleton.Add("WebViewHolder", go => go.tag = "WebView", typeof(UniWebView));
+					break;
+				case "RedeemCode":
+					AddKeyboard(skeleton, "Keyboard");
+					break;
+				case "Help":
+					skeleton.Add("prev_btn", typeof(SB_Button)).Add("next_btn", typeof(SB_Button));
+					break;
+			}
+			return skeleton;
+		}
+
+		/// <summary>The in-app keyboard at path: SB_Keyboard and one SB_Button a key, named as SB_Keyboard_Keys names them.</summary>
+		public static Skeleton AddKeyboard(Skeleton skeleton, string path)
+		{
+			skeleton.Add(path, typeof(SB_Keyboard));
+			foreach (string row in SB_Keyboard_Keys.ROWS)
+			{
+				foreach (char key in row) skeleton.Add(path + "/" + SB_Keyboard_Keys.KEY_PREFIX + key, typeof(SB_Button));
+			}
+			foreach (string key in new[] { SB_Keyboard_Keys.SPACE_KEY, SB_Keyboard_Keys.DELETE_KEY, SB_Keyboard_Keys.DONE_KEY })
+			{
+				skeleton.Add(path + "/" + SB_Keyboard_Keys.KEY_PREFIX + key, typeof(SB_Button));
 			}
 			return skeleton;
 		}
@@ -50,6 +83,16 @@ namespace Host
 				.Add("panel/profile/name", typeof(SB_TextField))
 				.Add("panel/ok_btn", typeof(SB_Button))
 				.Add("panel/cancel_btn", typeof(SB_Button)));
+			// the help pages that SB_HelpScene places, with the children it and Help hide or page through
+			foreach (string help in new[] { "SB_DifficultyHelp_Prefab", "SB_ControlsHelp_Prefab" })
+			{
+				Engine.RegisterPrefab("Prefabs/Help/Prefabs/" + help, new Skeleton(typeof(Help))
+					.Add("bg_trans_60pc")
+					.Add("panel/close_btn", typeof(SB_Button))
+					.Add("panel/prev_btn", typeof(SB_Button))
+					.Add("panel/next_btn", typeof(SB_Button))
+					.Add("panel/Page1"));
+			}
 		}
 	}
 }

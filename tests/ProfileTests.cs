@@ -47,6 +47,29 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnEmptySlotIsNamedGivenAnAvatarAndShownBackAtTheProfiles()
+		{
+			Load("ProfileSelection");
+			Run("event . SetupUserProfile 1", "tap btn_profile1", "wait 1.5");
+			Assert.Equal("ProfileNaming", Engine.LoadedScene);
+
+			Run("tap Keyboard/key_A", "tap Keyboard/key_D", "tap Keyboard/key_done", "wait 1.5");
+			Assert.Equal("ProfilePicture", Engine.LoadedScene);
+			Assert.Equal("AD", SB_UserProfileManager.instance.GetProfileVO(1).name);
+
+			// the third avatar of the carousel, once it has slid in
+			Run("wait 2");
+			Vector3 avatar = Camera.main.WorldToScreenPoint(At("Carousel/Content").transform.GetChild(2).position);
+			Run("click " + (int)avatar.x + " " + (int)avatar.y, "tap ok_btn", "event . EndingComplete", "wait 1.5");
+			Assert.Equal("ProfileSelection", Engine.LoadedScene);
+			Assert.Equal("profile_3", SB_UserProfileManager.instance.GetProfileVO(1).avatarId);
+
+			Run("event . SetupUserProfile 1", "wait 0.5");
+			Assert.Equal("AD", Text("btn_profile1/name"));
+			Assert.Equal("profile_3", Sprite("btn_profile1/pic"));
+		}
+
+		[Fact]
 		public void ProfilePictureWithoutACameraKeepsTheCameraButtonHidden()
 		{
 			Load("ProfilePicture");
