@@ -1,6 +1,7 @@
 // What the scene and prefab files would hold, as far as a job's code counts or probes it (DESIGN.md: Skeletons).
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using ValnoNor.Controls;
 using ValnoNor.Games.Common;
 using ValnoNor.Popups;
@@ -42,6 +43,20 @@ namespace Host
 						.Add("ok_btn", typeof(SB_Button))
 						.Add("CameraButton", typeof(SB_Button));
 					break;
+				case "TitleMenu":
+					// Buttons: the five menu buttons in a row below the centre, apart, so that the scene's
+					// own hit test on each Button/Sprite collider tells them apart.
+					string[] titleButtons = { "StoryReader", "StoryCreator", "FactFiles", "MonsterMaker", "Shop" };
+					for (int i = 0; i < titleButtons.Length; i++)
+					{
+						Vector3 position = new Vector3((i - 2) * 200f, -200f, 0f);
+						string button = "Buttons/" + titleButtons[i];
+						skeleton.Add(button, go => go.transform.localPosition = position)
+							.Add(button + "/Button/Sprite", typeof(BoxCollider2D))
+							.Add(button + "/Button/Sprite/TextHolder/Text", typeof(Text));
+					}
+					skeleton.Add("Buttons/Shop/Button/NewItemIndicator");
+					break;
 				case "ParentsArea":
 					// the promo web panel: the object tagged "WebView"
 					skeleton.Add("WebViewHolder", go => go.tag = "WebView", typeof(UniWebView), typeof(SB_WebViewHandler));
@@ -77,12 +92,37 @@ namespace Host
 		/// <summary>Prefabs whose root script or children the code expects.</summary>
 		public static void RegisterPrefabs()
 		{
+			// The parents' gate: the warning step, and the sum step with its question, answer and keys.
+			Skeleton gate = new Skeleton(typeof(MelmeVioGatingPopup))
+				.Add("panel/text/title", typeof(Text))
+				.Add("panel/text/body", typeof(Text))
+				.Add("panel/close_btn", typeof(SB_Button))
+				.Add("panel/step1/text/body", typeof(Text))
+				.Add("panel/step1/step1_tick_btn", typeof(SB_Button))
+				.Add("panel/step2/text/body", typeof(Text))
+				.Add("panel/step2/question/num1", typeof(Text))
+				.Add("panel/step2/question/num2", typeof(Text))
+				.Add("panel/step2/question/operator/divide")
+				.Add("panel/step2/question/operator/multiply")
+				.Add("panel/step2/input_sum", typeof(Text))
+				.Add("panel/step2/tick_btn", typeof(SB_Button))
+				.Add("panel/step2/delete_btn", typeof(SB_Button));
+			for (int i = 0; i < 10; i++)
+			{
+				gate.Add("panel/step2/input_buttons/input_" + i, typeof(SB_Button))
+					.Add("panel/step2/input_buttons/input_" + i + "/label", typeof(SB_TextField));
+			}
+			Engine.RegisterPrefab("Prefabs/SB_GatingPopup_Prefab", gate);
+
+			Engine.RegisterPrefab("Prefabs/SB_AlertPopup_Prefab", new Skeleton(typeof(SB_AlertPopup)));
+
 			Engine.RegisterPrefab("Prefabs/SB_ConfirmProfileDeletePopup_Prefab", new Skeleton(typeof(SB_ConfirmProfileDeletePopup))
 				.Add("panel/profile/pic", typeof(tk2dSprite))
 				.Add("panel/profile/custom_pic", typeof(MeshRenderer))
 				.Add("panel/profile/name", typeof(SB_TextField))
 				.Add("panel/ok_btn", typeof(SB_Button))
 				.Add("panel/cancel_btn", typeof(SB_Button)));
+
 			// the help pages that SB_HelpScene places, with the children it and Help hide or page through
 			foreach (string help in new[] { "SB_DifficultyHelp_Prefab", "SB_ControlsHelp_Prefab" })
 			{
