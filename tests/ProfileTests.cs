@@ -1,6 +1,7 @@
 using System.IO;
 using Host;
 using UnityEngine;
+using UnityEngine.UI;
 using ValnoNor;
 using ValnoNor.Cam;
 using ValnoNor.User;
@@ -41,9 +42,10 @@ namespace Tests
 			Assert.Equal("profile_4", Sprite("btn_profile2/pic"));
 			Assert.False(At("btn_profile3").activeSelf);
 
-			Run("tap btn_profile2", "wait 1");
+			Run("tap btn_profile2");
 			Assert.Equal("Ada", SB_UserProfileManager.instance.CurrentProfile.name);
-			Assert.Equal("TitleMenu", SB_Globals.nextSceneName);
+			Run("wait 1.5");
+			Assert.Equal("TitleMenu", Engine.LoadedScene);
 		}
 
 		[Fact]
@@ -67,6 +69,51 @@ namespace Tests
 			Run("event . SetupUserProfile 1", "wait 0.5");
 			Assert.Equal("AD", Text("btn_profile1/name"));
 			Assert.Equal("profile_3", Sprite("btn_profile1/pic"));
+		}
+
+		/// <summary>Passes the gate: its warning (first time only), then the right answer to its sum.</summary>
+		void PassTheGate()
+		{
+			const string gate = "SB_GatingPopup_Prefab(Clone)/panel/";
+			if (At(gate + "step1").activeSelf) Run("tap " + gate + "step1/step1_tick_btn");
+			int num1 = int.Parse(At(gate + "step2/question/num1").GetComponent<Text>().text);
+			int num2 = int.Parse(At(gate + "step2/question/num2").GetComponent<Text>().text);
+			int answer = At(gate + "step2/question/operator/multiply").activeSelf ? num1 * num2 : num1 / num2;
+			foreach (char digit in answer.ToString()) Run("tap " + gate + "step2/input_buttons/input_" + digit);
+			Run("tap " + gate + "step2/tick_btn", "wait 1");
+		}
+
+		[Fact]
+		public void DeletingAProfileAsksTheGateThenConfirmsWithItsPictureAndName()
+		{
+			const string confirm = "SB_ConfirmProfileDeletePopup_Prefab(Clone)/panel/";
+			SaveProfile(1, "Ada", "profile_2");
+			Load("ProfileSelection");
+			Run("event . SetupUserProfile 1", "tap btn_profile1/btn_profile1_delete", "wait 0.5");
+			PassTheGate();
+			Assert.Equal("Ada", Text(confirm + "profile/name"));
+			Assert.Equal("profile_2", Sprite(confirm + "profile/pic"));
+
+			Run("tap " + confirm + "cancel_btn", "wait 1");
+			Assert.Null(SB_UserProfileManager.instance.CurrentProfile);
+			Assert.Equal("Ada", SB_UserProfileManager.instance.GetProfileVO(1).name);
+
+			Run("tap btn_profile1/btn_profile1_delete", "wait 0.5");
+			PassTheGate();
+			Run("tap " + confirm + "ok_btn", "wait 1");
+			Assert.False(File.Exists(Path.Combine(SB_UserProfileManager.instance.GetProfileFolder(1), "profile.xml")));
+			Assert.Equal("", Text("btn_profile1/name"));
+			Assert.False(At("btn_profile1/btn_profile1_delete").activeSelf);
+		}
+
+		[Fact]
+		public void ABlankNameIsNotTaken()
+		{
+			SB_UserProfileManager.instance.CurrentProfile = SB_UserProfileManager.instance.GetProfileVO(2);
+			Load("ProfileNaming");
+			Run("tap Keyboard/key_space", "tap Keyboard/key_done", "wait 1.5");
+			Assert.Equal("ProfileNaming", Engine.LoadedScene);
+			Assert.False(Directory.Exists(SB_UserProfileManager.instance.GetProfileFolder(2)));
 		}
 
 		[Fact]
