@@ -10,7 +10,6 @@ using ValnoNor.Utils;
 using ValnoNor.Popups;
 using ValnoNor.Games.Common;
 using ValnoNor.Games.Common.VO;
-using ValnoNor.InAppPurchasing.Shop;
 
 namespace ValnoNor.Scenes
 {
@@ -468,6 +467,9 @@ namespace ValnoNor.Scenes
 					
 				case "optionMenu":
 				
+					// The pause is over: game scenes skip their update while _userPausedGame is set,
+					// and the outro completes in the update.
+					_userPausedGame = false;
 					PlayOutroAndLoad("TitleMenu");
 					
 					break;
