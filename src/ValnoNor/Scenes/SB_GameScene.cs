@@ -10,7 +10,6 @@ using ValnoNor.Utils;
 using ValnoNor.Popups;
 using ValnoNor.Games.Common;
 using ValnoNor.Games.Common.VO;
-using ValnoNor.InAppPurchasing.Shop;
 
 namespace ValnoNor.Scenes
 {
@@ -93,6 +92,7 @@ namespace ValnoNor.Scenes
 			else
 			{
 				_gameDataVO.hasBeenPlayed = true;
+				InitGame();
 			}
 			
 			warn("_isGameEndScreen: " + _isGameEndScreen);
@@ -468,6 +468,9 @@ namespace ValnoNor.Scenes
 					
 				case "optionMenu":
 				
+					// The pause is over: game scenes skip their update while _userPausedGame is set,
+					// and the outro completes in the update.
+					_userPausedGame = false;
 					PlayOutroAndLoad("TitleMenu");
 					
 					break;
