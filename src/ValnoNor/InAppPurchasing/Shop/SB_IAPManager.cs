@@ -44,6 +44,23 @@ namespace ValnoNor.InAppPurchasing.Shop
 			return _itemNodes == null ? 0 : _itemNodes.Count;
 		}
 
+		/// <summary>
+		/// The item with that SKU, or null: whether the shop offers it (its enabled setting); the store's
+		/// answer (availableInStore, purchased) is not taken up here, so it is not owned.
+		/// </summary>
+		public SB_IAPItem GetIAPItemWithSku(string sku)
+		{
+			if (_itemNodes == null) return null;
+			foreach (XmlElement node in _itemNodes)
+			{
+				if (node.GetAttribute("sku") != sku) continue;
+				SB_IAPItem item = new SB_IAPItem { sku = sku };
+				item.enabled = node.GetAttribute("enabled") == "true";
+				return item;
+			}
+			return null;
+		}
+
 		//////////////// PRIVATE METHODS ////////////////
 		private void LoadShopConfig()
 		{
