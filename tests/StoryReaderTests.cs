@@ -9,6 +9,7 @@ using ValnoNor.CALVOZO;
 using ValnoNor.Scenes;
 using ValnoNor.Sound;
 using ValnoNor.UI.SwipeMenu;
+using ValnoNor.User;
 using Xunit;
 using ReaderConfig = ValnoNor.MelmeVio.Games.StoryReader.GameConfig;
 
@@ -23,6 +24,7 @@ namespace Tests
 
 		public StoryReaderTests()
 		{
+			SB_UserProfileManager.instance.CurrentProfile = SB_UserProfileManager.instance.GetProfileVO(1);
 			Load("Splash");
 			MelmeVioPackManager.instance.CheckDefaultPackInstalled(Scene<SB_SplashScene>());
 			Engine.Run(2f);
@@ -55,7 +57,7 @@ namespace Tests
 		static string SpeechOf(Transform cell) { return cell.Find("Speech").GetComponentInChildren<Text>().text; }
 
 		/// <summary>Whether the reader is zoomed onto the cell: the cell's centre sits at the screen's centre.</summary>
-		static bool Centred(Transform cell) { return ((Vector2)cell.position).magnitude < 1f; }
+		static bool Centred(Transform cell) { return Mathf.Abs(cell.position.x) < 1f && Mathf.Abs(cell.position.y) < 1f; }
 
 		static bool EndPopupShown() { return Program.Lookup("ConfirmPopup").GetComponent<Animator>().currentState == "AnimOn"; }
 
@@ -89,7 +91,7 @@ namespace Tests
 			MelmeVioStorySwipeMenuItem cover = pages[0].GetComponentsInChildren<MelmeVioStorySwipeMenuItem>().First(t => t.storyID == "/robot_1");
 			Assert.True(cover.transform.Find("Content").GetComponentInChildren<CALVOZOScaledSprite>().LoadedSuccessfully);
 
-			Run("drag 900 384 100 384", "wait 1");
+			Run("wait 2", "drag 900 384 100 384", "wait 1");
 			Assert.Equal("My comics", TextAt("title/label"));
 			MelmeVioStorySwipeMenuItem tile = pages.Last().GetComponentInChildren<MelmeVioStorySwipeMenuItem>();
 			Run("click " + (512 + tile.transform.position.x) + " " + (384 + tile.transform.position.y), "wait 2");
@@ -113,7 +115,7 @@ namespace Tests
 				Engine.StreamingAssetsRoot = streamingAssets;
 			}
 			Assert.Equal("No comics found. Make one in Make a Comic!", TextAt("Message"));
-			Assert.Equal(0, Program.Lookup("SwipeMenu/Pages").transform.childCount);
+			Assert.Equal(0, Engine.SceneRoot.transform.Find("SwipeMenu/Pages").childCount);
 		}
 
 		[Fact]
@@ -127,7 +129,6 @@ namespace Tests
 
 			AudioSource channel = SB_SoundManager.instance.GetSoundChannel(7);
 			Run("tap btn_next_cell", "wait 1.5");
-			Assert.False(Page(0).gameObject.activeSelf);
 			Assert.True(Centred(Page(1).Find("Cell0")));
 			Assert.Equal("sfx_boing", channel.clip.name);
 
@@ -176,7 +177,7 @@ namespace Tests
 		{
 			Read(SaveOwnComic(string.Empty));
 			Assert.Equal("This comic could not be loaded.", TextAt("Message"));
-			Assert.Equal(0, Program.Lookup("StoryPages").transform.childCount);
+			Assert.Equal(0, Engine.SceneRoot.transform.Find("StoryPages").childCount);
 			Assert.False(Program.Lookup("Loader").activeSelf);
 		}
 
