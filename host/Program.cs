@@ -40,6 +40,7 @@ namespace Host
 			{ "StoryReader", "ValnoNor.MelmeVio.Games.StoryReader.StoryReaderScene" },
 			{ "MonsterMaker_CreationsMenu", "ValnoNor.MelmeVio.Games.MonsterMaker.MonsterMakerCreationsMenu" },
 			{ "MonsterMaker_BodyPartsMenu", "ValnoNor.MelmeVio.Games.MonsterMaker.MonsterMakerBodyPartsMenu" },
+			{ "MonsterMaker_Game", "ValnoNor.MelmeVio.Games.MonsterMaker.MonsterMakerGame" },
 			{ "ColouringMenu", "ValnoNor.Games.Colouring.ColouringMenuScene" },
 			{ "ColouringGame", "ValnoNor.Games.Colouring.ColouringGameScene" },
 		};

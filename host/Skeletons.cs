@@ -3,6 +3,8 @@ using System;
 using UnityEngine;
 using ValnoNor.Controls;
 using ValnoNor.Games.Common;
+using ValnoNor.MelmeVio.Games.MonsterMaker;
+using ValnoNor.UI.SwipeMenu;
 using ValnoNor.Utils;
 using ValnoNor.WebView;
 
@@ -29,6 +31,17 @@ namespace Host
 				case "Help":
 					skeleton.Add("prev_btn", typeof(SB_Button)).Add("next_btn", typeof(SB_Button));
 					break;
+				case "MonsterMaker_CreationsMenu":
+					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MonsterMakerSwipeMenuItem));
+					break;
+				case "MonsterMaker_BodyPartsMenu":
+					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MelmeVioSwipeMenuItem));
+					break;
+				case "MonsterMaker_Game":
+					skeleton.Add("Monster", typeof(SpriteRenderer))
+						.Add("btn_add_part", go => go.transform.localPosition = new Vector3(-300f, -300f, 0f), typeof(SB_Button))
+						.Add("btn_done", go => go.transform.localPosition = new Vector3(300f, -300f, 0f), typeof(SB_Button));
+					break;
 			}
 			return skeleton;
 		}
@@ -46,6 +59,31 @@ namespace Host
 				skeleton.Add(path + "/" + SB_Keyboard_Keys.KEY_PREFIX + key, typeof(SB_Button));
 			}
 			return skeleton;
+		}
+
+		/// <summary>
+		/// A SwipeMenu at path: its page, pip and item templates, the arrows at the screen's sides, and the item template
+		/// (itemScript, a 100 x 100 collider) with the children the menus fill or show: Content, Colour, and New shown, Lock
+		/// and Store hidden.
+		/// </summary>
+		public static Skeleton AddSwipeMenu(Skeleton skeleton, string path, Type itemScript)
+		{
+			return skeleton.Add(path, typeof(SwipeMenu))
+				.Add(path + "/Pages")
+				.Add(path + "/Pips", go => go.transform.localPosition = new Vector3(0f, -330f, 0f))
+				.Add(path + "/SwipeMenuPage", typeof(SwipeMenuPage))
+				.Add(path + "/SwipeMenuPip/On", typeof(tk2dSprite))
+				.Add(path + "/SwipeMenuPip/Off", typeof(tk2dSprite))
+				.Add(path + "/NextArrow", go => go.transform.localPosition = new Vector3(450f, 0f, 0f), typeof(BoxCollider2D))
+				.Add(path + "/NextArrow/Colour", typeof(tk2dSprite))
+				.Add(path + "/PrevArrow", go => go.transform.localPosition = new Vector3(-450f, 0f, 0f), typeof(BoxCollider2D))
+				.Add(path + "/PrevArrow/Colour", typeof(tk2dSprite))
+				.Add(path + "/SwipeMenuItem", itemScript, typeof(BoxCollider2D))
+				.Add(path + "/SwipeMenuItem/Content")
+				.Add(path + "/SwipeMenuItem/Colour", typeof(tk2dSprite))
+				.Add(path + "/SwipeMenuItem/New")
+				.Add(path + "/SwipeMenuItem/Lock", go => go.SetActive(false))
+				.Add(path + "/SwipeMenuItem/Store", go => go.SetActive(false));
 		}
 
 		/// <summary>Prefabs whose root script or children the code expects.</summary>

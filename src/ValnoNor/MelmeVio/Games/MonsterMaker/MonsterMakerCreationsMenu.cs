@@ -112,7 +112,7 @@ namespace ValnoNor.MelmeVio.Games.MonsterMaker
 			// Tiles are laid out in pages of 4 by 3, so 36 creations fill exactly three pages and
 			// 12 creations plus the new tile spill onto a second page.
 			_menu.AddPageSet(data, new Vector2(4, 3), new Vector2(86, 86));
-			_menu.ResetToPage();
+			_menu.ResetToPage(0);
 
 			_menu.DoInitialAnim();
 		}
