@@ -68,6 +68,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ThirtySixSavedMonstersFillThreePagesAndLeaveNoNewTile()
+		{
+			for (int i = 10; i < 46; i++)
+			{
+				string folder = MonsterManager.instance.MonstersRootFolder + "/monster_" + i;
+				Directory.CreateDirectory(folder);
+				File.WriteAllBytes(folder + "/monster_" + i + ".png", new Texture2D(2, 2).EncodeToPNG());
+			}
+			Load("MonsterMaker_CreationsMenu");
+
+			List<MonsterMakerSwipeMenuItem[]> pages = Pages<MonsterMakerSwipeMenuItem>();
+			Assert.Equal(new[] { 12, 12, 12 }, pages.Select(p => p.Length));
+			Assert.DoesNotContain("NEW BTN", pages.SelectMany(p => p).Select(t => t.id));
+		}
+
+		[Fact]
 		public void BodyPartsArePagedBySubtypeLockedOnesShowTheLockAndDoNothingTheShopTileOpensTheGateAndAPartOpensTheGame()
 		{
 			Load("MonsterMaker_BodyPartsMenu");
@@ -120,7 +136,8 @@ namespace Tests
 			torso.LoadImage(File.ReadAllBytes(Data + "/assets/monstermaker/torso1.png"));
 			Assert.Equal(head.GetPixel(32, 32), picture.GetPixel(96, 160));
 			Assert.Equal(torso.GetPixel(32, 32), picture.GetPixel(96, 96));
-			Assert.Equal(0f, picture.GetPixel(32, 32).a);
+			Assert.Equal(0f, picture.GetPixel(32, 96).a);
+			Assert.Equal(0f, picture.GetPixel(96, 32).a);
 
 			Click(4, 3, 0, 0);
 			Assert.Equal("MonsterMaker_Game", Engine.LoadedScene);
