@@ -56,7 +56,8 @@ namespace Host
 					skeleton.Add("prev_btn", typeof(SB_Button)).Add("next_btn", typeof(SB_Button));
 					break;
 				case "MonsterMaker_CreationsMenu":
-					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MonsterMakerSwipeMenuItem));
+					// the tile's "New" mark, which the monsters' tiles hide
+					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MonsterMakerSwipeMenuItem)).Add("SwipeMenu/SwipeMenuItem/New");
 					break;
 				case "MonsterMaker_BodyPartsMenu":
 					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MelmeVioSwipeMenuItem));
@@ -87,8 +88,8 @@ namespace Host
 
 		/// <summary>
 		/// A SwipeMenu at path: its page, pip and item templates, the arrows at the screen's sides, and the item template
-		/// (itemScript, a 100 x 100 collider) with the children the menus fill or show: Content, Colour, and New shown, Lock
-		/// and Store hidden.
+		/// (itemScript, a 100 x 100 collider) with the children the menus fill or show: Content, Colour, and Lock and Store
+		/// hidden.
 		/// </summary>
 		public static Skeleton AddSwipeMenu(Skeleton skeleton, string path, Type itemScript)
 		{
@@ -105,7 +106,6 @@ namespace Host
 				.Add(path + "/SwipeMenuItem", itemScript, typeof(BoxCollider2D))
 				.Add(path + "/SwipeMenuItem/Content")
 				.Add(path + "/SwipeMenuItem/Colour", typeof(tk2dSprite))
-				.Add(path + "/SwipeMenuItem/New")
 				.Add(path + "/SwipeMenuItem/Lock", go => go.SetActive(false))
 				.Add(path + "/SwipeMenuItem/Store", go => go.SetActive(false));
 		}
