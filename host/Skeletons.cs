@@ -29,6 +29,15 @@ namespace Host
 				case "Help":
 					skeleton.Add("prev_btn", typeof(SB_Button)).Add("next_btn", typeof(SB_Button));
 					break;
+				case "ShopScene_Menu":
+					// the parents' area button and the details panel's buttons laid out clear of the tiles and each other
+					skeleton = new Skeleton(script, root =>
+					{
+						root.transform.Find("UIControls/ui_parents_area_btn").localPosition = new Vector3(-450f, 320f, 0f);
+						root.transform.Find("ShopItemDetails/shop_back_btn").localPosition = new Vector3(-300f, -250f, 0f);
+						root.transform.Find("ShopItemDetails/buy_btn").localPosition = new Vector3(0f, -250f, 0f);
+					});
+					break;
 			}
 			return skeleton;
 		}

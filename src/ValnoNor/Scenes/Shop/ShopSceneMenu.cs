@@ -215,7 +215,7 @@ namespace ValnoNor.Scenes.Shop
           break;
         case "ui_parents_area_btn":
           LogButtonEvent("Parents", (Dictionary<string, string>) null, false);
-          LoadScene("ParentsArea", (Dictionary<string, object>) null, true);
+          LoadScene("ParentsArea", (KeyValueObject) null, true);
           break;
       }
     }
