@@ -69,22 +69,38 @@ namespace Tests
 			Assert.Equal("Download", Tile("Monster pack").transform.Find("cost").GetComponent<Text>().text);
 		}
 
+		static SwipeMenu Menu(ArrayList items)
+		{
+			SwipeMenu menu = new GameObject("SwipeMenu").AddComponent<SwipeMenu>();
+			for (int i = 0; i < 7; i++) items.Add(new GameObject("item" + i).AddComponent<SwipeMenuItem>());
+			Engine.Run(0.1f);
+			menu.AddPageSet(items, new Vector2(3, 1), new Vector2(155, 220));
+			return menu;
+		}
+
 		[Fact]
 		public void ASwipeMenuPagesItsItemsByGridADragFlipsThePageAndATapReportsTheItem()
 		{
-			SwipeMenu menu = new GameObject("SwipeMenu").AddComponent<SwipeMenu>();
 			ArrayList items = new ArrayList();
-			for (int i = 0; i < 7; i++) items.Add(new GameObject("item" + i).AddComponent<SwipeMenuItem>());
+			SwipeMenu menu = Menu(items);
 			SwipeMenuItem tapped = null;
 			menu.OnHandleTap = item => tapped = item;
-			Engine.Run(0.1f);
-			menu.AddPageSet(items, new Vector2(3, 1), new Vector2(155, 220));
 			Assert.Equal(3, menu.transform.Find("Pages").childCount);
 
 			Run("drag 800 384 300 384", "wait 1");
 			Assert.Equal(1, menu.GetCurrentPageNumber());
 			Run("click 667 384", "wait 0.2");
 			Assert.Same(items[5], tapped);
+		}
+
+		[Fact]
+		public void AShortFlickTurnsThePageEitherWay()
+		{
+			SwipeMenu menu = Menu(new ArrayList());
+			Run("drag 600 384 450 384", "wait 1");
+			Assert.Equal(1, menu.GetCurrentPageNumber());
+			Run("drag 450 384 600 384", "wait 1");
+			Assert.Equal(0, menu.GetCurrentPageNumber());
 		}
 	}
 }

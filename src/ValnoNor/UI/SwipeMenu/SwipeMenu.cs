@@ -766,13 +766,11 @@ namespace ValnoNor.UI.SwipeMenu
             {
                 firstpos = (Vector3)_dragPositions[0];
             }
-            // Uses about the last 30 frames of pointer movement; moving left by more than 100
+            // Uses about the last 30 frames of pointer movement; moving either way by more than 100
             // units changes page even if the page moved little.
             float trackmove = firstpos.x - _currentDragPos.x;
             bool pagechanged = false;
-            // Only a fast leftward flick is detected; rightward flicks fall back to the distance
-            // check.
-            if (trackmove > SWIPE_SENSITIVITY)
+            if (Mathf.Abs(trackmove) > SWIPE_SENSITIVITY)
             {
                 pagechanged = true;
             }
