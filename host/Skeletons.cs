@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ValnoNor.Controls;
 using ValnoNor.Games.Common;
+using ValnoNor.Popups;
 using ValnoNor.Utils;
 using ValnoNor.WebView;
 
@@ -17,6 +18,14 @@ namespace Host
 			Skeleton skeleton = new Skeleton(script);
 			switch (scene)
 			{
+				case "GameFinished":
+					// the won sticker on its star, and the buttons (found only through their presses)
+					skeleton.Add("Panel/StickerHolder/star", typeof(tk2dSprite))
+						.Add("Panel/StickerHolder/sticker", typeof(tk2dSprite))
+						.Add("Panel/menu_btn", typeof(SB_Button))
+						.Add("Panel/playagain_btn", typeof(SB_Button))
+						.Add("Panel/nextgame_btn", typeof(SB_Button));
+					break;
 				case "TitleMenu":
 					// Buttons: the five menu buttons in a row below the centre, apart, so that the scene's
 					// own hit test on each Button/Sprite collider tells them apart.
@@ -53,8 +62,59 @@ namespace Host
 						root.transform.Find("ShopItemDetails/buy_btn").localPosition = new Vector3(0f, -250f, 0f);
 					});
 					break;
+				case "ColouringGame":
+					skeleton = ColouringGame(script);
+					break;
 			}
 			return skeleton;
+		}
+
+		/// <summary>The colour swatches of the colouring scene, in the order of DrawingScene's colours.</summary>
+		static readonly string[] COLOURS = { "eraser", "skin", "orange", "sand", "purple", "red", "brown", "khaki", "leaf", "ocean", "sky", "black" };
+
+		/// <summary>
+		/// The colouring scene: the brush textures (Resources Games/Colouring/Brushes), the picture at the centre, four tools
+		/// in a column on the left and twelve swatches in two columns on the right, each a 100 x 100 collider with
+		/// "Colour" and "Select" sprites (the selection hidden), the tick at the bottom left and the ui buttons at the top
+		/// left, away from the picture: a press anywhere paints where it falls on the picture.
+		/// </summary>
+		static Skeleton ColouringGame(Type script)
+		{
+			const string brushes = "Games/Colouring/Brushes/";
+			Skeleton skeleton = new Skeleton(script, root =>
+			{
+				DrawingScene scene = root.GetComponent<DrawingScene>();
+				scene.textures = new Texture2D[4];
+				scene.lowTextures = new Texture2D[4];
+				for (int i = 0; i < 4; i++)
+				{
+					scene.textures[i] = Resources.Load<Texture2D>(brushes + "brush" + i);
+					scene.lowTextures[i] = Resources.Load<Texture2D>(brushes + "brush" + i + "_low");
+				}
+				scene.glitter = new[] { Resources.Load<Texture2D>(brushes + "glitter0") };
+				root.transform.Find("UIControls").localPosition = new Vector3(-450, 330, 0);
+			});
+			skeleton.Add("Game/background").Add("Game/Menu").Add("Game/Menu/Back/TickBtn", typeof(SB_Button))
+				.Add("Game/Drawing/DrawAreas/DrawingArea1/DrawingArea", typeof(SpriteRenderer), typeof(LoadedDrawingArea))
+				.Add("TickBtn", go => go.transform.localPosition = new Vector3(-450, -330, 0), typeof(SB_Button))
+				.Add("ColourMenuBtn", go => go.transform.localPosition = new Vector3(-330, -330, 0), typeof(SB_Button));
+			for (int i = 0; i < 4; i++)
+			{
+				AddSwatch(skeleton, "Game/Tools/Tool" + (i + 1), new Vector3(-420, 165 - i * 110, 0));
+			}
+			for (int i = 0; i < COLOURS.Length; i++)
+			{
+				AddSwatch(skeleton, "Game/Colours/" + COLOURS[i], new Vector3(i % 2 == 0 ? 350 : 460, 275 - i / 2 * 110, 0));
+			}
+			return skeleton;
+		}
+
+		/// <summary>A tool or a colour: a collider at position, with its "Colour" sprite and its hidden "Select" outline.</summary>
+		static void AddSwatch(Skeleton skeleton, string path, Vector3 position)
+		{
+			skeleton.Add(path, go => go.transform.localPosition = position, typeof(PolygonCollider2D))
+				.Add(path + "/Colour", typeof(tk2dSprite))
+				.Add(path + "/Select", go => go.SetActive(false), typeof(tk2dSprite));
 		}
 
 		/// <summary>The in-app keyboard at path: SB_Keyboard and one SB_Button a key, named as SB_Keyboard_Keys names them.</summary>
@@ -109,6 +169,42 @@ namespace Host
 					.Add("panel/next_btn", typeof(SB_Button))
 					.Add("panel/Page1"));
 			}
+
+			// the in-game popups: pause (its buttons are found by the code), quit (asks "are you sure")
+			Engine.RegisterPrefab("Prefabs/SB_GamePausedPopup_Prefab", new Skeleton(typeof(MelmeVioGamePausedPopup)));
+			Engine.RegisterPrefab("Prefabs/SB_GameQuitPopup_Prefab", new Skeleton(typeof(SB_GameQuitPopup))
+				.Add("panel/text/title", typeof(Text))
+				.Add("panel/text/body", typeof(Text))
+				.Add("panel/ok_btn", typeof(SB_Button))
+				.Add("panel/cancel_btn", typeof(SB_Button)));
+
+			// the help popups: the number of text lines on each page
+			Engine.RegisterPrefab("Prefabs/SB_HelpPopup_Prefab", HelpPopup(typeof(Help), 0));
+			Engine.RegisterPrefab("Games/Common/GenericSwipe_GameHelp_Prefab", HelpPopup(typeof(GenericSwipeHelp), 2));
+			Engine.RegisterPrefab("Games/Colouring/Colouring_GameHelp_Prefab", HelpPopup(typeof(ColouringHelp), 2));
+			Engine.RegisterPrefab("Games/MonsterMaker/MonsterMenu_GameHelp_Prefab", HelpPopup(typeof(MonsterMenuHelp), 2, 1));
+			// named after its siblings: the monster maker game that would open it has no script in this tree
+			Engine.RegisterPrefab("Games/MonsterMaker/MonsterMaker_GameHelp_Prefab", HelpPopup(typeof(MonsterMakerHelp), 1, 1, 1, 1, 4));
+			Engine.RegisterPrefab("Games/StoryCreator/PickStory_GameHelp_Prefab", HelpPopup(typeof(PickStoryHelp), 3, 1));
+			Engine.RegisterPrefab("Games/StoryCreator/PickPage_GameHelp_Prefab", HelpPopup(typeof(PickPageHelp), 3, 1));
+			Engine.RegisterPrefab("Games/StoryCreator/StoryCreator_GameHelp_Prefab", HelpPopup(typeof(StoryCreatorHelp), 1, 1, 1, 1, 5));
+			Engine.RegisterPrefab("Games/StoryReader/StoryReader_GameHelp_Prefab", HelpPopup(typeof(StoryReaderHelp), 2));
+		}
+
+		/// <summary>
+		/// A help popup: panel/Page1..N, each with a Title and Text1..TextM (M from texts), and the next, previous and
+		/// close buttons.
+		/// </summary>
+		static Skeleton HelpPopup(Type script, params int[] texts)
+		{
+			Skeleton skeleton = new Skeleton(script, go => ((Help)go.GetComponent(script)).maxScreens = texts.Length);
+			skeleton.Add("panel/text/title", typeof(Text)).Add("panel/text/body", typeof(Text));
+			for (int page = 1; page <= texts.Length; page++)
+			{
+				skeleton.Add("panel/Page" + page + "/Title", typeof(Text));
+				for (int text = 1; text <= texts[page - 1]; text++) skeleton.Add("panel/Page" + page + "/Text" + text, typeof(Text));
+			}
+			return skeleton.Add("panel/next_btn", typeof(SB_Button)).Add("panel/prev_btn", typeof(SB_Button)).Add("panel/close_btn", typeof(SB_Button));
 		}
 	}
 }
