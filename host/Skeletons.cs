@@ -4,7 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using ValnoNor.Controls;
 using ValnoNor.Games.Common;
+using ValnoNor.MelmeVio.Games.MonsterMaker;
 using ValnoNor.Popups;
+using ValnoNor.UI.SwipeMenu;
 using ValnoNor.Utils;
 using ValnoNor.WebView;
 
@@ -86,6 +88,27 @@ namespace Host
 						.Add("ConfirmPopup/PopupHolder/ConfirmYesBtn", go => go.transform.localPosition = new Vector3(-80f, -100f, 0f), typeof(SB_Button))
 						.Add("ConfirmPopup/PopupHolder/ConfirmNoBtn", go => go.transform.localPosition = new Vector3(80f, -100f, 0f), typeof(SB_Button));
 					break;
+				case "ShopScene_Menu":
+					// the parents' area button and the details panel's buttons laid out clear of the tiles and each other
+					skeleton = new Skeleton(script, root =>
+					{
+						root.transform.Find("UIControls/ui_parents_area_btn").localPosition = new Vector3(-450f, 320f, 0f);
+						root.transform.Find("ShopItemDetails/shop_back_btn").localPosition = new Vector3(-300f, -250f, 0f);
+						root.transform.Find("ShopItemDetails/buy_btn").localPosition = new Vector3(0f, -250f, 0f);
+					});
+					break;
+				case "MonsterMaker_CreationsMenu":
+					// the tile's "New" mark, which the monsters' tiles hide
+					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MonsterMakerSwipeMenuItem)).Add("SwipeMenu/SwipeMenuItem/New");
+					break;
+				case "MonsterMaker_BodyPartsMenu":
+					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MelmeVioSwipeMenuItem));
+					break;
+				case "MonsterMaker_Game":
+					skeleton.Add("Monster", typeof(SpriteRenderer))
+						.Add("btn_add_part", go => go.transform.localPosition = new Vector3(-300f, -300f, 0f), typeof(SB_Button))
+						.Add("btn_done", go => go.transform.localPosition = new Vector3(300f, -300f, 0f), typeof(SB_Button));
+					break;
 				case "ColouringGame":
 					skeleton = ColouringGame(script);
 					break;
@@ -154,6 +177,30 @@ namespace Host
 				skeleton.Add(path + "/" + SB_Keyboard_Keys.KEY_PREFIX + key, typeof(SB_Button));
 			}
 			return skeleton;
+		}
+
+		/// <summary>
+		/// A SwipeMenu at path: its page, pip and item templates, the arrows at the screen's sides, and the item template
+		/// (itemScript, a 100 x 100 collider) with the children the menus fill or show: Content, Colour, and Lock and Store
+		/// hidden.
+		/// </summary>
+		public static Skeleton AddSwipeMenu(Skeleton skeleton, string path, Type itemScript)
+		{
+			return skeleton.Add(path, typeof(SwipeMenu))
+				.Add(path + "/Pages")
+				.Add(path + "/Pips", go => go.transform.localPosition = new Vector3(0f, -330f, 0f))
+				.Add(path + "/SwipeMenuPage", typeof(SwipeMenuPage))
+				.Add(path + "/SwipeMenuPip/On", typeof(tk2dSprite))
+				.Add(path + "/SwipeMenuPip/Off", typeof(tk2dSprite))
+				.Add(path + "/NextArrow", go => go.transform.localPosition = new Vector3(450f, 0f, 0f), typeof(BoxCollider2D))
+				.Add(path + "/NextArrow/Colour", typeof(tk2dSprite))
+				.Add(path + "/PrevArrow", go => go.transform.localPosition = new Vector3(-450f, 0f, 0f), typeof(BoxCollider2D))
+				.Add(path + "/PrevArrow/Colour", typeof(tk2dSprite))
+				.Add(path + "/SwipeMenuItem", itemScript, typeof(BoxCollider2D))
+				.Add(path + "/SwipeMenuItem/Content")
+				.Add(path + "/SwipeMenuItem/Colour", typeof(tk2dSprite))
+				.Add(path + "/SwipeMenuItem/Lock", go => go.SetActive(false))
+				.Add(path + "/SwipeMenuItem/Store", go => go.SetActive(false));
 		}
 
 		/// <summary>Prefabs whose root script or children the code expects.</summary>
