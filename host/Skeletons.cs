@@ -80,6 +80,9 @@ namespace Host
 				case "Help":
 					skeleton.Add("prev_btn", typeof(SB_Button)).Add("next_btn", typeof(SB_Button));
 					break;
+				case "StoryReader_PickStoryMenu":
+					AddSwipeMenu(skeleton, "SwipeMenu", typeof(MelmeVioStorySwipeMenuItem));
+					break;
 				case "StoryReader":
 					// the cell buttons at the screen's sides, and the end popup's question and its yes and no below it
 					skeleton.Add("btn_previous_cell", go => go.transform.localPosition = new Vector3(-460f, -300f, 0f), typeof(SB_Button))
