@@ -2,6 +2,7 @@ using UnityEngine;
 using ValnoNor.UI.SwipeMenu;
 using System.IO;
 using ValnoNor.CALVOZO;
+using ValnoNor.MelmeVio.Games.StoryCreator;
 
 public class MelmeVioPageSwipeMenuItem : SwipeMenuItem
 {

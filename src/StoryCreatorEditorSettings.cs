@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using ValnoNor.MelmeVio.Games.StoryCreator;
 
 /// <summary>
 /// Shared state of the story being edited: which story, its parsed XML, page count and the page

@@ -10,7 +10,9 @@ namespace ValnoNor.Base
 	/// Base of scenes, popups and other views. Start plays the "Intro" clip; when it ends the view
 	/// passes through STATE_INTRO_COMPLETE to STATE_READY, where UpdateReady runs every frame.
 	/// PlayOutro plays an outro clip and ends in STATE_OUTRO_COMPLETE. Init runs once, in the first
-	/// Update after the subclass's Start, unless Start already ran it (popups do). Presses of the
+	/// Update after the subclass's Start, unless Start already ran it (popups do); a view whose Update
+	/// holds back from base.Update (the story editor, while it loads) gets it when the frame's
+	/// coroutines run. Presses of the
 	/// view's own SB_Buttons go to OnBtnHandler; they are made inactive from the outro on and while
 	/// the view is paused.
 	/// </summary>
@@ -62,6 +64,7 @@ namespace ValnoNor.Base
 			_animationController = new SB_AnimationController(GetComponent<Animator>(), _animationStates);
 
 			StartCoroutine(ListenToButtons());
+			StartCoroutine(InitAfterStart());
 
 			SetState(STATE_INTRO);
 			IntroStarted();
@@ -83,6 +86,17 @@ namespace ValnoNor.Base
 		protected virtual void Init()
 		{
 			_initialised = true;
+		}
+
+		private IEnumerator InitAfterStart()
+		{
+			yield return null;
+
+			if (!_initialised)
+			{
+				_initialised = true;
+				Init();
+			}
 		}
 
 		//////////////// UPDATE ////////////////

@@ -45,7 +45,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		// - methods - //
 		protected override void Start()
 		{
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", ((int)GameConfig.types.StoryCreator).ToString());
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
 			
 			// Game help popup
 			_gameHelpPopupVO = new SB_PopupVO(4, "Games/Common/GenericSwipe_GameHelp_Prefab", "");

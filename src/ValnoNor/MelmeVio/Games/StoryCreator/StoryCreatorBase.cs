@@ -26,7 +26,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		//---------------------------------------
 		protected SB_Button _uiFrameBackButton;
 		protected SB_Button _editorBackButton;
-		protected TutorialScene ed;
+		protected TutorialScene tut;
 		
 		protected bool _tutorialEnabled = true;
 		protected KeyValueObject _previousSceneKVObj = new KeyValueObject();
@@ -36,7 +36,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		//---------------------------------------
 		protected override void Start ()
 		{
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", ((int)GameConfig.types.StoryCreator).ToString());
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
 			
 			base.Start ();
 
@@ -79,7 +79,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		
 		protected bool TutorialIsShowing()
 		{
-			if(ed != null && ed.IsShowing())
+			if(tut != null && tut.IsShowing())
 			{
 				return true;
 			}
@@ -92,7 +92,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			{
 				// Only a showing tutorial has a button to match. With no tutorial showing, every
 				// name gives false.
-				return btnName == ed.GetTutorialButton();
+				return btnName == tut.GetTutorialButton();
 			}
 			return false;
 		}
@@ -138,7 +138,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		{
 			_uiFrameBackButton = null;
 			_editorBackButton = null;
-			ed = null;
+			tut = null;
 			_previousSceneKVObj = null;
 			
 			base.OnDestroy();

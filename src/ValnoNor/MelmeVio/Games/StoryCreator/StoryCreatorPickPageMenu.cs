@@ -32,6 +32,8 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		
 		private MelmeVioPageSwipeMenuItem		_deleteItem;
 		
+		private TutorialScene				_tutorial;
+		
 		public StoryCreatorPickPageMenu() {}
 		
 		protected override void Start()
