@@ -52,8 +52,8 @@ namespace Host
 					skeleton = new Skeleton(script, root => At(root, "SwipeMenu/SwipeMenuItem/btn_delete", 30f, 30f, 30f))
 						.Add("ConfirmPopup/PopupHolder/Text", typeof(Text))
 						.Add("ConfirmPopup/PopupHolder/DeleteYesBtn", go => Place(go, -80f, -250f), typeof(SB_Button))
-						.Add("ConfirmPopup/PopupHolder/DeleteNoBtn", go => Place(go, 80f, -250f), typeof(SB_Button))
-						.Add("preview_btn", go => Place(go, 440f, -310f), typeof(SB_Button));
+						.Add("ConfirmPopup/PopupHolder/DeleteNoBtn", go => Place(go, 80f, -250f), typeof(SB_Button));
+					if (scene == "StoryCreator_PickPageMenu") skeleton.Add("preview_btn", go => Place(go, 440f, -310f), typeof(SB_Button));
 					AddStoryCreatorFrame(skeleton);
 					break;
 				case "StoryCreator_PageLayoutMenu":
@@ -236,7 +236,11 @@ namespace Host
 			{
 				string type = layout[0];
 				Engine.RegisterPrefab("Prefabs/StoryPageLayouts/" + type,
-					AddPageLayout(new Skeleton(typeof(StoryPage), go => go.GetComponent<StoryPage>().PageType = type), string.Empty, type));
+					AddPageLayout(new Skeleton(typeof(StoryPage), go =>
+					{
+						Skeleton.Closed(go);
+						go.GetComponent<StoryPage>().PageType = type;
+					}), string.Empty, type));
 			}
 			Engine.RegisterPrefab("Prefabs/StoryCreator/TextAreaPrefab", new Skeleton(typeof(Text)));
 

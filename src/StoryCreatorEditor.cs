@@ -1946,7 +1946,7 @@ public class StoryCreatorEditor : StoryCreatorBase
                 ShowKeyboard();
                 break;
             
-            // The duplicate is made from the same asset data, then given the original's size,
+            // The duplicate is made from a copy of the asset data, then given the original's size,
             // scale and rotation at a new random position. The cell item limit applies to it.
             case "StoryCreatorEditorButtons_ItemDuplicate":
 
@@ -1954,7 +1954,7 @@ public class StoryCreatorEditor : StoryCreatorBase
                 if(CellItemsLimitReached() == false)
                 {
                 
-                    CALVOZOCanvasSprite clone = AddAssetToCell(assetData, _chosenCell.CellName);
+                    CALVOZOCanvasSprite clone = AddAssetToCell((MelmeVioPackAsset)Instantiate(assetData), _chosenCell.CellName);
                     clone.OnCanvasSpriteCreated = HandleOnDuplicateItemCreated;
                     
                     PositionSpriteRandomly(clone, _chosenCell);
