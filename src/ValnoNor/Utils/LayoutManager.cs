@@ -3,12 +3,12 @@ using ValnoNor.Popups;
 namespace ValnoNor.Utils
 {
 	/// <summary>
-	/// The looks a scene's views are laid out in.
+	/// Names for the looks that popups are laid out with.
 	/// </summary>
 	public class LayoutManager
 	{
 		/// <summary>
-		/// Look types, given as popup types.
+		/// A look, given as the popup type of the popup that shows it.
 		/// </summary>
 		public static class SB_LookType
 		{
