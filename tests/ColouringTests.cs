@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using ValnoNor;
 using ValnoNor.Base;
 using ValnoNor.Games.Colouring;
+using GameConfig = ValnoNor.Games.Colouring.GameConfig;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.Scenes;
 using ValnoNor.User;

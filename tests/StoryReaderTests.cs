@@ -5,6 +5,7 @@ using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using ValnoNor.Base;
+using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.CALVOZO;
 using ValnoNor.Scenes;
 using ValnoNor.Sound;
@@ -170,6 +171,22 @@ namespace Tests
 			PassGate();
 			Assert.Equal("ShopScene_Menu", Engine.LoadedScene);
 			Assert.Equal(0, SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue("MenuDeeplinkToPage"));
+		}
+
+		[Fact]
+		public void APreviewFromTheStoryCreatorReadsTheStoryAndBackReturnsToItsPagePicker()
+		{
+			string own = SaveOwnComic(ChapterText("/robot_1"));
+			SB_UserProfileManager.instance.CurrentProfile.tutorialNum = TutorialScene.GetTutorialNum("Complete") + 1;
+			Load("StoryCreator_PickStoryMenu");
+			Engine.Tap(Engine.SceneRoot.GetComponentsInChildren<MelmeVioStorySwipeMenuItem>().First(t => t.storyID == own).gameObject);
+			Run("wait 2", "tap preview_btn", "wait 3");
+			Assert.Equal("StoryReader", Engine.LoadedScene);
+			Assert.Contains("PREVIEW MODE", Output.ToString());
+			Assert.True(Centred(Page(0).Find("Cell0")));
+
+			Run("tap UIControls/ui_back_btn", "wait 1");
+			Assert.Equal("StoryCreator_PickPageMenu", Engine.LoadedScene);
 		}
 
 		[Fact]
