@@ -195,7 +195,7 @@ namespace Host
 		public static string Shown(Component c)
 		{
 			if (c is tk2dBaseSprite s) return s.CurrentSprite == null ? null : s.CurrentSprite.name;
-			if (c is SpriteRenderer r) return r.sprite == null ? null : "sprite " + r.sprite.name;
+			if (c is SpriteRenderer r) return r.sprite == null ? null : "sprite " + (r.sprite.name != "" ? r.sprite.name : r.sprite.texture.name);
 			BindingFlags flags = BindingFlags.Instance | BindingFlags.Public;
 			PropertyInfo p = c.GetType().GetProperty("text", flags);
 			if (p != null && p.PropertyType == typeof(string)) return p.GetValue(c) as string;

@@ -509,6 +509,7 @@ namespace UnityEngine
 			{
 				Texture2D result = new Texture2D(2, 2);
 				result.LoadImage(_bytes);
+				result.name = Path.GetFileNameWithoutExtension(_url);
 				return result;
 			}
 		}
