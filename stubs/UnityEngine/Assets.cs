@@ -288,24 +288,6 @@ namespace UnityEngine
 			get { return _texture; }
 		}
 
-		/// <summary>The area of the texture, in pixels.</summary>
-		public Rect rect
-		{
-			get { return _rect; }
-		}
-
-		/// <summary>The pivot, in pixels from the rect's bottom left corner.</summary>
-		public Vector2 pivot
-		{
-			get { return _pivot; }
-		}
-
-		/// <summary>Texture pixels per world unit.</summary>
-		public float pixelsPerUnit
-		{
-			get { return _pixelsPerUnit; }
-		}
-
 		/// <summary>The sprite's extent in its own space, in world units, around the pivot.</summary>
 		public Bounds bounds
 		{
@@ -338,12 +320,6 @@ namespace UnityEngine
 
 		/// <summary>Vertex indices, three a triangle.</summary>
 		public int[] triangles { get; set; }
-
-		/// <summary>Vertex normals, as the last RecalculateNormals made them.</summary>
-		public Vector3[] normals
-		{
-			get { return _normals; }
-		}
 
 		/// <summary>
 		/// Works out each vertex's normal as the normalised sum of the normals of the triangles that use it
@@ -389,13 +365,6 @@ namespace UnityEngine
 		{
 		}
 
-		/// <summary>A copy of <paramref name="source"/>, as a renderer's own material is.</summary>
-		public Material(Material source)
-		{
-			name = source.name;
-			mainTexture = source.mainTexture;
-		}
-
 		/// <summary>The main texture.</summary>
 		public Texture mainTexture { get; set; }
 	}
@@ -425,22 +394,10 @@ namespace UnityEngine
 			_bytes = Encoding.UTF8.GetBytes(text);
 		}
 
-		/// <summary>An asset holding a file's bytes (made by Resources.Load).</summary>
-		internal TextAsset(byte[] bytes)
-		{
-			_bytes = bytes;
-		}
-
 		/// <summary>The file's text, read as UTF-8 (a byte order mark is left out).</summary>
 		public string text
 		{
 			get { return new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true).ReadToEnd(); }
-		}
-
-		/// <summary>The file's bytes.</summary>
-		public byte[] bytes
-		{
-			get { return _bytes; }
 		}
 	}
 

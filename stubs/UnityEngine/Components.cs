@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		public int sortingLayerID { get; set; }
 
-		public string sortingLayerName { get; set; } = "Default";
-
 		public int sortingOrder { get; set; }
 
 		/// <summary>
@@ -208,11 +206,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool orthographic
-		{
-			get { return true; }
-		}
-
 		/// <summary>Half the screen height in world units.</summary>
 		public float orthographicSize { get; set; } = Screen.height / 2f;
 
@@ -276,19 +269,17 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			float normalizedTime = (Time.time - _stateStartTime) / STATE_LENGTH;
-			return new AnimatorStateInfo(_currentState, Math.Clamp(normalizedTime, 0f, 1f));
+			return new AnimatorStateInfo(Math.Clamp(normalizedTime, 0f, 1f));
 		}
 	}
 
-	/// <summary>The state an animator is in and how far through it is.</summary>
+	/// <summary>How far an animator is through its state.</summary>
 	public struct AnimatorStateInfo
 	{
-		private readonly string _name;
 		private readonly float _normalizedTime;
 
-		internal AnimatorStateInfo(string name, float normalizedTime)
+		internal AnimatorStateInfo(float normalizedTime)
 		{
-			_name = name;
 			_normalizedTime = normalizedTime;
 		}
 
@@ -296,11 +287,6 @@ namespace UnityEngine
 		public float normalizedTime
 		{
 			get { return _normalizedTime; }
-		}
-
-		public bool IsName(string name)
-		{
-			return name == _name;
 		}
 	}
 
@@ -339,11 +325,6 @@ namespace UnityEngine
 		}
 
 		public void Stop()
-		{
-			_playing = false;
-		}
-
-		public void Pause()
 		{
 			_playing = false;
 		}

@@ -273,8 +273,6 @@ namespace UnityEngine
 			_height = height;
 		}
 
-		public float x { get { return _x; } set { _x = value; } }
-		public float y { get { return _y; } set { _y = value; } }
 		public float width { get { return _width; } set { _width = value; } }
 		public float height { get { return _height; } set { _height = value; } }
 
