@@ -30,13 +30,11 @@ namespace UnityEngine
 					_sharedMaterial = new Material();
 				return _sharedMaterial;
 			}
-			set { _sharedMaterial = value; }
 		}
 
 		public Material material
 		{
 			get { return sharedMaterial; }
-			set { sharedMaterial = value; }
 		}
 
 		/// <summary>World-space bounds: the local box scaled by lossyScale and moved to the position.</summary>
@@ -207,7 +205,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Half the screen height in world units.</summary>
-		public float orthographicSize { get; set; } = Screen.height / 2f;
+		public float orthographicSize { get; } = Screen.height / 2f;
 
 		/// <summary>World units per screen pixel.</summary>
 		private float UnitsPerPixel

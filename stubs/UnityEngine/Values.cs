@@ -153,7 +153,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
 			}
-			set { this = Euler(value); }
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -273,48 +272,42 @@ namespace UnityEngine
 			_height = height;
 		}
 
-		public float width { get { return _width; } set { _width = value; } }
-		public float height { get { return _height; } set { _height = value; } }
+		public float width { get { return _width; } }
+		public float height { get { return _height; } }
 
 		public Vector2 size
 		{
 			get { return new Vector2(_width, _height); }
-			set { _width = value.x; _height = value.y; }
 		}
 
-		/// <summary>The middle point; setting it moves the rectangle and keeps its size.</summary>
+		/// <summary>The middle point.</summary>
 		public Vector2 center
 		{
 			get { return new Vector2(_x + _width / 2f, _y + _height / 2f); }
-			set { _x = value.x - _width / 2f; _y = value.y - _height / 2f; }
 		}
 
-		/// <summary>The left edge; setting it keeps the right edge where it is.</summary>
+		/// <summary>The left edge.</summary>
 		public float xMin
 		{
 			get { return _x; }
-			set { float oldMax = xMax; _x = value; _width = oldMax - _x; }
 		}
 
-		/// <summary>The right edge; setting it keeps the left edge where it is.</summary>
+		/// <summary>The right edge.</summary>
 		public float xMax
 		{
 			get { return _x + _width; }
-			set { _width = value - _x; }
 		}
 
-		/// <summary>The bottom edge; setting it keeps the top edge where it is.</summary>
+		/// <summary>The bottom edge.</summary>
 		public float yMin
 		{
 			get { return _y; }
-			set { float oldMax = yMax; _y = value; _height = oldMax - _y; }
 		}
 
-		/// <summary>The top edge; setting it keeps the bottom edge where it is.</summary>
+		/// <summary>The top edge.</summary>
 		public float yMax
 		{
 			get { return _y + _height; }
-			set { _height = value - _y; }
 		}
 
 		/// <summary>Unity's format, two decimals: "(x:0.00, y:0.00, width:1.00, height:1.00)".</summary>
@@ -336,28 +329,20 @@ namespace UnityEngine
 			_extents = size * 0.5f;
 		}
 
-		public Vector3 center { get { return _center; } set { _center = value; } }
-		public Vector3 extents { get { return _extents; } set { _extents = value; } }
-		public Vector3 size { get { return _extents * 2f; } set { _extents = value * 0.5f; } }
+		public Vector3 center { get { return _center; } }
+		public Vector3 extents { get { return _extents; } }
+		public Vector3 size { get { return _extents * 2f; } }
 
-		/// <summary>The lowest corner; setting it keeps the highest corner.</summary>
+		/// <summary>The lowest corner.</summary>
 		public Vector3 min
 		{
 			get { return _center - _extents; }
-			set { SetMinMax(value, max); }
 		}
 
-		/// <summary>The highest corner; setting it keeps the lowest corner.</summary>
+		/// <summary>The highest corner.</summary>
 		public Vector3 max
 		{
 			get { return _center + _extents; }
-			set { SetMinMax(min, value); }
-		}
-
-		private void SetMinMax(Vector3 min, Vector3 max)
-		{
-			_extents = (max - min) * 0.5f;
-			_center = min + _extents;
 		}
 	}
 

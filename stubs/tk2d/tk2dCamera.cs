@@ -38,7 +38,6 @@ public class tk2dCamera : MonoBehaviour
 	public float ZoomFactor
 	{
 		get { return _zoomFactor; }
-		set { _zoomFactor = value; }
 	}
 
 	/// <summary>

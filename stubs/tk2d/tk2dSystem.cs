@@ -10,6 +10,5 @@ public static class tk2dSystem
 	public static string CurrentPlatform
 	{
 		get { return _currentPlatform; }
-		set { _currentPlatform = value; }
 	}
 }
