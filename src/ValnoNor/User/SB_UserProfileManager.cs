@@ -12,8 +12,6 @@ namespace ValnoNor.User
 	/// </summary>
 	public class SB_UserProfileManager
 	{
-		public const int NUM_PROFILES = 3;
-
 		private static SB_UserProfileManager _instance;
 
 		private string _dataPath;
