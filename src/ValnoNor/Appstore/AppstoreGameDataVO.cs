@@ -1,18 +1,16 @@
 namespace ValnoNor.Appstore
 {
 	/// <summary>
-	/// Where another app is found in the stores: its numeric store id, its Amazon store link (an amzn:// link) and
-	/// its package name.
+	/// Where another app is found in the stores: its Amazon store link (an amzn:// link) and its package name. The
+	/// constructor also takes the numeric store id its callers have; nothing reads it from here.
 	/// </summary>
 	public class AppstoreGameDataVO
 	{
-		public int androidId;
 		public string amazonLink;
 		public string amazonPackageName;
 
 		public AppstoreGameDataVO(int androidId, string amazonLink, string amazonPackageName)
 		{
-			this.androidId = androidId;
 			this.amazonLink = amazonLink;
 			this.amazonPackageName = amazonPackageName;
 		}
