@@ -27,7 +27,6 @@ namespace Host
 			{ "WebViewGeneric", "ValnoNor.Scenes.SB_WebViewGenericScene" },
 			{ "RedeemCode", "ValnoNor.Scenes.SB_RedeemCodeScene" },
 			{ "Help", "ValnoNor.Scenes.SB_HelpScene" },
-			{ "GameFinished", "ValnoNor.Scenes.SB_GameFinishedScene" },
 			{ "ShopScene_Menu", "ValnoNor.Scenes.Shop.ShopSceneMenu" },
 			{ "FactFiles_Menu", "ValnoNor.MelmeVio.Games.FactFiles.FactFilesMenu" },
 			{ "FactFiles_FileView", "ValnoNor.MelmeVio.Games.FactFiles.FactFileView" },
@@ -68,12 +67,15 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			string data = "savedata", scene = "Splash";
+			bool online = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+				else if (args[i] == "--online") online = true;
 				else scene = args[i];
 			}
 			Setup(data);
+			Engine.Online = online;
 			Engine.LoadLevel(scene);
 			Engine.Step();
 			string line;
@@ -97,7 +99,7 @@ namespace Host
 				case "tap":
 					GameObject target = Lookup(a[1]);
 					if (target == null) Console.Out.WriteLine("no object at " + a[1]);
-					else Engine.Tap(target);
+					else if (!Engine.Tap(target)) Console.Out.WriteLine("hidden object at " + a[1]);
 					break;
 				case "click":
 					Press(F(a[1]), F(a[2]), F(a[1]), F(a[2]));

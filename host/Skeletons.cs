@@ -96,7 +96,7 @@ namespace Host
 				case "StoryCreator_PickStoryMenu":
 				case "StoryCreator_PickPageMenu":
 					// each tile's delete button, at its top right corner; the confirm popup's buttons below the tiles
-					skeleton = new Skeleton(script, root => At(root, "SwipeMenu/SwipeMenuItem/btn_delete", 30f, 30f, 30f))
+					skeleton = new Skeleton(script, root => { At(root, "SwipeMenu/SwipeMenuItem/btn_delete", 30f, 30f, 30f); PlaceArrows(root); })
 						.Add("ConfirmPopup/PopupHolder/Text", typeof(Text))
 						.Add("ConfirmPopup/PopupHolder/DeleteYesBtn", go => Place(go, -80f, -250f), typeof(SB_Button))
 						.Add("ConfirmPopup/PopupHolder/DeleteNoBtn", go => Place(go, 80f, -250f), typeof(SB_Button));
@@ -104,6 +104,7 @@ namespace Host
 					AddStoryCreatorFrame(skeleton);
 					break;
 				case "StoryCreator_PageLayoutMenu":
+					skeleton = new Skeleton(script, PlaceArrows);
 					AddStoryCreatorFrame(skeleton);
 					foreach (string[] layout in PAGE_LAYOUTS) AddPageLayout(skeleton, "PageLayouts/" + layout[0], layout[0]);
 					break;
@@ -112,6 +113,7 @@ namespace Host
 					AddStoryEditor(skeleton);
 					break;
 				case "StoryCreator_AssetList":
+					skeleton = new Skeleton(script, PlaceArrows);
 					AddStoryCreatorFrame(skeleton);
 					break;
 				case "StoryCreator_SoundAssetList":
@@ -125,6 +127,7 @@ namespace Host
 						root.transform.Find("UIControls/ui_parents_area_btn").localPosition = new Vector3(-450f, 320f, 0f);
 						root.transform.Find("ShopItemDetails/shop_back_btn").localPosition = new Vector3(-300f, -250f, 0f);
 						root.transform.Find("ShopItemDetails/buy_btn").localPosition = new Vector3(0f, -250f, 0f);
+						PlaceArrows(root);
 					});
 					break;
 				case "MonsterMaker_CreationsMenu":
@@ -138,6 +141,10 @@ namespace Host
 					skeleton.Add("Monster", typeof(SpriteRenderer))
 						.Add("btn_add_part", go => go.transform.localPosition = new Vector3(-300f, -300f, 0f), typeof(SB_Button))
 						.Add("btn_done", go => go.transform.localPosition = new Vector3(300f, -300f, 0f), typeof(SB_Button));
+					break;
+				case "FactFiles_Menu":
+				case "ColouringMenu":
+					skeleton = new Skeleton(script, PlaceArrows);
 					break;
 				case "ColouringGame":
 					skeleton = ColouringGame(script);
@@ -322,6 +329,13 @@ namespace Host
 			GameObject go = root.transform.Find(path).gameObject;
 			Place(go, x, y);
 			go.AddComponent<BoxCollider2D>().size = new Vector2(size, size);
+		}
+
+		/// <summary>The arrows of a swipe menu whose other parts the scene leaves open, at the screen's sides as in AddSwipeMenu.</summary>
+		static void PlaceArrows(GameObject root)
+		{
+			At(root, "SwipeMenu/NextArrow", 450f, 0f, 100f);
+			At(root, "SwipeMenu/PrevArrow", -450f, 0f, 100f);
 		}
 
 		/// <summary>A tool or a colour: a collider at position, with its "Colour" sprite and its hidden "Select" outline.</summary>

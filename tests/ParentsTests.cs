@@ -29,14 +29,23 @@ namespace Tests
 			Assert.True(Shown("more_info_btn"));
 			Assert.False(Shown("more_games_btn") || Shown("rate_app_btn") || Shown("redeem_code_btn") || Shown("help_btn"));
 			Assert.Contains("[UniWebView] Load file:///android_asset/offline/promo.html succeeded", Output.ToString());
+		}
+
+		[Fact]
+		public void ParentsAreaOnlineShowsMoreGamesAndRateAppAndLoadsThePagesFromTheWebServer()
+		{
+			Engine.Online = true;
+			Load("ParentsArea");
+			Assert.True(Shown("more_games_btn") && Shown("more_info_btn") && Shown("rate_app_btn"));
+			Assert.Contains("[UniWebView] Load WebServer/promo.html?pl=1&loc=en succeeded", Output.ToString());
 
 			Run("tap rate_app_btn", "wait 0.2");
 			Assert.Equal(new[] { Config("config/links/link", "parents_rate_app_android") }, Engine.OpenedUrls);
 
 			Run("tap more_games_btn", "wait 1");
 			Assert.Equal("Webview_MoreGames", Scene<SB_WebViewGenericScene>().GetSceneTrackingName());
-			Assert.Equal("file:///android_asset/offline/more_games.html?pl=1&loc=en", Program.Lookup("WebViewHolder").GetComponent<UniWebView>().url);
-			Assert.Contains("Load file:///android_asset/offline/more_games.html?pl=1&loc=en succeeded", Output.ToString());
+			Assert.Contains("[UniWebView] Load WebServer/more_games.html?pl=1&loc=en succeeded", Output.ToString());
+			Assert.Contains("[FlurryAndroid] logEvent ParentsArea_moregames_pressed", Output.ToString());
 		}
 
 		[Fact]

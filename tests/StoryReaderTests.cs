@@ -204,7 +204,7 @@ namespace Tests
 			Read("/robot_2");
 			ReadToEnd();
 			Run("tap " + Popup + "ConfirmYesBtn", "wait 0.5", "tap " + Gate + "close_btn", "wait 0.5");
-			for (int i = 0; i < 4; i++) Run("tap btn_previous_cell", "wait 1.5");
+			for (int i = 0; i < 4; i++) Run("drag 300 384 700 384", "wait 1.5");
 			Assert.True(Page(0).gameObject.activeSelf);
 			Assert.True(Centred(Page(0).Find("Cell0")));
 		}

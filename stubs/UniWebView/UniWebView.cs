@@ -1,6 +1,7 @@
 // Stand-in for the UniWebView plug-in (a native web view over the game). There is no browser and no network here: a
 // file:// page that exists loads and reports success, anything else reports failure with an error. Pages under
-// file:///android_asset/ (the app's bundled assets) are read from Application.streamingAssetsPath.
+// file:///android_asset/ (the app's bundled assets) are read from Application.streamingAssetsPath; a URL without a
+// scheme is a page of the web-server stand-in, a folder beside the app (stubs/WebServer).
 // The native side's callbacks (LoadComplete, ReceivedMessage, WebViewDone) are messages on this component, as in the plug-in.
 using System.IO;
 using UnityEngine;
@@ -113,15 +114,15 @@ public class UniWebView : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The file a file:// URL names, without its query or fragment; null for any other URL.
+	/// The file a file:// URL, or a web-server stand-in's page, names, without its query or fragment; null for any other URL.
 	/// </summary>
 	private static string GetLocalPath(string pageUrl)
 	{
-		if (pageUrl == null || !pageUrl.StartsWith(FILE_SCHEME))
+		if (pageUrl == null || (!pageUrl.StartsWith(FILE_SCHEME) && pageUrl.Contains("://")))
 		{
 			return null;
 		}
-		string filePath = pageUrl.Substring(FILE_SCHEME.Length);
+		string filePath = pageUrl.StartsWith(FILE_SCHEME) ? pageUrl.Substring(FILE_SCHEME.Length) : Path.Combine(Application.dataPath, pageUrl);
 		int end = filePath.IndexOfAny(new char[] { '?', '#' });
 		if (end >= 0)
 		{
