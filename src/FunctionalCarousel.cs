@@ -53,8 +53,7 @@ public class MelmeVioCarousel : SB_BaseCarousel {
 	public void RemoveInactiveItems() {
 		int n = 0;
 		int remove = -1;
-		// Only the last inactive item is removed from the list; every inactive item's object is
-		// destroyed.
+		// Every inactive item's object is destroyed and its entry removed from the list.
 		foreach (SB_CarouselDataItem item in _items) {
 			if (!item.active) {
 				Destroy (item.item);
@@ -62,8 +61,10 @@ public class MelmeVioCarousel : SB_BaseCarousel {
 			}
 			++n;
 		}
-		if (remove > -1) {
-			_items.RemoveAt (remove);
+		while (remove > -1) {
+			if (!((SB_CarouselDataItem)_items [remove]).active)
+				_items.RemoveAt (remove);
+			--remove;
 		}
 		// Renumbers the remaining items so ids and positions run from 0 with no gaps.
 		for (int i = 0; i < _items.Count; i++) {

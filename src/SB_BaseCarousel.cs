@@ -310,6 +310,7 @@ public class SB_BaseCarousel : SB_Base
 					{
 						citem.item.transform.position = new Vector3( citem.targetPos.x + posX, citem.targetPos.y, citem.item.transform.position.z );
 						citem.targetPos = citem.item.transform.position;
+						citem.defaultPos.x += posX;
 					}
 				}			
 			}
@@ -433,8 +434,9 @@ public class SB_BaseCarousel : SB_Base
 			if ( alignment == AlignmentMode.HORIZONTAL )
 			{
 				float posX = 0;
-				// Every later item's target moves left by the removed item's width plus _gap; with
-				// imediate the items jump there, otherwise the resize pass in Update glides them.
+				// Every later item's target and laid-out place move left by the removed item's width
+				// plus _gap; with imediate the items jump there, otherwise the resize pass in Update
+				// glides them.
 				for ( int i = num; i < _items.Count; i++)
 				{
 					SB_CarouselDataItem citem = (SB_CarouselDataItem)_items[i];
@@ -444,18 +446,19 @@ public class SB_BaseCarousel : SB_Base
 						posX = newBounds.size.x * citem.scale + _gap;
 						citem.active = false;
 						citem.item.SetActive( false );
-						// With destroyItem the object is destroyed and its entry removed, so the
-						// entries after it shift down one index while this loop keeps using i.
-						if ( destroyItem )
-							ClearItemAt( num );
 					}
 					else
 					{						
 						citem.targetPos = new Vector3( citem.item.transform.position.x - posX, citem.item.transform.position.y, citem.item.transform.position.z );
+						citem.defaultPos.x -= posX;
 						if ( imediate )
 							citem.transform.position = citem.targetPos;
 					}
 				}			
+				// With destroyItem the object is destroyed and its entry removed once every later
+				// item has been moved.
+				if ( destroyItem )
+					ClearItemAt( num );
 			}
 
 			SetCarouselWidth();
@@ -746,10 +749,9 @@ public class SB_BaseCarousel : SB_Base
 						// Input is read through Camera.main, so a main camera must exist.
 						Vector3 pos = Camera.main.ScreenToWorldPoint( Input.mousePosition );
 
-						// Press, release and drag are only handled while the pointer is inside the
-						// carousel; a release outside leaves _mouseDown set until a later release
-						// inside.
-						if ( _dragable && IsInCarousel( pos ) )
+						// A press is only taken while the pointer is inside the carousel; the pointer
+						// is then followed outside too, so a release there ends the press.
+						if ( _dragable && ( IsInCarousel( pos ) || _mouseDown ) )
 						{	// handle mouse down and up
 							if ( Input.GetMouseButtonDown(0) )
 							{
@@ -927,7 +929,7 @@ public class SB_BaseCarousel : SB_Base
 		{
 			GameObject cobj = item.gameObject;
 			float newMag = SB_Utils.GetDistance(cobj.transform.position, localPos);
-			if (newMag < mag)
+			if (newMag < mag && item.isActive())
 			{
 				mag = newMag;
 				closestItem = item;
@@ -959,9 +961,9 @@ public class SB_BaseCarousel : SB_Base
 		if(_sprite != null)
 			_colour = _sprite.CurrentSprite.name;
 		
-		// The layer target x is the parent x minus the item x, which brings the item's world x to
-		// the parent's origin.
-		measurePos.x = _centralItem.transform.parent.position.x - _centralItem.transform.position.x;
+		// The layer target x is the carousel x plus the parent x minus the item x, which brings the
+		// item's world x to the carousel's centre, where it was measured from.
+		measurePos.x += _centralItem.transform.parent.position.x - _centralItem.transform.position.x;
 
 		float duration = 0.5f;
 		ScrollToPoint( measurePos, duration );

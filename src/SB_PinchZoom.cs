@@ -208,7 +208,7 @@ public class SB_PinchZoom : MonoBehaviour
 			    // not stop it.
 			    if (_isRotating)
 			    {
-			        Target.rotation = Quaternion.Euler(0f, 0f, _targetStartRotation.z + angleDelta);
+			        Target.rotation = Quaternion.Euler(0f, 0f, angleDelta);
 			    }
 			}
 		}

@@ -32,6 +32,7 @@ public class SB_TweenedItem : MonoBehaviour
 	public void MoveTo(Vector3 target, float duration, System.Action<SB_TweenedItem> callback = null)
 	{
 		_tweenType = TweenType.Position;
+		_elapsed = 0;
 		_targetVec = target;
 		_duration = duration;
 		_tweenFinishedCallback = callback;
@@ -52,6 +53,7 @@ public class SB_TweenedItem : MonoBehaviour
 	public void ScaleTo(Vector3 target, float duration, System.Action<SB_TweenedItem> callback = null)
 	{
 		_tweenType = TweenType.Scale;
+		_elapsed = 0;
 		_targetVec = target;
 		_duration = duration;
 		_tweenFinishedCallback = callback;
@@ -66,6 +68,7 @@ public class SB_TweenedItem : MonoBehaviour
 	public void AlphaTo(float target, float duration, System.Action<SB_TweenedItem> callback = null)
 	{
 		_tweenType = TweenType.Alpha;
+		_elapsed = 0;
 		_targetAlpha = target;
 		_duration = duration;
 		_tweenFinishedCallback = callback;
@@ -182,5 +185,6 @@ public class SB_TweenedItem : MonoBehaviour
 	
 	private void OnDestroy()
 	{
+		ValnoNor.Tweening.SB_Tweener.RemoveTween(this);
 	}
 }

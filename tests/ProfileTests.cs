@@ -107,6 +107,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AnAvatarPressedAndReleasedAboveTheStripLeavesTheStripUnpressed()
+		{
+			Load("ProfilePicture");
+			Run("wait 2");
+			Transform content = At("Carousel/Content").transform;
+			Vector3 third = Camera.main.WorldToScreenPoint(content.GetChild(2).position), sixth = Camera.main.WorldToScreenPoint(content.GetChild(5).position);
+			float scale = content.GetChild(5).localScale.x;
+
+			// a press on the third avatar let go above the strip, then a slide from above onto the sixth
+			Run("drag " + (int)third.x + " " + (int)third.y + " " + (int)third.x + " 400", "drag " + (int)sixth.x + " 400 " + (int)sixth.x + " " + (int)sixth.y);
+			Assert.Equal(scale, content.GetChild(5).localScale.x);
+		}
+
+		[Fact]
 		public void ABlankNameIsNotTaken()
 		{
 			SB_UserProfileManager.instance.CurrentProfile = SB_UserProfileManager.instance.GetProfileVO(2);

@@ -306,6 +306,37 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DeletingBothStoriesOnTheSecondPageLeavesTheFirstPageInUse()
+		{
+			string[] ids = new string[6];
+			for (int i = 0; i < ids.Length; i++) ids[i] = SaveStory(Page(0, "Page0"));
+			OpenCreator();
+			Run("tap SwipeMenu/NextArrow", "wait 1");
+			for (int i = 5; i >= 4; i--)
+			{
+				Engine.Tap(Tile<MelmeVioStorySwipeMenuItem>(t => t.storyID == ids[i]).transform.Find("btn_delete").gameObject);
+				Run("wait 1", "tap ConfirmPopup/PopupHolder/DeleteYesBtn", "wait 1");
+			}
+
+			Assert.False(Directory.Exists(StoryManager.instance.GetFilePath(ids[4])));
+			Engine.Tap(Tile<MelmeVioStorySwipeMenuItem>(t => t.storyID == ids[0]).gameObject);
+			Run("wait 2");
+			Assert.Equal("StoryCreator_PickPageMenu", Engine.LoadedScene);
+		}
+
+		[Fact]
+		public void ATweenStartedAgainOnItsItemRunsItsWholeTime()
+		{
+			GameObject item = new GameObject("Item");
+			SB_TweenedItem tween = item.AddComponent<SB_TweenedItem>();
+			tween.MoveTo(new Vector3(100f, 0f, 0f), 1f);
+			Run("wait 0.5");
+			tween.MoveTo(Vector3.zero, 1f);
+			Run("wait 0.5");
+			Assert.Equal(25f, item.transform.position.x, 0);
+		}
+
+		[Fact]
 		public void PreviewOpensTheStoryInTheReader()
 		{
 			string id = SaveStory(Page(0, "Page0"));

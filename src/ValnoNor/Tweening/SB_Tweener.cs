@@ -10,8 +10,7 @@ namespace ValnoNor.Tweening
 	public class SB_Tweener
 	{
 		/// <summary>
-		/// Finished items are never removed from this list, so it can hold destroyed components
-		/// until StopAllTweens clears it.
+		/// The running tweens; each leaves the list when it is destroyed, finished or killed.
 		/// </summary>
 		private static ArrayList _tweens = new ArrayList();
 		
@@ -64,12 +63,17 @@ namespace ValnoNor.Tweening
 		
 		public static void RemoveAllTweensOf(GameObject obj)
 		{
-			// Also kills tweens on child objects, but leaves them in the static list.
+			// Also kills tweens on child objects; each leaves the static list when destroyed.
 			SB_TweenedItem[] tweens = obj.transform.GetComponentsInChildren<SB_TweenedItem>();
 			foreach(SB_TweenedItem tween in tweens)
 			{
 				if (tween != null) tween.Kill();
 			}
+		}
+		
+		public static void RemoveTween(SB_TweenedItem item)
+		{
+			_tweens.Remove(item);
 		}
 		
 		private static void Log(string msg)

@@ -66,7 +66,7 @@ namespace ValnoNor.UI.SwipeMenu
         {
             get
             {
-                if(_pages != null && _currentPage > -1)
+                if(_pages != null && _currentPage > -1 && _currentPage < _pages.Count)
                 {
                     SwipeMenuPage page = (SwipeMenuPage)_pages[_currentPage];
                     return page;
@@ -216,12 +216,12 @@ namespace ValnoNor.UI.SwipeMenu
             if(_currentPage == 0 && _pages.Count > 1)
             {
                 _initialAnim = true;
-                SetPagePosition((0f + _screenWidth));
+                SetPagePosition((_centre.x + _screenWidth));
                 _snapStartTime = Time.time;
                 _snapStartX = _centre.x + _screenWidth;
                 // Eases the first page from one screen right to half a screen left, then snaps
                 // back to centre, to show there are more pages.
-                _snapEndX = (-_screenWidth / 2f);
+                _snapEndX = (_centre.x - _screenWidth / 2f);
         
             }
             HideArrows();
@@ -291,12 +291,12 @@ namespace ValnoNor.UI.SwipeMenu
                 }
             }
             // Rebuilding the set resets to page 0, so the old page number is stored and restored
-            // after.
+            // after, or the last page left if the set has lost the page it was.
             int oc = _currentPage;
             DeletePageSet(pageSet);
             // Re-adds the remaining items so the gap left by the deleted one is closed up.
             AddPageSet(pageSetItems,grid,gaps,pageSet);
-            ResetToPage(oc);
+            ResetToPage(Math.Min(oc, _pages.Count - 1));
             ShowArrows();
         }
 
@@ -413,10 +413,10 @@ namespace ValnoNor.UI.SwipeMenu
             _currentPage = pnum;
 
             SetCurrentPip();
-            SwipeMenuPage cpage = (SwipeMenuPage)_pages[_currentPage];
+            SwipeMenuPage cpage = CurrentPage;
             // Raises OnPageSetChanged only when the move goes into a different page set, not
-            // between pages of one set.
-            if(cpage.pageSetID != tbtn)
+            // between pages of one set; an emptied menu has no page to raise it for.
+            if(cpage != null && cpage.pageSetID != tbtn)
             {
                 if(OnPageSetChanged != null)
                 {

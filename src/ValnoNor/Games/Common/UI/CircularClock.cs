@@ -46,6 +46,12 @@ namespace ValnoNor.Games.Common.UI
 			_backLeft.SetActive (true);
 			_backRight.SetActive (true);
 
+			// show both halves again at zero rotation, as a previous run leaves them hidden and turned
+			_halfLeft.SetActive (true);
+			_halfRight.SetActive (true);
+			_halfLeft.transform.rotation = Quaternion.identity;
+			_halfRight.transform.rotation = Quaternion.identity;
+
 			base.StartTimer (duration);
 		}
 
