@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.InAppPurchasing.Local;
@@ -95,14 +96,14 @@ public class MelmeVioPackAsset : SB_PackAsset
 
         if (xmlNode.Attributes.GetNamedItem("widthPercent") != null)
         {
-            // int.Parse and float.Parse use the current culture, so a decimal such as "0.8" may
-            // not parse on a device that uses a comma as the decimal separator.
-            BodyFontWidthPercent = float.Parse(xmlNode.Attributes.GetNamedItem("widthPercent").Value);
+            // Pack XML writes decimals with a dot, such as "0.8", so they are read in the invariant
+            // culture whatever the device's decimal separator.
+            BodyFontWidthPercent = float.Parse(xmlNode.Attributes.GetNamedItem("widthPercent").Value, CultureInfo.InvariantCulture);
         }
         
         if (xmlNode.Attributes.GetNamedItem("heightPercent") != null)
         {
-            BodyFontHeightPercent = float.Parse(xmlNode.Attributes.GetNamedItem("heightPercent").Value);
+            BodyFontHeightPercent = float.Parse(xmlNode.Attributes.GetNamedItem("heightPercent").Value, CultureInfo.InvariantCulture);
         }
 
         if (xmlNode.Attributes.GetNamedItem("text") != null)
@@ -112,12 +113,12 @@ public class MelmeVioPackAsset : SB_PackAsset
 
         if (xmlNode.Attributes.GetNamedItem("x") != null)
         {
-            XPos = float.Parse(xmlNode.Attributes.GetNamedItem("x").Value);
+            XPos = float.Parse(xmlNode.Attributes.GetNamedItem("x").Value, CultureInfo.InvariantCulture);
         }
 
         if (xmlNode.Attributes.GetNamedItem("y") != null)
         {
-            YPos = float.Parse(xmlNode.Attributes.GetNamedItem("y").Value);
+            YPos = float.Parse(xmlNode.Attributes.GetNamedItem("y").Value, CultureInfo.InvariantCulture);
         }
 	}	
 	

@@ -4,6 +4,7 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using System.Xml;
 using System.IO;
@@ -909,13 +910,13 @@ public class StoryCreatorEditor : StoryCreatorBase
         
         string type = content.SelectSingleNode("type").InnerText;
         string file = content.SelectSingleNode("asset").Attributes.GetNamedItem("file").Value;
-        float width = float.Parse(content.SelectSingleNode("size").Attributes.GetNamedItem("width").Value);
-        float height = float.Parse(content.SelectSingleNode("size").Attributes.GetNamedItem("height").Value);
-        float x = float.Parse(content.SelectSingleNode("position").Attributes.GetNamedItem("x").Value);
-        float y = float.Parse(content.SelectSingleNode("position").Attributes.GetNamedItem("y").Value);
-        float rotation = float.Parse(content.SelectSingleNode("rotation").Attributes.GetNamedItem("z").Value);
-        float scaleX = float.Parse(content.SelectSingleNode("scale").Attributes.GetNamedItem("x").Value);
-        float scaleY = float.Parse(content.SelectSingleNode("scale").Attributes.GetNamedItem("y").Value);
+        float width = float.Parse(content.SelectSingleNode("size").Attributes.GetNamedItem("width").Value, CultureInfo.InvariantCulture);
+        float height = float.Parse(content.SelectSingleNode("size").Attributes.GetNamedItem("height").Value, CultureInfo.InvariantCulture);
+        float x = float.Parse(content.SelectSingleNode("position").Attributes.GetNamedItem("x").Value, CultureInfo.InvariantCulture);
+        float y = float.Parse(content.SelectSingleNode("position").Attributes.GetNamedItem("y").Value, CultureInfo.InvariantCulture);
+        float rotation = float.Parse(content.SelectSingleNode("rotation").Attributes.GetNamedItem("z").Value, CultureInfo.InvariantCulture);
+        float scaleX = float.Parse(content.SelectSingleNode("scale").Attributes.GetNamedItem("x").Value, CultureInfo.InvariantCulture);
+        float scaleY = float.Parse(content.SelectSingleNode("scale").Attributes.GetNamedItem("y").Value, CultureInfo.InvariantCulture);
         
         
         spr.Width = width;

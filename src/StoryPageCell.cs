@@ -19,8 +19,8 @@ using ValnoNor.MelmeVio.Games.StoryCreator;
 public class StoryPageCell : SB_Base
 {
     /// <summary>
-    /// Holds only sprites that finished loading successfully; the sound effect and failed loads are
-    /// never added here.
+    /// Holds only sprites that finished loading successfully, the sound effect too; failed loads
+    /// are never added here, and a replaced background or sound effect is taken out.
     /// </summary>
     private ArrayList _items;
 
@@ -100,6 +100,7 @@ public class StoryPageCell : SB_Base
             Transform backgroundTransform = gameObject.transform.FindChild("Background");
             if (backgroundTransform != null)
             {
+                _items.Remove(backgroundTransform.GetComponent<CALVOZOCanvasSprite>());
                 Destroy(backgroundTransform.gameObject);
             }
             
@@ -122,6 +123,7 @@ public class StoryPageCell : SB_Base
             Transform soundFX_Transform = gameObject.transform.FindChild("SoundEffect");
             if (soundFX_Transform != null)
             {
+                _items.Remove(soundFX_Transform.GetComponent<CALVOZOCanvasSprite>());
                 Destroy(soundFX_Transform.gameObject);
             }
         }
@@ -188,8 +190,8 @@ public class StoryPageCell : SB_Base
         CALVOZOCanvasSprite calvozoSpr = (CALVOZOCanvasSprite)spr;
         
         // Decremented whether or not the load succeeded, so a failed image never blocks
-        // SpritesLoaded().
-        --_spritesLoading;
+        // SpritesLoaded(); a sound effect was never counted, so it is not counted down.
+        if (((MelmeVioPackAsset)spr.Data).type != MelmeVioAssetType.SoundEffect) --_spritesLoading;
         
         if (spr.LoadedSuccessfully)
         {
@@ -357,15 +359,19 @@ public class StoryPageCell : SB_Base
 
         warn("about to play audio clip " + filePath);
 
-        // Channel 7 of the shared sound manager is used, so other users of that channel are
-        // interrupted.
-        _audioSource = SB_SoundManager.instance.GetSoundChannel(7);
+        // A failed download plays nothing; the download is released below either way.
+        if (www.error == null)
+        {
+            // Channel 7 of the shared sound manager is used, so other users of that channel are
+            // interrupted.
+            _audioSource = SB_SoundManager.instance.GetSoundChannel(7);
 
-        _audioSource.clip = www.GetAudioClip(false, stream, audioType);
-        _audioSource.loop = loop;
-        _audioSource.Play();
+            _audioSource.clip = www.GetAudioClip(false, stream, audioType);
+            _audioSource.loop = loop;
+            _audioSource.Play();
 
-        warn("_audioSource.clip: " + _audioSource.clip.length);
+            warn("_audioSource.clip: " + _audioSource.clip.length);
+        }
         
         // cleanup
         www.Dispose();
@@ -397,8 +403,9 @@ public class StoryPageCell : SB_Base
                 if (assetData.type == MelmeVioAssetType.SpeechBubble)
                 {
                     addToXml += "\t\t\t\t" + "<text size=\"" + assetData.BodyFontSize + "\" sizeMin=\"" + assetData.BodyFontMinSize + "\" sizeMax=\"" + assetData.BodyFontMaxSize + "\" colour=\"" + assetData.BodyFontColourHex + "\">";
-                    // Body text sits in CDATA so markup characters in user text need no escaping.
-                    addToXml += "<![CDATA[" + assetData.bodyText + "]]>";
+                    // Body text sits in CDATA so markup characters in user text need no escaping; a
+                    // "]]>" in the text is split across two CDATA sections so it cannot end the first.
+                    addToXml += "<![CDATA[" + assetData.bodyText.Replace("]]>", "]]]]><![CDATA[>") + "]]>";
                     addToXml += "</text>" + "\n";
                 }                     
                 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using ValnoNor.CALVOZO;
@@ -91,6 +92,24 @@ namespace Tests
 			SB_UserProfileManager.instance.CurrentProfile = SB_UserProfileManager.instance.GetProfileVO(2);
 			MelmeVioPackManager.instance.GetPackAssetList(MelmeVioAssetType.Background, Answer);
 			Assert.True(_answer.Find(a => a.id == "bg_moon").locked);
+		}
+
+		[Fact]
+		public void ASpeechBubblesTextBoxAndPlaceReadWithADecimalPointOnADeviceThatWritesADecimalComma()
+		{
+			InstallDefaultPack();
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
+			try
+			{
+				MelmeVioPackManager.instance.GetPackAssetList(MelmeVioAssetType.SpeechBubble, Answer);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			MelmeVioPackAsset round = _answer.Find(a => a.id == "speech_round");
+			Assert.Equal(new[] { 0.7f, 0.5f, 10f }, new[] { round.BodyFontWidthPercent, round.BodyFontHeightPercent, round.YPos });
 		}
 	}
 }

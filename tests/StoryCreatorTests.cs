@@ -6,6 +6,8 @@ using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using ValnoNor.CALVOZO;
+using ValnoNor.InAppPurchasing.Local;
+using ValnoNor.InAppPurchasing.Shop;
 using ValnoNor.MelmeVio.Games.Story;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.UI.SwipeMenu;
@@ -291,6 +293,52 @@ namespace Tests
 			Assert.Single(Array.FindAll(Cell(0).GetComponentsInChildren<CALVOZOCanvasSprite>(), s => s.name == "SoundEffect"));
 			Run("tap back_btn", "wait 2");
 			Assert.Equal(1, SavedStory(id).SelectNodes("story/page/cell/sprite[type='SoundEffect']").Count);
+		}
+
+		[Fact]
+		public void AnItemAddedToACellThatHoldsASoundEffectCountsAsLoadingUntilItsPictureComes()
+		{
+			string id = SaveStory(Page(0, "Page0", Sprite("Cell0", "SoundEffect", "sounds/sfx_boing.mp3", 0, 0)));
+			OpenPage(id, 0);
+			Assert.True(Cell(0).SpritesLoaded());
+
+			Cell(0).AddAsset(MelmeVioPackManager.instance.GetPackAssetList(MelmeVioAssetType.Prop, "props/prop_key.png")[0]);
+			Assert.False(Cell(0).SpritesLoaded());
+			Run("wait 0.1");
+			Assert.True(Cell(0).SpritesLoaded());
+		}
+
+		[Fact]
+		public void WithNoPropsInThePackThePropsToolStillListsTheEffects()
+		{
+			string id = SaveStory(Page(0, "Page0"));
+			OpenPage(id, 0);
+			XmlDocument pack = SB_LocalPackManager.instance.GetPackXML(SB_PackManager.instance.DefaultPackId);
+			pack.DocumentElement.RemoveChild(pack.SelectSingleNode("pack/props"));
+			SB_LocalPackManager.instance.SavePackXML(SB_PackManager.instance.DefaultPackId, pack);
+
+			Run("tap asset_menu_btn", "wait 1", "tap Tools/ToolHolder/Tools/props", "wait 3");
+			Assert.Equal("StoryCreator_AssetList", Engine.LoadedScene);
+			Assert.NotNull(Tile<MelmeVioSwipeMenuItem>(t => t.assetData != null && t.assetData.id == "fx_bang"));
+		}
+
+		[Fact]
+		public void OnADeviceThatWritesADecimalCommaAnItemsPlaceIsReadAndSavedWithADecimalPoint()
+		{
+			string id = SaveStory(Page(0, "Page0", Sprite("Cell0", "Prop", "props/prop_key.png", 12.5f, 0)));
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				OpenPage(id, 0);
+				Assert.Equal(12.5f, Cell(0).transform.Find("Sprite").GetComponent<CALVOZOCanvasSprite>().Position.x);
+				Run("tap back_btn", "wait 2");
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			Assert.Equal("12.5", SavedStory(id).SelectSingleNode("story/page/cell/sprite/position/@x").Value);
 		}
 
 		[Fact]

@@ -1,10 +1,13 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using ValnoNor.Base;
+using ValnoNor.InAppPurchasing.Local;
+using ValnoNor.InAppPurchasing.Shop;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 using ValnoNor.CALVOZO;
 using ValnoNor.Scenes;
@@ -13,6 +16,7 @@ using ValnoNor.UI.SwipeMenu;
 using ValnoNor.User;
 using Xunit;
 using ReaderConfig = ValnoNor.MelmeVio.Games.StoryReader.GameConfig;
+using OlderReader = ValnoNor.MelmeVio.Games.StoryReader.StoryReader;
 
 namespace Tests
 {
@@ -74,6 +78,47 @@ namespace Tests
 			int answer = Program.Lookup(Gate + "step2/question/operator/multiply").activeSelf ? num1 * num2 : num1 / num2;
 			foreach (char digit in answer.ToString()) Run("tap " + Gate + "step2/input_buttons/input_" + digit);
 			Run("tap " + Gate + "step2/tick_btn", "wait 1");
+		}
+
+		/// <summary>A saved comic of these pages, each "layout:cell,type,file,x,scale;..." with its sprites.</summary>
+		string SaveComic(params string[] pages)
+		{
+			string xml = "<story>";
+			for (int n = 0; n < pages.Length; n++)
+			{
+				string[] parts = pages[n].Split(':');
+				xml += "<page number=\"" + n + "\" layoutType=\"" + parts[0] + "\">";
+				foreach (string sprite in parts[1].Split(';'))
+				{
+					string[] fields = sprite.Split(',');
+					xml += "<cell name=\"" + fields[0] + "\"><sprite><cell>" + fields[0] + "</cell><type>" + fields[1] + "</type><asset file=\"" + fields[2] + "\"/><size width=\"64\" height=\"64\"/>"
+						+ "<position x=\"" + fields[3] + "\" y=\"0\"/><rotation z=\"0\"/><scale x=\"" + fields[4] + "\" y=\"" + fields[4] + "\"/></sprite></cell>";
+				}
+				xml += "</page>";
+			}
+			return SaveOwnComic(xml + "</story>");
+		}
+
+		/// <summary>Opens the older reader class, which no scene uses, on a story as the reader scene is opened.</summary>
+		void OpenInOlderReader(string id)
+		{
+			Engine.RegisterScene("OlderStoryReader", Skeletons.ForScene("StoryReader", typeof(OlderReader)));
+			ReaderConfig.STORY_READER_SETTINGS.Reset();
+			ReaderConfig.STORY_READER_SETTINGS.StoryID = id;
+			ReaderConfig.STORY_READER_SETTINGS.StoryFile = _stories.GetStoryXMLByID(id).FullName;
+			Engine.LoadLevel("OlderStoryReader");
+		}
+
+		static CALVOZOCanvasSprite[] SpritesIn(Transform cell) { return cell.GetComponentsInChildren<CALVOZOCanvasSprite>(); }
+
+		static void Swipe(float fromX, float toX)
+		{
+			Engine.SetMouse(fromX, 384f, true);
+			Engine.Step();
+			Engine.SetMouse(toX, 384f, true);
+			Engine.Step();
+			Engine.SetMouse(toX, 384f, false);
+			Engine.Step();
 		}
 
 		[Fact]
@@ -207,6 +252,46 @@ namespace Tests
 			for (int i = 0; i < 4; i++) Run("drag 300 384 700 384", "wait 1.5");
 			Assert.True(Page(0).gameObject.activeSelf);
 			Assert.True(Centred(Page(0).Find("Cell0")));
+		}
+
+		[Fact]
+		public void TheOlderReaderReadsPlacesWithADecimalPointOnADeviceThatWritesADecimalComma()
+		{
+			string id = SaveComic("Page0:Cell0,Prop,props/prop_key.png,12.5,1.5");
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				OpenInOlderReader(id);
+				Engine.Run(1f);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			CALVOZOCanvasSprite prop = Assert.Single(SpritesIn(Page(0).Find("Cell0")));
+			Assert.Equal(12.5f, prop.Position.x);
+			Assert.Equal(1.5f, prop.Scale.x);
+		}
+
+		[Fact]
+		public void InTheOlderReaderAPageTurnedToWhileThePackStillInstallsGetsOnlyItsOwnItemsInTheirOwnPlaces()
+		{
+			string id = SaveComic("Page0:Cell0,Prop,props/prop_key.png,10,1", "Page2:Cell0,Prop,props/prop_box.png,20,1;Cell1,VisualEffect,effects/fx_bang.png,30,1");
+			// the first run: the default pack installs while the comic opens, and a child turns the page at once
+			SB_LocalPackManager.instance.DeletePackXML(SB_PackManager.instance.DefaultPackId);
+			OpenInOlderReader(id);
+			MelmeVioPackManager.instance.CheckDefaultPackInstalled(Scene<OlderReader>());
+			Engine.Run(0.1f);
+			Swipe(700f, 300f);
+			Swipe(700f, 300f);
+			Assert.False(MelmeVioPackManager.instance.DefaultPackInstalled());
+			Engine.Run(1f);
+
+			Func<Transform, string> items = cell => string.Join(" ", SpritesIn(cell).Select(s => s.AssetName + "@" + s.Position.x));
+			Assert.Equal("props/prop_key.png@10", items(Page(0).Find("Cell0")));
+			Assert.Equal("props/prop_box.png@20", items(Page(1).Find("Cell0")));
+			Assert.Equal("effects/fx_bang.png@30", items(Page(1).Find("Cell1")));
 		}
 	}
 }

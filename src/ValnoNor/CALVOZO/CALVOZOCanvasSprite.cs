@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
+using System.Globalization;
 using ValnoNor.Utils;
 
 namespace ValnoNor.CALVOZO
@@ -276,10 +277,10 @@ namespace ValnoNor.CALVOZO
             }
             
             toString += "\t\t\t\t<asset file=\"" + AssetName + "\"/>\n";
-            toString += "\t\t\t\t<size width=\""+Width+"\" height=\""+Height+"\" />\n";
-            toString += "\t\t\t\t<position x=\""+Position.x+"\" y=\""+Position.y+"\" />\n";
-            toString += "\t\t\t\t<rotation z=\""+Rotation+"\" />\n";
-            toString += "\t\t\t\t<scale x=\""+Scale.x+"\" y=\""+Scale.y+"\" />\n";
+            toString += "\t\t\t\t<size width=\""+Width.ToString(CultureInfo.InvariantCulture)+"\" height=\""+Height.ToString(CultureInfo.InvariantCulture)+"\" />\n";
+            toString += "\t\t\t\t<position x=\""+Position.x.ToString(CultureInfo.InvariantCulture)+"\" y=\""+Position.y.ToString(CultureInfo.InvariantCulture)+"\" />\n";
+            toString += "\t\t\t\t<rotation z=\""+Rotation.ToString(CultureInfo.InvariantCulture)+"\" />\n";
+            toString += "\t\t\t\t<scale x=\""+Scale.x.ToString(CultureInfo.InvariantCulture)+"\" y=\""+Scale.y.ToString(CultureInfo.InvariantCulture)+"\" />\n";
             
             toString += "\t\t\t</sprite>\n";
             

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Collections.Generic;
 using System.Collections;
@@ -257,15 +258,15 @@ namespace ValnoNor.MelmeVio.Games.Story {
 			CALVOZO.CALVOZOCanvasSprite spriteObject = AddAssetToCell (packAsset, cellId);        
 			string assetType = content.SelectSingleNode("type").InnerText;
 			string file = content.SelectSingleNode("asset").Attributes.GetNamedItem("file").Value;
-			// float.Parse follows the current culture, so the saved numbers must use the same
-			// decimal separator.
-			float sizeW = float.Parse (content.SelectSingleNode("size").Attributes.GetNamedItem("width").Value);
-			float sizeH = float.Parse (content.SelectSingleNode("size").Attributes.GetNamedItem("height").Value);
-			float posX = float.Parse (content.SelectSingleNode("position").Attributes.GetNamedItem("x").Value);
-			float posY = float.Parse (content.SelectSingleNode("position").Attributes.GetNamedItem("y").Value);
-			float rotZ = float.Parse (content.SelectSingleNode("rotation").Attributes.GetNamedItem("z").Value);
-			float scaleX = float.Parse (content.SelectSingleNode("scale").Attributes.GetNamedItem("x").Value);
-			float scaleY = float.Parse (content.SelectSingleNode("scale").Attributes.GetNamedItem("y").Value);
+			// Saved numbers use a dot as the decimal separator, so they are read in the invariant
+			// culture whatever the device's.
+			float sizeW = float.Parse (content.SelectSingleNode("size").Attributes.GetNamedItem("width").Value, CultureInfo.InvariantCulture);
+			float sizeH = float.Parse (content.SelectSingleNode("size").Attributes.GetNamedItem("height").Value, CultureInfo.InvariantCulture);
+			float posX = float.Parse (content.SelectSingleNode("position").Attributes.GetNamedItem("x").Value, CultureInfo.InvariantCulture);
+			float posY = float.Parse (content.SelectSingleNode("position").Attributes.GetNamedItem("y").Value, CultureInfo.InvariantCulture);
+			float rotZ = float.Parse (content.SelectSingleNode("rotation").Attributes.GetNamedItem("z").Value, CultureInfo.InvariantCulture);
+			float scaleX = float.Parse (content.SelectSingleNode("scale").Attributes.GetNamedItem("x").Value, CultureInfo.InvariantCulture);
+			float scaleY = float.Parse (content.SelectSingleNode("scale").Attributes.GetNamedItem("y").Value, CultureInfo.InvariantCulture);
 						
 			spriteObject.Width = sizeW;
 			spriteObject.Height = sizeH;

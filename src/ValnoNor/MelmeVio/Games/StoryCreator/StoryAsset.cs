@@ -13,7 +13,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
         /// <summary>
         /// Produces a readable line for logs, such as "[StoryAsset] type: X, filename: Y".
         /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             return "[StoryAsset] type: " + type + ", filename: " + filename;
         }

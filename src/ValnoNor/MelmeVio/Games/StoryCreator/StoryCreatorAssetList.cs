@@ -200,12 +200,25 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			bool isBtmSwipeSection = false;
 			warn("------------- OnAssetsLoaded() contentList.Count: "+contentList.Count);
 			Debug.LogError("ASSETS LOADED");
-			// An empty list stops here with no pages. For the Prop case, this also means the
-			// VisualEffect load never starts. The message is only shown for creation types, so
-			// other empty lists leave a blank menu.
+			// An empty list stops here with no pages. An empty Prop or ColouringIn list still
+			// starts its follow-up load. The message is only shown for creation types, so other
+			// empty lists leave a blank menu.
 			if(contentList.Count == 0)
 			{
-				ShowNoCreationsMessage();
+				if(_assetType == MelmeVioAssetType.Prop)
+				{
+					_assetType = MelmeVioAssetType.VisualEffect;
+					MelmeVioPackManager.instance.GetPackAssetList(_assetType,OnAssetsLoaded);
+				}
+				else if(_assetType == MelmeVioAssetType.ColouringIn)
+				{
+					_assetType = MelmeVioAssetType.MonsterMakerCreations;
+					LoadMonsterMakerCreationItems();
+				}
+				else
+				{
+					ShowNoCreationsMessage();
+				}
 				return;
 			}
 			

@@ -164,7 +164,8 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 
 		/// <summary>
 		/// Waits for the WWW download, then plays the clip on the shared game B channel. The
-		/// channel is fetched again for each clip.
+		/// channel is fetched again for each clip. A failed download, or one for a sound that is
+		/// no longer the chosen one, plays nothing; the download is released either way.
 		/// </summary>
 		IEnumerator LoadAudioClip(string filePath, bool stream = false, bool loop = false, AudioType audioType = AudioType.MPEG)
 		{
@@ -172,12 +173,15 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			WWW www = new WWW(filePath);
 			yield return www;
             warn("about to play audio clip " + filePath);
-            _audioSource = SB_SoundManager.instance.GetSoundChannel(SB_Globals.CH_GAME_B);
-            _audioSource.clip = www.GetAudioClip(false,stream,audioType);
-			_audioSource.loop = loop;
-			_audioSource.Play(); 
-			
-            warn("_audioSource.clip: " + _audioSource.clip.length);
+            if (www.error == null && filePath == _selectedAsset.FileName)
+            {
+                _audioSource = SB_SoundManager.instance.GetSoundChannel(SB_Globals.CH_GAME_B);
+                _audioSource.clip = www.GetAudioClip(false,stream,audioType);
+                _audioSource.loop = loop;
+                _audioSource.Play();
+
+                warn("_audioSource.clip: " + _audioSource.clip.length);
+            }
 
 			www.Dispose();
 

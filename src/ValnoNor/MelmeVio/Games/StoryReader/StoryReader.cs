@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -44,6 +45,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		private const float PAGE_TWEEN_DURATION 		= 0.3f;
 		private ArrayList 	_preloadCellItemXMLNodes 	= null;
 		private XmlNode 	_currentCellItemXML 		= null;
+		private StoryPage 	_cellItemsStoryPage 		= null;
 
 		private float 		_screenWidth;
 		private float 		_screenHeight;
@@ -283,6 +285,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 			// do recursive asset loading per cell item
 			// when each is done, it loads the next....
+			_cellItemsStoryPage = _currentStoryPage;
 			LoadNextCellContent ();
 		}
 
@@ -325,8 +328,17 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					LoadMonsterMakerCreationItem(file);
 					break;
 				default:
-					// prep for CreationItem
-					MelmeVioPackManager.instance.GetPackAsset(assetType, file, OnGetPackAsset);
+					// prep for CreationItem. The answer may come after another page has started a
+					// chain of its own, so it first puts back this chain's queue, item and page.
+					ArrayList itemQueue 								= _preloadCellItemXMLNodes;
+					XmlNode itemXML 									= _currentCellItemXML;
+					StoryPage itemPage 									= _cellItemsStoryPage;
+					MelmeVioPackManager.instance.GetPackAsset(assetType, file, contentList => {
+						_preloadCellItemXMLNodes 						= itemQueue;
+						_currentCellItemXML 							= itemXML;
+						_cellItemsStoryPage 							= itemPage;
+						OnGetPackAsset(contentList);
+					});
 					break;
 				}
 			}
@@ -397,8 +409,8 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		/// </summary>
 		private void AddSprite(MelmeVioPackAsset packAsset) {
 			
-			// The "cell" text is a cell id that must exist on _currentStoryPage, which is why
-			// cells are filled only for the page being shown.
+			// The "cell" text is a cell id that must exist on _cellItemsStoryPage, the page whose
+			// SetupCells queued this item.
 			string cellId 									= _currentCellItemXML.SelectSingleNode("cell").InnerText;
 			
 			// Speech bubbles need a "text" node with size, sizeMin, sizeMax and colour attributes;
@@ -428,16 +440,16 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 			// Size, position, rotation and scale must all be present on every item, sound effects
 			// too, since each is parsed without a default.
-			float size_width 								= float.Parse(_currentCellItemXML.SelectSingleNode("size").Attributes.GetNamedItem ("width").Value);
-			float size_height 								= float.Parse(_currentCellItemXML.SelectSingleNode("size").Attributes.GetNamedItem ("height").Value);
+			float size_width 								= float.Parse(_currentCellItemXML.SelectSingleNode("size").Attributes.GetNamedItem ("width").Value, CultureInfo.InvariantCulture);
+			float size_height 								= float.Parse(_currentCellItemXML.SelectSingleNode("size").Attributes.GetNamedItem ("height").Value, CultureInfo.InvariantCulture);
 
-			float pos_x 									= float.Parse(_currentCellItemXML.SelectSingleNode("position").Attributes.GetNamedItem ("x").Value);
-			float pos_y 									= float.Parse(_currentCellItemXML.SelectSingleNode("position").Attributes.GetNamedItem ("y").Value);
+			float pos_x 									= float.Parse(_currentCellItemXML.SelectSingleNode("position").Attributes.GetNamedItem ("x").Value, CultureInfo.InvariantCulture);
+			float pos_y 									= float.Parse(_currentCellItemXML.SelectSingleNode("position").Attributes.GetNamedItem ("y").Value, CultureInfo.InvariantCulture);
 
-			float rot_z 									= float.Parse(_currentCellItemXML.SelectSingleNode("rotation").Attributes.GetNamedItem ("z").Value);
+			float rot_z 									= float.Parse(_currentCellItemXML.SelectSingleNode("rotation").Attributes.GetNamedItem ("z").Value, CultureInfo.InvariantCulture);
 			
-			float scale_x 									= float.Parse(_currentCellItemXML.SelectSingleNode("scale").Attributes.GetNamedItem ("x").Value);
-			float scale_y 									= float.Parse(_currentCellItemXML.SelectSingleNode("scale").Attributes.GetNamedItem ("y").Value);
+			float scale_x 									= float.Parse(_currentCellItemXML.SelectSingleNode("scale").Attributes.GetNamedItem ("x").Value, CultureInfo.InvariantCulture);
+			float scale_y 									= float.Parse(_currentCellItemXML.SelectSingleNode("scale").Attributes.GetNamedItem ("y").Value, CultureInfo.InvariantCulture);
 
 			string debugInfo 								= "\n\t\ttype: " + type;
 			debugInfo 										+= "\n\t\tfile: " + file;
@@ -468,7 +480,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 		private CALVOZOCanvasSprite AddAssetToCell(MelmeVioPackAsset assetData, string cellId) {
 			
-			StoryPageCell cell											= _currentStoryPage.GetCell (cellId);
+			StoryPageCell cell											= _cellItemsStoryPage.GetCell (cellId);
 			return cell.AddAsset (assetData, true);
 		}
 		
@@ -816,6 +828,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			}
 			
 			_currentCellItemXML 						= null;
+			_cellItemsStoryPage 						= null;
 			
 			_swipeAnim 									= null;
 			_btnNextCell 								= null;

@@ -121,13 +121,12 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		}
 		
 		/// <summary>
-		/// Counts every load, good or failed; a failed cover is taken out of the item list so the
-		/// carousel never shows it.
+		/// Counts every good load; a failed cover is taken out of the total and out of the item
+		/// list, so the carousel never shows it.
 		/// </summary>
 		private void OnSpriteLoaded(CALVOZOSprite spr) {
-			_spriteLoadCount++;
-			
 			if (spr.LoadedSuccessfully) {
+				_spriteLoadCount++;
 				warn ("OnSpriteLoaded " + spr.AssetFileName + ", w: " + spr.Texture.width + ", h: " + spr.Texture.height);
 				
 				SB_CarouselDataItem assetData 			= spr.gameObject.GetComponent<SB_CarouselDataItem> ();
