@@ -64,7 +64,7 @@ public class Drawing : MonoBehaviour
 
 	/// <summary>
 	/// Calls result only once a file exists: with the texture on success, or with null after a WWW
-	/// error or after 10 seconds.
+	/// error, after 10 seconds or when the file does not decode.
 	/// </summary>
 	private IEnumerator loadAsset(string fname, Texture2D tex, System.Action<Texture2D> result)
     {
@@ -89,6 +89,7 @@ public class Drawing : MonoBehaviour
 	
 	        if (!www.isDone || !string.IsNullOrEmpty(www.error)) 
 	        {
+	            www.Dispose();
 	            result(null);
 	            yield break;
 	        }
@@ -96,10 +97,10 @@ public class Drawing : MonoBehaviour
 	        byte[] bytes = www.bytes;
 	        // Loads the image in place into the sprite's own texture, so the drawing on screen
 	        // updates straight away.
-	        tex.LoadImage(bytes);
+	        bool loaded = tex.LoadImage(bytes);
 			www.Dispose();
 			www = null;
-	        result(tex);
+	        result(loaded ? tex : null);
 		}
 		else
 		{

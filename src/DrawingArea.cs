@@ -228,10 +228,10 @@ public class DrawingArea : MonoBehaviour
 					
 					// Turns the world touch position into texture pixels, with the origin at the
 					// bottom-left corner, then shifts it to the stamp's corner.
-					tempPos = new Vector3(tempPos.x/transform.localScale.x, tempPos.y/transform.localScale.y,0);
-					
 					tempPos.x -= transform.position.x;
 					tempPos.y -= transform.position.y;
+					
+					tempPos = new Vector3(tempPos.x/transform.localScale.x, tempPos.y/transform.localScale.y,0);
 					
 					tempPos.x += texture.width/2;
 					tempPos.y += texture.height/2;
@@ -311,10 +311,9 @@ public class DrawingArea : MonoBehaviour
 			int ex = (int)gpos.x-glitterRadius + Random.Range(0,glitterRadius*2);
 			int ey = (int)gpos.y-glitterRadius + Random.Range(0,glitterRadius*2);
 			
-			// This changes the stamp size that DoDraw also uses, so a later SetTexture or
-			// SetColour is needed for brush strokes to get their size back.
-			twid 					= glitterTex[rnd].GetLength(0);
-			thgt 					= glitterTex[rnd].GetLength(1);
+			// The glitter size is kept local, so the brush's stamp size that DoDraw uses stays as it is.
+			int twid 				= glitterTex[rnd].GetLength(0);
+			int thgt 				= glitterTex[rnd].GetLength(1);
 			
 			
 			for(int y=0; y<twid; y++)

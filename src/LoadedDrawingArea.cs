@@ -50,8 +50,8 @@ public class LoadedDrawingArea : MonoBehaviour {
 	public void LoadBytes(System.Byte[] bytes, System.Action<bool> callback) {
 		_callback = callback;
 		_texture = new Texture2D(1,1, TextureFormat.RGBA32, false);
-		_texture.LoadImage (bytes);
-		DoCallback (true);
+		bool loaded = _texture.LoadImage (bytes);
+		DoCallback (loaded);
 	}
 
 	IEnumerator DoLoadImage(string filePath, System.Action<bool> callback) {
@@ -66,6 +66,12 @@ public class LoadedDrawingArea : MonoBehaviour {
 			} else {
 				_callback = callback;
 				_texture = www.texture;
+				originalTex = new Color[_texture.width, _texture.height];
+				for (int y = 0; y < _texture.height; y++) {
+					for (int x = 0; x < _texture.width; x++) {
+						originalTex[x, y] = _texture.GetPixel (x, y);
+					}
+				}
 				_sprite = Sprite.Create (_texture, new Rect (0,0,_texture.width, _texture.height), new Vector2 (0.5f, 0.5f), 1.0f);
 				GetComponent<SpriteRenderer>().sprite = _sprite;
 				float _scaler = 1.0f;
@@ -227,11 +233,11 @@ public class LoadedDrawingArea : MonoBehaviour {
 			
 			if (_drawing) {
 				Vector3 mp = Camera.main.ScreenToWorldPoint (Input.mousePosition);
-				// Converts world space to texture pixels: undo scale, subtract position, then
+				// Converts world space to texture pixels: subtract position, undo scale, then
 				// shift the origin from the centre to the bottom-left corner.
-				mp = new Vector3 (mp.x / transform.localScale.x, mp.y / transform.localScale.y, 0);
 				mp.x -= transform.position.x;
 				mp.y -= transform.position.y;
+				mp = new Vector3 (mp.x / transform.localScale.x, mp.y / transform.localScale.y, 0);
 				mp.x += _texture.width / 2;
 				mp.y += _texture.height / 2;
 				mp.x = (int)mp.x + txmin;
@@ -289,8 +295,8 @@ public class LoadedDrawingArea : MonoBehaviour {
 		int tx = (int)gpos.x - glitterRadius + Random.Range (0, glitterRadius * 2);
 		int ty = (int)gpos.y - glitterRadius + Random.Range (0, glitterRadius * 2);
 		
-		twid = glitterTex[randGlitter].GetLength (0);
-		thgt = glitterTex [randGlitter].GetLength (1);
+		int twid = glitterTex[randGlitter].GetLength (0);
+		int thgt = glitterTex [randGlitter].GetLength (1);
 		
 		for (int x = 0; x < twid; x++) {
 			for (int y = 0; y < thgt; y++) {

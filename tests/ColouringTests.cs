@@ -143,5 +143,39 @@ namespace Tests
 			Run("tap TickBtn", "wait 2");
 			Near(new Color(0.5f, 0.5f, 0.5f, 1f), Png("colour_rocket.png").GetPixel(64, 100));
 		}
+
+		[Fact]
+		public void OnAPictureMovedFromTheCentreTheBrushPaintsUnderThePointerWithItsWholeStampAfterGlitter()
+		{
+			OpenRocket();
+			Program.Lookup("Game/Drawing/DrawAreas/DrawingArea1").transform.position = new Vector3(100f, 0f, 0f);
+			LoadedDrawingArea area = Program.Lookup(Picture).GetComponent<LoadedDrawingArea>();
+			Run("tap Game/Colours/red", "tap Game/Tools/Tool3");
+			area.SetGlitter(true);
+			Run("click 612 384");
+			area.SetGlitter(false);
+			Run("drag 612 354 612 414", "wait 0.5");
+			Near(Red, area.GetComponent<SpriteRenderer>().sprite.texture.GetPixel(72, 64));
+		}
+
+		[Fact]
+		public void TheOlderDrawingAreaMovedAndScaledPaintsUnderThePointerWithASmallBrushAfterGlitter()
+		{
+			Texture2D picture = new Texture2D(64, 64);
+			for (int x = 0; x < 64; x++) for (int y = 0; y < 64; y++) picture.SetPixel(x, y, Color.white);
+			GameObject go = new GameObject("DrawingArea");
+			go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(picture, new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f), 1f);
+			go.transform.position = new Vector3(100f, 50f, 0f);
+			go.transform.localScale = new Vector3(2f, 2f, 1f);
+			DrawingArea area = go.AddComponent<DrawingArea>();
+			Engine.Run(0.1f);
+			area.SetTexture(Resources.Load<Texture2D>("Games/Colouring/Brushes/brush0_low"));
+			area.AddGlitter(new[] { Resources.Load<Texture2D>("Games/Colouring/Brushes/glitter0") });
+			area.SetGlitter(true);
+			Run("click 552 374");
+			area.SetGlitter(false);
+			Run("click 612 434");
+			Near(Color.red, picture.GetPixel(32, 32));
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Xml;
@@ -316,6 +317,48 @@ namespace Tests
 			Assert.Equal(id, ValnoNor.MelmeVio.Games.StoryReader.GameConfig.STORY_READER_SETTINGS.StoryID);
 			if (Engine.HasScene("StoryReader")) Assert.Equal("StoryReader", Engine.LoadedScene);
 			else Assert.Contains("Level 'StoryReader' (-1) couldn't be loaded", Output.ToString());
+		}
+
+		[Fact]
+		public void ASpritesWidthOrHeightSetWhileItIsScaledKeepsItsOtherSide()
+		{
+			CALVOZOCanvasSprite sprite = CALVOZOSpriteMaker.CreateCanvasSprite(new GameObject("Cell"), "Sprite");
+			sprite.Width = 100f;
+			sprite.Height = 50f;
+			sprite.Scale = new Vector2(2f, -2f);
+			sprite.Width = 80f;
+			Assert.Equal(100f, sprite.Height);
+			sprite.Height = 40f;
+			Assert.Equal(160f, sprite.Width);
+		}
+
+		[Fact]
+		public void ASpritesRecordKeepsItsEightFieldsWhereDecimalsTakeAComma()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				CALVOZOCanvasSprite sprite = CALVOZOSpriteMaker.CreateCanvasSprite(new GameObject("Cell"), "Sprite");
+				sprite.Scale = new Vector2(1.5f, 1.5f);
+				Assert.Equal(8, sprite.ToString().Split(',').Length);
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
+		}
+
+		[Fact]
+		public void AScreenGrabIntoAMeshRaisesItsEventOnceAndNeedsNoListener()
+		{
+			int raised = 0;
+			Action<Texture2D> count = tex => raised++;
+			for (int listeners = 0; listeners < 2; listeners++)
+			{
+				if (listeners == 1) ScreenGrab.OnPixelsCopied += count;
+				IEnumerator grab = ScreenGrab.CopyPixelsIntoMesh(new Rect(0f, 0f, 8f, 8f), null, 0, 0, TextureFormat.ARGB32, true);
+				while (grab.MoveNext()) { }
+			}
+			ScreenGrab.OnPixelsCopied -= count;
+			Assert.Equal(1, raised);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
+using System.Globalization;
 using ValnoNor.Utils;
 
 namespace ValnoNor.CALVOZO
@@ -33,7 +34,7 @@ namespace ValnoNor.CALVOZO
             // Absolute value, so mirrored sprites report positive sizes. A rect width of 100 at
             // scale x of -0.5 gives 50.
             get{ return Math.Abs(_rect.rect.width * Scale.x); }
-            set { _rect.sizeDelta = new Vector2(value, Height); }
+            set { _rect.sizeDelta = new Vector2(value, _rect.sizeDelta.y); }
         }
 
         /// <summary>
@@ -43,7 +44,7 @@ namespace ValnoNor.CALVOZO
         public float Height
         {
             get{ return Math.Abs(_rect.rect.height * Scale.y); }
-            set { _rect.sizeDelta = new Vector2(Width, value); }
+            set { _rect.sizeDelta = new Vector2(_rect.sizeDelta.x, value); }
         }
 
         /// <summary>
@@ -290,13 +291,13 @@ namespace ValnoNor.CALVOZO
         {
             // Field order is name, width, height, x, y, rotation, scale x, scale y.
             var toString = AssetFileName + "," 
-                + Width + "," 
-                + Height + "," 
-                + Position.x + "," 
-                + Position.y +"," 
-                + Rotation + "," 
-                + Scale.x + "," 
-                + Scale.y;
+                + Width.ToString(CultureInfo.InvariantCulture) + "," 
+                + Height.ToString(CultureInfo.InvariantCulture) + "," 
+                + Position.x.ToString(CultureInfo.InvariantCulture) + "," 
+                + Position.y.ToString(CultureInfo.InvariantCulture) +"," 
+                + Rotation.ToString(CultureInfo.InvariantCulture) + "," 
+                + Scale.x.ToString(CultureInfo.InvariantCulture) + "," 
+                + Scale.y.ToString(CultureInfo.InvariantCulture);
 
             return toString;
         }

@@ -50,12 +50,12 @@ namespace ValnoNor.CALVOZO
 			_callback = callback;
 
             // The 1x1 size is a placeholder; LoadImage resizes the texture to the image. The
-            // callback reports true whatever LoadImage returned.
+            // callback reports what LoadImage returned.
             _texture = new Texture2D(1, 1, TextureFormat.RGBA32, false);
             _texture.wrapMode = TextureWrapMode.Clamp;
-            _texture.LoadImage(bytes);
+            bool loaded = _texture.LoadImage(bytes);
 
-            DoCallback(true);
+            DoCallback(loaded);
         }
 
 		private IEnumerator DoLoadImage(string filePath, Action<bool> callback)

@@ -8,7 +8,7 @@ namespace ValnoNor.Utils
 	public class ScreenGrab
 	{
 		/// <summary>
-		/// Raised by CopyPixelsIntoMesh after each capture with the new texture.
+		/// Raised once by CopyPixelsIntoMesh after each capture asked with callback true, with the new texture.
 		/// </summary>
 		public static event Action<UnityEngine.Texture2D> OnPixelsCopied; 
 
@@ -52,10 +52,7 @@ namespace ValnoNor.Utils
 				destinationMesh.renderer.sharedMaterial.mainTexture = tex;				
 			}
 
-			if (OnPixelsCopied != null) 
-				OnPixelsCopied(tex);
-
-			if (callback) 
+			if (callback && OnPixelsCopied != null) 
 				OnPixelsCopied(tex);
 		}
 
