@@ -144,9 +144,8 @@ public class MelmeVioGatingPopup : SB_GatingPopup
 			divisors.Add(4);
 			divisors.Add(6);
 
-			// The int max is exclusive, so with Count-1 = 2 only index 0 or 1 can come up. That
-			// means 3 or 4.
-			int randomDivisorIndex = UnityEngine.Random.Range( 0, divisors.Count-1 );
+			// The int max is exclusive, so Count gives any of the three divisors.
+			int randomDivisorIndex = UnityEngine.Random.Range( 0, divisors.Count );
 
 			_sum = (int)divisors[randomDivisorIndex]; // eg: 3
 

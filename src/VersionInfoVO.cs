@@ -45,7 +45,7 @@ public class VersionInfoVO
 		}
 	}
 
-	public string ToString()
+	public override string ToString()
 	{
 		string str = "CurrentVersion: "+CurrentVersion+", LatestVersion: "+LatestVersion+", Date: "+Date+", Message: "+Message;
 		return str;

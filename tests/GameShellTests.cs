@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -249,6 +250,30 @@ namespace Tests
 			Assert.Equal("1,2", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers);
 			Run("tap Panel/menu_btn", "wait 1.5");
 			Assert.Equal("TitleMenu", SB_Globals.nextSceneName);
+
+			// play again goes back to the game just played
+			Load("TestGame");
+			Scene<TestGameScene>().LoadScene("GameFinished");
+			Run("wait 1", "tap Panel/playagain_btn", "wait 1.5");
+			Assert.Equal("TestGame", SB_Globals.nextSceneName);
+		}
+
+		[Fact]
+		public void OnADeviceThatWritesADecimalCommaTheEndScreenStillAwardsItsSticker()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
+			try
+			{
+				Load("TestGame");
+				Scene<TestGameScene>().LoadScene("GameFinished");
+				Run("wait 1");
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			Assert.Equal("1", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers);
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Host;
 using UnityEngine;
@@ -67,6 +68,27 @@ namespace Tests
 				Assert.Equal("MoreInfo", Engine.LoadedScene);
 				Assert.Equal(" > ParentsArea > MoreInfo", SB_SceneHistory.instance.ToString());
 			}
+		}
+
+		[Fact]
+		public void AWebPageOpensAfterTheDeviceChangesItsCultureAndKeepsTheCacheTillTheStoredExpiry()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			try
+			{
+				Load("ParentsArea");
+				Run("tap more_info_btn", "wait 1.5");
+				CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
+				Run("tap terms_btn", "wait 1");
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			string url = "file:///android_asset/" + Config("config/links/link", "moreinfo_terms_offline") + "?pl=1&loc=en";
+			Assert.Contains("[UniWebView] Load " + url + " succeeded", Output.ToString());
+			Assert.Equal(1, Output.ToString().Split("CacheClearCheck() Expired!").Length - 1);
 		}
 
 		[Fact]

@@ -4,6 +4,7 @@ using ValnoNor;
 using ValnoNor.Base;
 using ValnoNor.Data;
 using ValnoNor.History;
+using ValnoNor.Loaders;
 using ValnoNor.Scenes;
 using Xunit;
 
@@ -42,6 +43,18 @@ namespace Tests
 			string log = Output.ToString();
 			Assert.InRange(log.IndexOf("Loaded scene EmptyLoader"), 0, log.IndexOf("Loaded scene Help"));
 			Assert.Equal("from splash", SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue("name"));
+		}
+
+		[Fact]
+		public void ALoaderThatHasLoadedALevelLoadsTheNextOneItIsAsked()
+		{
+			Load("Splash");
+			SB_SceneLoader loader = ScriptableObject.CreateInstance<SB_SceneLoader>();
+			loader.loadLevel("Help");
+			Engine.Run(0.5f);
+			loader.loadLevel("Splash");
+			Engine.Run(0.5f);
+			Assert.Equal("Splash", Engine.LoadedScene);
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Host;
@@ -67,6 +68,29 @@ namespace Tests
 			Assert.Equal(2, Output.ToString().Split("status: packDownloadError, pack3").Length - 1);
 			Assert.NotNull(Program.Lookup(Alert + "ok_btn"));
 			Assert.Equal("Download", Tile("Monster pack").transform.Find("cost").GetComponent<Text>().text);
+		}
+
+		[Fact]
+		public void TheShopStartsWholeAfterTheDeviceChangesItsCultureAndKeepsItsImagesTillTheStoredExpiry()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			try
+			{
+				Load("ShopScene_Menu");
+				// a later run, with no profile chosen yet
+				SB_UserProfileManager.instance.CurrentProfile = null;
+				CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
+				Load("ShopScene_Menu");
+				Engine.Tap(Tile("Space pack").gameObject);
+				Run("wait 1");
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			Assert.Equal("true", SB_UserProfileManager.instance.GetProfileVO(0).installedIAPPacks.GetValue("pack2"));
+			Assert.Equal(1, Output.ToString().Split("CheckCachedShopImages() Setting new expiry date").Length - 1);
 		}
 
 		static SwipeMenu Menu(ArrayList items)

@@ -65,7 +65,7 @@ namespace ValnoNor.Base
 			_popupManager = new SB_PopupManager(transform);
 			_popupManager.OnPopupEvent += HandleOnPopupEvent;
 
-			// A fresh loader for every scene: a loader takes one load only.
+			// A fresh loader for every scene.
 			_sceneLoader = ScriptableObject.CreateInstance<SB_SceneLoader>();
 
 			if (_addSceneToHistory) SB_SceneHistory.instance.AddScene(Application.loadedLevelName);

@@ -27,8 +27,8 @@ namespace ValnoNor.Loaders
 		/// </summary>
 		public void loadLevel(string levelId, KeyValueObject sceneConfig = null)
 		{
-            // Calls are ignored while the flag is set. Only CheckProgress clears it, and only when
-            // it sees a finished additive operation.
+            // Calls are ignored while an additive load runs. A full load is handed to the engine
+            // at once, so it clears the flag again.
             if(_isLoadingLevel){
                 return;
             }
@@ -39,6 +39,7 @@ namespace ValnoNor.Loaders
             SB_Globals.nextSceneName = levelId;
             Debug.Log("[SB_SceneLoader] Application.LoadLevelAsync: " + levelId);
             Application.LoadLevel("EmptyLoader");
+            _isLoadingLevel = false;
 		}
 
 		public void loadLevelAdditive(string levelId)

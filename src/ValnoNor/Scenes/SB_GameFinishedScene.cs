@@ -4,6 +4,7 @@ using ValnoNor.Base;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
 using ValnoNor.Controls;
+using ValnoNor.History;
 using ValnoNor.Stickers;
 using ValnoNor.User;
 
@@ -66,9 +67,10 @@ namespace ValnoNor.Scenes
 			// leaves _stickerId set.
 			_stickerId = GetNextSticker();
 			
-			// Find returns null when the path is absent, so .gameObject would throw before the
-			// null check below is reached.
-			_stickerHolder = transform.Find("Panel/StickerHolder").gameObject;
+			// Find returns null when the path is absent, so the holder is left null and the
+			// sticker is skipped.
+			Transform stickerHolder = transform.Find("Panel/StickerHolder");
+			_stickerHolder = stickerHolder != null ? stickerHolder.gameObject : null;
 			if (_stickerHolder != null)
 			{				
 				_stickerHolder.SetActive(false);
@@ -228,6 +230,8 @@ namespace ValnoNor.Scenes
 					
 					case "playagain_btn":
 						LogButtonEvent("playagain");
+						// The end screen stays out of the history, so its top is the game just played.
+						PlayOutroAndLoad(SB_SceneHistory.instance.GetCurrentItem());
 						break;
 					
 					case "nextgame_btn":

@@ -287,6 +287,7 @@ namespace ValnoNor.Scenes
 				SB_SoundManager.instance.ClearVOQueue();
 				SB_SoundManager.instance.PlaySound("Audio/SFX/Games/General/SndButton");
 				_carousel.Disable();
+				ShowPopup(7);
 				break;
 			}
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using ValnoNor.Appstore;
 using ValnoNor.Base;
 using ValnoNor.History;
@@ -212,9 +213,8 @@ namespace ValnoNor.Scenes
 			
 			if(expiryStr.Length > 0)
 			{
-				// Stored with the default ToString, so parsing relies on the same culture format
-				// being read back.
-				expiryDate = System.DateTime.Parse(expiryStr);
+				// Stored in the invariant culture. A date that doesn't read counts as expired.
+				System.DateTime.TryParse(expiryStr, CultureInfo.InvariantCulture, DateTimeStyles.None, out expiryDate);
 			}
 			
 			if(now > expiryDate)
@@ -226,7 +226,7 @@ namespace ValnoNor.Scenes
 				//set a new expiry date
 				expiryDate = now.AddDays(1);
 				Debug.LogError("CacheClearCheck() Setting new expiry date: " + expiryDate);
-				PlayerPrefs.SetString(WEBVEW_EXPIRY_KEY, expiryDate.ToString());
+				PlayerPrefs.SetString(WEBVEW_EXPIRY_KEY, expiryDate.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		

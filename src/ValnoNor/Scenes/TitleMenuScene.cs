@@ -823,6 +823,7 @@ namespace ValnoNor.Scenes
 
             _skipBtn = null;
             _versionInfoVO = null;
+            VersionChecker.instance.OnEvent -= HandleOnVersionCheckerEvent;
 
             base.OnDestroy();
         }

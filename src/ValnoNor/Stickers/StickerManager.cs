@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 using ValnoNor;
 using ValnoNor.Tweening;
@@ -70,12 +71,12 @@ namespace ValnoNor.Stickers
 				// The regions attribute needs at least two comma-separated numbers, or indexing
 				// throws. The second value becomes veryFar and the first far, so "2,5" gives far 2
 				// and veryFar 5.
-				float veryFar = float.Parse(regionArray[1]);
-				float far = float.Parse(regionArray[0]);
+				float veryFar = float.Parse(regionArray[1], CultureInfo.InvariantCulture);
+				float far = float.Parse(regionArray[0], CultureInfo.InvariantCulture);
 				// Scale is read the same way: "0.5,1.2" gives medium 0.5 and close 1.2. Close is
 				// passed to the constructor before medium.
-				float medium = float.Parse(scaleArray[0]);
-				float close = float.Parse(scaleArray[1]);
+				float medium = float.Parse(scaleArray[0], CultureInfo.InvariantCulture);
+				float close = float.Parse(scaleArray[1], CultureInfo.InvariantCulture);
 				BackgroundDataVO newBkgrndVO = new BackgroundDataVO(bkgrdID, bkgrndLabel, isEnabled, veryFar, far, close, medium);
 				
 				_allBackgrounds[currSticker] = newBkgrndVO;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ValnoNor.Utils;
 using ValnoNor.Appstore;
 
@@ -76,9 +77,9 @@ namespace ValnoNor.WebView
 			// clears.
 			DateTime expiryDate = nowDate.AddDays(-1);
 			if (expiryDateStr.Length > 0) {
-				// The date is written with ToString and read with Parse, both using the current
-				// culture.
-				expiryDate = DateTime.Parse(expiryDateStr);
+				// The date is written and read in the invariant culture. A date that doesn't read
+				// counts as expired.
+				DateTime.TryParse(expiryDateStr, CultureInfo.InvariantCulture, DateTimeStyles.None, out expiryDate);
 			}
 
 			if (nowDate > expiryDate) {
@@ -89,7 +90,7 @@ namespace ValnoNor.WebView
 				// updates new expiry date
 				expiryDate = nowDate.AddDays(1);
 				Debug.LogError("CacheClearCheck() Setting new expiry date: "+expiryDate.ToString());
-				PlayerPrefs.SetString(WEBVEW_EXPIRY_KEY, expiryDate.ToString());
+				PlayerPrefs.SetString(WEBVEW_EXPIRY_KEY, expiryDate.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 		

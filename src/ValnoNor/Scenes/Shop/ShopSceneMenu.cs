@@ -10,6 +10,7 @@ using OnePF;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -509,14 +510,15 @@ namespace ValnoNor.Scenes.Shop
     {
       error("-- CheckCachedShopImages() ");
       Debug.Log((object) "----------------------------------------------");
-      // The expiry is stored as a DateTime string; with no stored value it defaults to one day
-      // ago, so the first run always clears the cache.
+      // The expiry is stored as a DateTime string in the invariant culture; with no stored value
+      // it defaults to one day ago, so the first run always clears the cache. A value that doesn't
+      // read counts as expired.
       string str = PlayerPrefs.GetString("ShopImagesExpiryDate");
       Debug.Log((object) ("CheckCachedShopImages() expiryStr: " + str));
       DateTime now = DateTime.Now;
       DateTime dateTime = now.AddDays(-1.0);
       if (str.Length > 0)
-        dateTime = DateTime.Parse(str);
+        DateTime.TryParse(str, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTime);
       Debug.LogError((object) ("NOW: " + (object) now));
       Debug.LogError((object) ("expiry: " + (object) dateTime));
       if (now > dateTime)
@@ -525,7 +527,7 @@ namespace ValnoNor.Scenes.Shop
         // the scene is being opened.
         DateTime dt = now.AddDays(2.0);
         Debug.Log((object) ("CheckCachedShopImages() Setting new expiry date: " + (object) dt));
-        PlayerPrefs.SetString("ShopImagesExpiryDate", dt.ToString());
+        PlayerPrefs.SetString("ShopImagesExpiryDate", dt.ToString(CultureInfo.InvariantCulture));
         SB_ShopUtils.DeleteLocalShopFiles();
       }
       Debug.Log((object) "----------------------------------------------");
