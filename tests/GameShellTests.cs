@@ -261,18 +261,10 @@ namespace Tests
 		[Fact]
 		public void OnADeviceThatWritesADecimalCommaTheEndScreenStillAwardsItsSticker()
 		{
-			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
-			try
-			{
-				Load("TestGame");
-				Scene<TestGameScene>().LoadScene("GameFinished");
-				Run("wait 1");
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			Load("TestGame");
+			Scene<TestGameScene>().LoadScene("GameFinished");
+			Run("wait 1");
 			Assert.Equal("1", SB_UserProfileManager.instance.GetProfileVO(1).collectedStickers);
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Host;
 using UnityEngine;
@@ -15,6 +16,8 @@ namespace Tests
 		protected readonly string Data = Path.Combine(Path.GetTempPath(), "valnonor-test-" + Guid.NewGuid().ToString("N"));
 		protected readonly StringWriter Output = new StringWriter();
 		readonly TextWriter _console = Console.Out;
+		// a test may set the device's culture; it is put back when the test ends
+		readonly CultureInfo _culture = CultureInfo.CurrentCulture;
 
 		protected HostTest()
 		{
@@ -26,6 +29,7 @@ namespace Tests
 		public void Dispose()
 		{
 			Engine.Reset(Data);
+			CultureInfo.CurrentCulture = _culture;
 			Console.SetOut(_console);
 			Directory.Delete(Data, true);
 		}

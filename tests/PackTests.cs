@@ -98,16 +98,8 @@ namespace Tests
 		public void ASpeechBubblesTextBoxAndPlaceReadWithADecimalPointOnADeviceThatWritesADecimalComma()
 		{
 			InstallDefaultPack();
-			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
-			try
-			{
-				MelmeVioPackManager.instance.GetPackAssetList(MelmeVioAssetType.SpeechBubble, Answer);
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			MelmeVioPackManager.instance.GetPackAssetList(MelmeVioAssetType.SpeechBubble, Answer);
 			MelmeVioPackAsset round = _answer.Find(a => a.id == "speech_round");
 			Assert.Equal(new[] { 0.7f, 0.5f, 10f }, new[] { round.BodyFontWidthPercent, round.BodyFontHeightPercent, round.YPos });
 		}

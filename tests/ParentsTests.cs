@@ -73,19 +73,11 @@ namespace Tests
 		[Fact]
 		public void AWebPageOpensAfterTheDeviceChangesItsCultureAndKeepsTheCacheTillTheStoredExpiry()
 		{
-			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("en-US");
-			try
-			{
-				Load("ParentsArea");
-				Run("tap more_info_btn", "wait 1.5");
-				CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
-				Run("tap terms_btn", "wait 1");
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			Load("ParentsArea");
+			Run("tap more_info_btn", "wait 1.5");
+			CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
+			Run("tap terms_btn", "wait 1");
 			string url = "file:///android_asset/" + Config("config/links/link", "moreinfo_terms_offline") + "?pl=1&loc=en";
 			Assert.Contains("[UniWebView] Load " + url + " succeeded", Output.ToString());
 			Assert.Equal(1, Output.ToString().Split("CacheClearCheck() Expired!").Length - 1);

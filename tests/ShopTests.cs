@@ -73,22 +73,14 @@ namespace Tests
 		[Fact]
 		public void TheShopStartsWholeAfterTheDeviceChangesItsCultureAndKeepsItsImagesTillTheStoredExpiry()
 		{
-			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("en-US");
-			try
-			{
-				Load("ShopScene_Menu");
-				// a later run, with no profile chosen yet
-				SB_UserProfileManager.instance.CurrentProfile = null;
-				CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
-				Load("ShopScene_Menu");
-				Engine.Tap(Tile("Space pack").gameObject);
-				Run("wait 1");
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			Load("ShopScene_Menu");
+			// a later run, with no profile chosen yet
+			SB_UserProfileManager.instance.CurrentProfile = null;
+			CultureInfo.CurrentCulture = new CultureInfo("nb-NO");
+			Load("ShopScene_Menu");
+			Engine.Tap(Tile("Space pack").gameObject);
+			Run("wait 1");
 			Assert.Equal("true", SB_UserProfileManager.instance.GetProfileVO(0).installedIAPPacks.GetValue("pack2"));
 			Assert.Equal(1, Output.ToString().Split("CheckCachedShopImages() Setting new expiry date").Length - 1);
 		}

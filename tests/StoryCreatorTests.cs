@@ -327,18 +327,10 @@ namespace Tests
 		public void OnADeviceThatWritesADecimalCommaAnItemsPlaceIsReadAndSavedWithADecimalPoint()
 		{
 			string id = SaveStory(Page(0, "Page0", Sprite("Cell0", "Prop", "props/prop_key.png", 12.5f, 0)));
-			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-			try
-			{
-				OpenPage(id, 0);
-				Assert.Equal(12.5f, Cell(0).transform.Find("Sprite").GetComponent<CALVOZOCanvasSprite>().Position.x);
-				Run("tap back_btn", "wait 2");
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			OpenPage(id, 0);
+			Assert.Equal(12.5f, Cell(0).transform.Find("Sprite").GetComponent<CALVOZOCanvasSprite>().Position.x);
+			Run("tap back_btn", "wait 2");
 			Assert.Equal("12.5", SavedStory(id).SelectSingleNode("story/page/cell/sprite/position/@x").Value);
 		}
 
@@ -414,15 +406,10 @@ namespace Tests
 		[Fact]
 		public void ASpritesRecordKeepsItsEightFieldsWhereDecimalsTakeAComma()
 		{
-			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-			try
-			{
-				CALVOZOCanvasSprite sprite = CALVOZOSpriteMaker.CreateCanvasSprite(new GameObject("Cell"), "Sprite");
-				sprite.Scale = new Vector2(1.5f, 1.5f);
-				Assert.Equal(8, sprite.ToString().Split(',').Length);
-			}
-			finally { CultureInfo.CurrentCulture = culture; }
+			CALVOZOCanvasSprite sprite = CALVOZOSpriteMaker.CreateCanvasSprite(new GameObject("Cell"), "Sprite");
+			sprite.Scale = new Vector2(1.5f, 1.5f);
+			Assert.Equal(8, sprite.ToString().Split(',').Length);
 		}
 
 		[Fact]

@@ -258,17 +258,9 @@ namespace Tests
 		public void TheOlderReaderReadsPlacesWithADecimalPointOnADeviceThatWritesADecimalComma()
 		{
 			string id = SaveComic("Page0:Cell0,Prop,props/prop_key.png,12.5,1.5");
-			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-			try
-			{
-				OpenInOlderReader(id);
-				Engine.Run(1f);
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+			OpenInOlderReader(id);
+			Engine.Run(1f);
 			CALVOZOCanvasSprite prop = Assert.Single(SpritesIn(Page(0).Find("Cell0")));
 			Assert.Equal(12.5f, prop.Position.x);
 			Assert.Equal(1.5f, prop.Scale.x);
