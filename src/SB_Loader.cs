@@ -45,7 +45,7 @@ public class SB_Loader:MonoBehaviour
     }
     public void AnimatedWait(int num)
     {
-        string rstr = SB_Utils.GetNodeValueFromConfigXML("config/copy/loading/text","wait_nodots","id");
+        string message = SB_Utils.GetNodeValueFromConfigXML("config/copy/loading/text","wait_nodots","id");
         // Cycles 0 to 3 dots; the rest is padded with spaces so the text stays four characters
         // long, e.g. num 6 gives "..  ".
         num %= 4;
@@ -53,21 +53,21 @@ public class SB_Loader:MonoBehaviour
         {
             if(i < num)
             {
-                rstr += ".";
+                message += ".";
             }
             else
             {
-                rstr += " ";
+                message += " ";
             }
         }
-        SetText(rstr);
+        SetText(message);
     }
-    public void AnimatedPercentWait(float num)
+    public void AnimatedPercentWait(float progress)
     {
         // Truncates rather than rounds, so 0.999 shows 99% and only a full 1.0 shows 100%.
-        int i = (int)(num * 100f);
-        string rstr = SB_Utils.GetNodeValueFromConfigXML("config/copy/loading/text","loaded","id") + " " + i + "%";
-        SetText(rstr);
+        int percent = (int)(progress * 100f);
+        string message = SB_Utils.GetNodeValueFromConfigXML("config/copy/loading/text","loaded","id") + " " + percent + "%";
+        SetText(message);
     }
 	// Update is called once per frame
 	void Update ()
