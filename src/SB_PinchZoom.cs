@@ -154,10 +154,10 @@ public class SB_PinchZoom : MonoBehaviour
 			// Both axes take the magnitude of x. The sign is put back by the mirror checks below.
 			if(MaintainAspectRatio)
             {
-                float smallie = Math.Abs(targetScale.x);
+                float magnitude = Math.Abs(targetScale.x);
 
-                targetScale.x = smallie;
-                targetScale.y = smallie;
+                targetScale.x = magnitude;
+                targetScale.y = magnitude;
 			}
 
             // Keeps a mirrored (negative) axis mirrored. The ratio is positive for any nonzero
@@ -230,15 +230,15 @@ public class SB_PinchZoom : MonoBehaviour
     /// <summary>
     /// Check for inside Sprites Bounds
     /// </summary>
-    /// <param name="pos">Position.</param>
-    private bool InsideBounds(Touch pos)
+    /// <param name="touch">Touch.</param>
+    private bool InsideBounds(Touch touch)
     {
 		if(Target == null)
         {
 			return false;
 		}
 
-		var worldPos = (Vector2)Camera.main.ScreenToWorldPoint(pos.position);
+		var worldPos = (Vector2)Camera.main.ScreenToWorldPoint(touch.position);
 
 		var sprite = Target.gameObject.GetComponent<CALVOZOCanvasSprite>();
 		if(sprite != null) return sprite.PixelHitTestPoint(worldPos);
