@@ -35,16 +35,16 @@ public class SB_AlertPopup : SB_BasePopup
 		
 		base.Start();
 		
-		SB_AlertPopupVO _vo = (SB_AlertPopupVO)vo;
+		SB_AlertPopupVO alertVO = (SB_AlertPopupVO)vo;
 		
 		_okBtn.gameObject.SetActive(true);
-		_cancelBtn.gameObject.SetActive(_vo.ShowCancelBtn);
+		_cancelBtn.gameObject.SetActive(alertVO.ShowCancelBtn);
 		
 		_okBtn.transform.localPosition = _okPos;
 		_cancelBtn.transform.localPosition = _cancelPos;
 		
 		// With cancel hidden, OK is centred on X at 0 and keeps its Y and Z.
-		if(!_vo.ShowCancelBtn)
+		if(!alertVO.ShowCancelBtn)
 		{
 			_okBtn.transform.localPosition = new Vector3(0, _okPos.y, _okPos.z);
 		}
