@@ -106,8 +106,8 @@ namespace ValnoNor.History
 		public string GetPreviousItem (bool pop = false)
 		{
 			if (Length > 1) {
-				int lastItem = _history.Count - 2;
-				string item = (string)_history [lastItem];
+				int previousIndex = _history.Count - 2;
+				string item = (string)_history [previousIndex];
 				if (pop) {			
 					_history.RemoveAt (_history.Count - 1);
 					_history.RemoveAt (_history.Count - 1);
