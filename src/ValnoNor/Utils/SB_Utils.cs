@@ -102,7 +102,7 @@ namespace ValnoNor.Utils
 			return (float)(System.Math.Atan2(deltaY, deltaX) * 180.0/System.Math.PI);
 		}
 
-		public static float GetDegrees( Vector2 start, Vector2 end )
+		public static float GetRadians( Vector2 start, Vector2 end )
 		{
 			float deltaX = end.x - start.x;
 			float deltaY = end.y - start.y;
