@@ -39,8 +39,7 @@ public class SB_Loader:MonoBehaviour
         }
         else if(transform.Find("text") && transform.Find("text").GetComponent<Text>() != null)
         {
-            Text txt = transform.Find("text").GetComponent<Text>();
-            txt.text = _msg;
+            transform.Find("text").GetComponent<Text>().text = _msg;
         }
     }
     public void AnimatedWait(int num)
@@ -66,8 +65,7 @@ public class SB_Loader:MonoBehaviour
     {
         // Truncates rather than rounds, so 0.999 shows 99% and only a full 1.0 shows 100%.
         int percent = (int)(progress * 100f);
-        string message = SB_Utils.GetNodeValueFromConfigXML("config/copy/loading/text","loaded","id") + " " + percent + "%";
-        SetText(message);
+        SetText(SB_Utils.GetNodeValueFromConfigXML("config/copy/loading/text","loaded","id") + " " + percent + "%");
     }
 	// Update is called once per frame
 	void Update ()

@@ -47,7 +47,6 @@ public class VersionInfoVO
 
 	public override string ToString()
 	{
-		string str = "CurrentVersion: "+CurrentVersion+", LatestVersion: "+LatestVersion+", Date: "+Date+", Message: "+Message;
-		return str;
+		return "CurrentVersion: "+CurrentVersion+", LatestVersion: "+LatestVersion+", Date: "+Date+", Message: "+Message;
 	}
 }
