@@ -78,7 +78,7 @@ namespace ValnoNor.Popups
 			}
 
 			GameObject prefab = (GameObject)Resources.Load(popupVO.prefabName, typeof(GameObject));
-			GameObject popupObject = (GameObject)GameObject.Instantiate(prefab);
+			GameObject popupObject = GameObject.Instantiate(prefab);
 
 			if (_popupHolder != null) popupObject.transform.SetParent(_popupHolder, false);
 

@@ -88,8 +88,8 @@ namespace ValnoNor.Utils
 			//Return the rectangle in screen space
 			return new Rect((float)(objScreenPos.x - (objWidth * 0.5)), 
                             (float)(objScreenPos.y - (objHeight * 0.5)), 
-                            (float)objWidth, 
-                            (float)objHeight);
+                            objWidth, 
+                            objHeight);
 		}
 	}
 }
