@@ -1,4 +1,4 @@
-// What the scene and prefab files would hold, as far as a job's code counts or probes it (DESIGN.md: Skeletons).
+// What the scene and prefab files would hold, as far as the app's code counts or probes it.
 using System;
 using System.Globalization;
 using UnityEngine;
