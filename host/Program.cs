@@ -89,31 +89,31 @@ namespace Host
 		/// <summary>Runs one command; false on quit.</summary>
 		public static bool Execute(string line)
 		{
-			string[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (a.Length == 0 || a[0].StartsWith("#")) return true;
-			switch (a[0])
+			string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) return true;
+			switch (words[0])
 			{
 				case "wait":
-					Engine.Run(F(a[1]));
+					Engine.Run(Number(words[1]));
 					break;
 				case "tap":
-					GameObject target = Lookup(a[1]);
-					if (target == null) Console.Out.WriteLine("no object at " + a[1]);
-					else if (!Engine.Tap(target)) Console.Out.WriteLine("hidden object at " + a[1]);
+					GameObject target = Lookup(words[1]);
+					if (target == null) Console.Out.WriteLine("no object at " + words[1]);
+					else if (!Engine.Tap(target)) Console.Out.WriteLine("hidden object at " + words[1]);
 					break;
 				case "click":
-					Press(F(a[1]), F(a[2]), F(a[1]), F(a[2]));
+					Press(Number(words[1]), Number(words[2]), Number(words[1]), Number(words[2]));
 					break;
 				case "drag":
-					Press(F(a[1]), F(a[2]), F(a[3]), F(a[4]));
+					Press(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]));
 					break;
 				case "scene":
-					Engine.LoadLevel(a[1]);
+					Engine.LoadLevel(words[1]);
 					break;
 				case "event":
-					GameObject receiver = Lookup(a[1]);
-					if (receiver == null) Console.Out.WriteLine("no object at " + a[1]);
-					else receiver.SendMessage(a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : null);
+					GameObject receiver = Lookup(words[1]);
+					if (receiver == null) Console.Out.WriteLine("no object at " + words[1]);
+					else receiver.SendMessage(words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
 					Engine.Step();
 					break;
 				case "show":
@@ -122,13 +122,13 @@ namespace Host
 				case "quit":
 					return false;
 				default:
-					Console.Out.WriteLine("unknown command " + a[0]);
+					Console.Out.WriteLine("unknown command " + words[0]);
 					break;
 			}
 			return true;
 		}
 
-		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+		static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 		static void Press(float x1, float y1, float x2, float y2)
 		{
