@@ -225,15 +225,15 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			int pageNum;
 			string layoutType;
 			string resourceItemPath;
-			GameObject o1;
-			GameObject o2;
-			StoryPageData pd;
+			GameObject layoutPrefab;
+			GameObject layoutObj;
+			StoryPageData storyPageData;
 			Transform dwLogoTrans;
 			Transform gradientTrans;
 
 			XmlNodeList pages = _storyXML.SelectNodes("story/page");
 
-			int aC = 0;
+			int storyPageCount = 0;
 			foreach (XmlElement pageXMLItem in pages)
 			{
 				pageNum = Int32.Parse(pageXMLItem.GetAttribute("number"));
@@ -242,23 +242,23 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 				warn("pageXMLItem found! pageNum: "+pageNum+", layoutType: "+layoutType);
 
 				resourceItemPath = "Prefabs/StoryPageLayouts/" + layoutType;
-				o1 = (GameObject) Resources.Load(resourceItemPath, typeof(GameObject));
-				o2 = (GameObject) Instantiate(o1);
-				o2.transform.SetParent(storyPagesHolder);
+				layoutPrefab = (GameObject) Resources.Load(resourceItemPath, typeof(GameObject));
+				layoutObj = (GameObject) Instantiate(layoutPrefab);
+				layoutObj.transform.SetParent(storyPagesHolder);
 
-				storyPageObject = o2.GetComponent<StoryPage>();
+				storyPageObject = layoutObj.GetComponent<StoryPage>();
 				// PageNumber is the position in the document, counted from 0, not the XML "number"
 				// attribute, which is kept only in the page data.
-				storyPageObject.PageNumber = aC;
+				storyPageObject.PageNumber = storyPageCount;
 				_storyPages.Add(storyPageObject);
 
-				pd = new StoryPageData();
-				pd.PageNum = pageNum;
-				pd.PageLayoutType = layoutType;
-				pd.PageXML = pageXMLItem; 
+				storyPageData = new StoryPageData();
+				storyPageData.PageNum = pageNum;
+				storyPageData.PageLayoutType = layoutType;
+				storyPageData.PageXML = pageXMLItem; 
 
-				_storyPagesData.Add(pd);
-				storyPageObject.SetStoryData(pd);
+				_storyPagesData.Add(storyPageData);
+				storyPageObject.SetStoryData(storyPageData);
 
 				// On Page0 layouts the logo and gradient stay only on the first page. On any later
 				// page they are destroyed.
@@ -280,7 +280,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					}
 				}
 
-				aC++;
+				storyPageCount++;
 			}
 
 			_swipeIdleCount = _swipeMaxIdle;
@@ -1000,8 +1000,8 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					// The chapter number is the text after the first "_" of the ID, and the shop
 					// SKU is the next number. For example, "/story_3" gives 3 and "pack4". An ID
 					// without a numeric suffix makes Int32.Parse throw.
-					int val = storyID.IndexOf("_");
-					int currentChapterNum = Int32.Parse(storyID.Substring(val+1));
+					int underscoreIndex = storyID.IndexOf("_");
+					int currentChapterNum = Int32.Parse(storyID.Substring(underscoreIndex+1));
 					error("currentChapterNum: "+currentChapterNum);
 
 					string nextStoryId = StoryManager.instance.GetNextStoryID(storyID.Replace("/",string.Empty));
@@ -1092,11 +1092,11 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			PopupIsOpen(false);
 		}
 
-		private void PopupIsOpen( bool val )
+		private void PopupIsOpen( bool isOpen )
 		{
-			ButtonsEnabled(!val);
+			ButtonsEnabled(!isOpen);
 			if (_uiControls != null)
-				_uiControls.ButtonsEnabled(!val);
+				_uiControls.ButtonsEnabled(!isOpen);
 		}
 
 		/// <summary>
@@ -1118,8 +1118,8 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 				// Page objects are destroyed with the scene, and the list entries are cleared.
 				for (int i = 0; i < _storyPages.Count; i++)
 				{
-					StoryPage s = (StoryPage) _storyPages[i];
-					Destroy (s.gameObject);
+					StoryPage page = (StoryPage) _storyPages[i];
+					Destroy (page.gameObject);
 					_storyPages[i] = null;
 				}
 				_storyPages.Clear();
