@@ -32,7 +32,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		override protected void Start()
 		{
 			_gameHelpPopupVO = new SB_PopupVO(
-				4,
+				SB_Popup.HELP,
 				"Games/Common/GenericSwipe_GameHelp_Prefab" ) ;
 			
 			base.Start();

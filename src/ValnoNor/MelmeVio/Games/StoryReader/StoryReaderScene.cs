@@ -99,7 +99,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			
 			base.Start();
 
-			_gameHelpPopupVO = new ValnoNor.Popups.SB_PopupVO(4,"Games/StoryReader/StoryReader_GameHelp_Prefab",string.Empty,string.Empty,null);
+			_gameHelpPopupVO = new ValnoNor.Popups.SB_PopupVO(SB_Popup.HELP,"Games/StoryReader/StoryReader_GameHelp_Prefab",string.Empty,string.Empty,null);
 
 			_swipeAnim = transform.Find("SwipeAnim").GetComponent<tk2dSpriteAnimator>();
 			_btnNextCell = transform.Find("btn_next_cell").gameObject;
@@ -905,7 +905,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 		protected virtual void OnParentsButton()
 		{
-			ShowPopup(0);
+			ShowPopup(SB_Popups.PopupID.STORY_READER_PARENTS);
 		}
 
 		public string ToXML()
@@ -974,7 +974,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 			// 0 is COMPLETE_POPUP_STATE_READ_AGAIN, the default unless preview or a next chapter
 			// option overrides it.
-			_completePopupState = 0;
+			_completePopupState = COMPLETE_POPUP_STATE_READ_AGAIN;
 			string completePopupText =  SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text","read_again","id");
 			if (!IsUserStory())
 			{
