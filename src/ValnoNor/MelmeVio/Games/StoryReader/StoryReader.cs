@@ -386,11 +386,10 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					if (fullName.IndexOf (file) > -1) {
 						warn ("\t\tFOUND MONSTER CREATION PNG!!! pngFile.FullName: " + pngFile.FullName);
 						
-						string filePath = file;
 						MelmeVioPackAsset packAsset 		= new MelmeVioPackAsset ();
 						packAsset.id 					= monsterID;
 						packAsset.type 					= MelmeVioAssetType.MonsterMakerCreations;
-						packAsset.assetName 			= filePath;
+						packAsset.assetName 			= file;
 						AddSprite(packAsset);
 						
 						break;
@@ -773,7 +772,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		 * 
 		------------------------------------------------------ */
 		protected virtual void OnParentsButton() {
-			ShowPopup(StoryReaderBase.SB_Popups.PopupID.STORY_READER_PARENTS, (SB_PopupVO)null);
+			ShowPopup(StoryReaderBase.SB_Popups.PopupID.STORY_READER_PARENTS, null);
 		}
 
 		//////////////////////////////

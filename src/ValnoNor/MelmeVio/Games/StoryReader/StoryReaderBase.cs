@@ -16,7 +16,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		
 		protected override void Start() {
 			// _gameXML is set before base.Start so the base set-up already has this game's config.
-			_gameXML 				= SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", ((int)GameConfig.GAME_ID).ToString());
+			_gameXML 				= SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
 
 			base.Start();
 
