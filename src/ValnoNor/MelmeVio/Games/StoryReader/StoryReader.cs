@@ -432,7 +432,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			 *	<scale x="1.4" y="1.4" z="1.4"/>
 			 *	<rotation x="0" y="0" z="-15.5"/>
 			 * ------------------------------------------------------------------------ */
-			CALVOZOCanvasSprite monsterFeaturePart 			= AddAssetToCell(packAsset, cellId);
+			CALVOZOCanvasSprite assetSprite 				= AddAssetToCell(packAsset, cellId);
 
 			string type 									= _currentCellItemXML.SelectSingleNode("type").InnerText;
 			string file 									= _currentCellItemXML.SelectSingleNode("asset").Attributes.GetNamedItem("file").Value;
@@ -462,17 +462,17 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			warn ("SPRITE DETAILS: " + debugInfo);
 			warn ("-------------------------");
 
-			monsterFeaturePart.Width 						= size_width;
-			monsterFeaturePart.Height 						= size_height;
+			assetSprite.Width 								= size_width;
+			assetSprite.Height 								= size_height;
 
-			monsterFeaturePart.Position 					= new Vector2 (pos_x, pos_y);
-			monsterFeaturePart.Rotation 					= rot_z;
-			monsterFeaturePart.Scale 						= new Vector2 (scale_x, scale_y);
+			assetSprite.Position 							= new Vector2 (pos_x, pos_y);
+			assetSprite.Rotation 							= rot_z;
+			assetSprite.Scale 								= new Vector2 (scale_x, scale_y);
 
 			// Sound effects still get a sprite in the cell, hidden here, which the cell can find
 			// later to play the sound.
 			if (packAsset.type == MelmeVioAssetType.SoundEffect) {
-				monsterFeaturePart.gameObject.SetActive (false);
+				assetSprite.gameObject.SetActive (false);
 			}
 			
 		}

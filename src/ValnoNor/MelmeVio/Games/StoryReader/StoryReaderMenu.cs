@@ -88,17 +88,17 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 				ArrayList coverImages 						= StoryManager.instance.GetStoryImages(folderName, ".jpg");
 				if (coverImages.Count > 0) {
 					// grab first image
-					FileInfo coverPNG 						= (FileInfo)coverImages[0];
+					FileInfo coverImage 					= (FileInfo)coverImages[0];
 					
-					warn ("coverPNG.Name: " + coverPNG.Name + ", fullName: " + coverPNG.FullName);
+					warn ("coverPNG.Name: " + coverImage.Name + ", fullName: " + coverImage.FullName);
 					
-					string assetToLoadPath 					= "file:///" + coverPNG.FullName;
+					string assetToLoadPath 					= "file:///" + coverImage.FullName;
 					
 					// coverimage is okay to use full sprite instead of canvas sprite as we dont need to create layers for it.
-					ValnoNor.CALVOZO.CALVOZOScaledSprite canvasSprite = ValnoNor.CALVOZO.CALVOZOSpriteMaker.CreateScaledSprite(this.gameObject, "Asset", OnSpriteLoaded);
-					canvasSprite.LoadImage(assetToLoadPath);
+					ValnoNor.CALVOZO.CALVOZOScaledSprite coverSprite = ValnoNor.CALVOZO.CALVOZOSpriteMaker.CreateScaledSprite(this.gameObject, "Asset", OnSpriteLoaded);
+					coverSprite.LoadImage(assetToLoadPath);
 					
-					GameObject spriteRef 					= canvasSprite.gameObject;
+					GameObject spriteRef 					= coverSprite.gameObject;
 					
 					SB_CarouselDataItem assetData 			= spriteRef.AddComponent<SB_CarouselDataItem>();
 					assetData.data 							= StoryManager.instance.GetStoryID(folderName);
