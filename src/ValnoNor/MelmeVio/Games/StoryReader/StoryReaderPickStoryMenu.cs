@@ -189,20 +189,20 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		private void HandleMenuPageSetChanged(int pageSet)
 		{
 			
-			string str = String.Empty;
+			string titleText = String.Empty;
 			
 			if (pageSet == PAGESET_PREMADE_COMICS){
 				LogSceneEvent("MenuPage_PremadeComics");
-				str = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_premade_comics", "id");
+				titleText = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_premade_comics", "id");
 			}
 			else if (pageSet == PAGESET_MY_COMICS){
 				LogSceneEvent("MenuPage_MyComics");
-				str = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_my_comics", "id");
+				titleText = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_my_comics", "id");
 			}
 			
 			Text myLabel = transform.Find("title/label").GetComponent<Text>();
 			
-			myLabel.text = SB_Utils.SanitizeString(str);
+			myLabel.text = SB_Utils.SanitizeString(titleText);
 		}
 		
 		private void AddListeners()

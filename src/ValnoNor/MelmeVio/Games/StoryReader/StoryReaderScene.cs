@@ -500,12 +500,12 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 				UpdateIdle();
 
-				bool dontUpdateIdle = false;
+				bool skipUserInput = false;
 				// While the cell index is negative, swipes are ignored and only the initial pause
 				// runs. When it passes zero, OnNextCell advances to cell 0.
 				if (_currentStoryCellIndex < 0)
 				{
-					dontUpdateIdle = true;
+					skipUserInput = true;
 					_initialZoomPause -= Time.deltaTime;
 					if (_initialZoomPause < 0)
 					{
@@ -513,7 +513,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					}
 				}
 
-				if (!dontUpdateIdle)
+				if (!skipUserInput)
 					CheckForUserInput();
 				break;
 
