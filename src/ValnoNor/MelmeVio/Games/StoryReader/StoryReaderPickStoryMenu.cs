@@ -32,7 +32,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		override protected void Start()
 		{
 			_gameHelpPopupVO = new SB_PopupVO(
-				4,
+				SB_Popup.HELP,
 				"Games/Common/GenericSwipe_GameHelp_Prefab" ) ;
 			
 			base.Start();
@@ -189,20 +189,20 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 		private void HandleMenuPageSetChanged(int pageSet)
 		{
 			
-			string str = String.Empty;
+			string titleText = String.Empty;
 			
 			if (pageSet == PAGESET_PREMADE_COMICS){
 				LogSceneEvent("MenuPage_PremadeComics");
-				str = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_premade_comics", "id");
+				titleText = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_premade_comics", "id");
 			}
 			else if (pageSet == PAGESET_MY_COMICS){
 				LogSceneEvent("MenuPage_MyComics");
-				str = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_my_comics", "id");
+				titleText = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text", "title_my_comics", "id");
 			}
 			
 			Text myLabel = transform.Find("title/label").GetComponent<Text>();
 			
-			myLabel.text = SB_Utils.SanitizeString(str);
+			myLabel.text = SB_Utils.SanitizeString(titleText);
 		}
 		
 		private void AddListeners()

@@ -99,7 +99,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			
 			base.Start();
 
-			_gameHelpPopupVO = new ValnoNor.Popups.SB_PopupVO(4,"Games/StoryReader/StoryReader_GameHelp_Prefab",string.Empty,string.Empty,null);
+			_gameHelpPopupVO = new ValnoNor.Popups.SB_PopupVO(SB_Popup.HELP,"Games/StoryReader/StoryReader_GameHelp_Prefab",string.Empty,string.Empty,null);
 
 			_swipeAnim = transform.Find("SwipeAnim").GetComponent<tk2dSpriteAnimator>();
 			_btnNextCell = transform.Find("btn_next_cell").gameObject;
@@ -225,15 +225,15 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			int pageNum;
 			string layoutType;
 			string resourceItemPath;
-			GameObject o1;
-			GameObject o2;
-			StoryPageData pd;
+			GameObject layoutPrefab;
+			GameObject layoutObj;
+			StoryPageData storyPageData;
 			Transform dwLogoTrans;
 			Transform gradientTrans;
 
 			XmlNodeList pages = _storyXML.SelectNodes("story/page");
 
-			int aC = 0;
+			int storyPageCount = 0;
 			foreach (XmlElement pageXMLItem in pages)
 			{
 				pageNum = Int32.Parse(pageXMLItem.GetAttribute("number"));
@@ -242,23 +242,23 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 				warn("pageXMLItem found! pageNum: "+pageNum+", layoutType: "+layoutType);
 
 				resourceItemPath = "Prefabs/StoryPageLayouts/" + layoutType;
-				o1 = (GameObject) Resources.Load(resourceItemPath, typeof(GameObject));
-				o2 = (GameObject) Instantiate(o1);
-				o2.transform.SetParent(storyPagesHolder);
+				layoutPrefab = (GameObject) Resources.Load(resourceItemPath, typeof(GameObject));
+				layoutObj = (GameObject) Instantiate(layoutPrefab);
+				layoutObj.transform.SetParent(storyPagesHolder);
 
-				storyPageObject = o2.GetComponent<StoryPage>();
+				storyPageObject = layoutObj.GetComponent<StoryPage>();
 				// PageNumber is the position in the document, counted from 0, not the XML "number"
 				// attribute, which is kept only in the page data.
-				storyPageObject.PageNumber = aC;
+				storyPageObject.PageNumber = storyPageCount;
 				_storyPages.Add(storyPageObject);
 
-				pd = new StoryPageData();
-				pd.PageNum = pageNum;
-				pd.PageLayoutType = layoutType;
-				pd.PageXML = pageXMLItem; 
+				storyPageData = new StoryPageData();
+				storyPageData.PageNum = pageNum;
+				storyPageData.PageLayoutType = layoutType;
+				storyPageData.PageXML = pageXMLItem; 
 
-				_storyPagesData.Add(pd);
-				storyPageObject.SetStoryData(pd);
+				_storyPagesData.Add(storyPageData);
+				storyPageObject.SetStoryData(storyPageData);
 
 				// On Page0 layouts the logo and gradient stay only on the first page. On any later
 				// page they are destroyed.
@@ -280,7 +280,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					}
 				}
 
-				aC++;
+				storyPageCount++;
 			}
 
 			_swipeIdleCount = _swipeMaxIdle;
@@ -500,12 +500,12 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 				UpdateIdle();
 
-				bool dontUpdateIdle = false;
+				bool skipUserInput = false;
 				// While the cell index is negative, swipes are ignored and only the initial pause
 				// runs. When it passes zero, OnNextCell advances to cell 0.
 				if (_currentStoryCellIndex < 0)
 				{
-					dontUpdateIdle = true;
+					skipUserInput = true;
 					_initialZoomPause -= Time.deltaTime;
 					if (_initialZoomPause < 0)
 					{
@@ -513,7 +513,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					}
 				}
 
-				if (!dontUpdateIdle)
+				if (!skipUserInput)
 					CheckForUserInput();
 				break;
 
@@ -905,7 +905,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 		protected virtual void OnParentsButton()
 		{
-			ShowPopup(0);
+			ShowPopup(SB_Popups.PopupID.STORY_READER_PARENTS);
 		}
 
 		public string ToXML()
@@ -974,7 +974,7 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 
 			// 0 is COMPLETE_POPUP_STATE_READ_AGAIN, the default unless preview or a next chapter
 			// option overrides it.
-			_completePopupState = 0;
+			_completePopupState = COMPLETE_POPUP_STATE_READ_AGAIN;
 			string completePopupText =  SB_Utils.GetNodeValueFromConfigXML("config/copy/story_reader/text","read_again","id");
 			if (!IsUserStory())
 			{
@@ -1000,8 +1000,8 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 					// The chapter number is the text after the first "_" of the ID, and the shop
 					// SKU is the next number. For example, "/story_3" gives 3 and "pack4". An ID
 					// without a numeric suffix makes Int32.Parse throw.
-					int val = storyID.IndexOf("_");
-					int currentChapterNum = Int32.Parse(storyID.Substring(val+1));
+					int underscoreIndex = storyID.IndexOf("_");
+					int currentChapterNum = Int32.Parse(storyID.Substring(underscoreIndex+1));
 					error("currentChapterNum: "+currentChapterNum);
 
 					string nextStoryId = StoryManager.instance.GetNextStoryID(storyID.Replace("/",string.Empty));
@@ -1092,11 +1092,11 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 			PopupIsOpen(false);
 		}
 
-		private void PopupIsOpen( bool val )
+		private void PopupIsOpen( bool isOpen )
 		{
-			ButtonsEnabled(!val);
+			ButtonsEnabled(!isOpen);
 			if (_uiControls != null)
-				_uiControls.ButtonsEnabled(!val);
+				_uiControls.ButtonsEnabled(!isOpen);
 		}
 
 		/// <summary>
@@ -1118,8 +1118,8 @@ namespace ValnoNor.MelmeVio.Games.StoryReader
 				// Page objects are destroyed with the scene, and the list entries are cleared.
 				for (int i = 0; i < _storyPages.Count; i++)
 				{
-					StoryPage s = (StoryPage) _storyPages[i];
-					Destroy (s.gameObject);
+					StoryPage page = (StoryPage) _storyPages[i];
+					Destroy (page.gameObject);
 					_storyPages[i] = null;
 				}
 				_storyPages.Clear();
