@@ -327,21 +327,21 @@ public class DrawingScene : SB_GameScene {
 		Texture2D fl_tex = new Texture2D(_tex.width, _tex.height);
 		// lines tex
 		Texture2D _line_tex = _lines.Texture;
-		Color _c;
-		Color _c2;
+		Color _fillCol;
+		Color _lineCol;
 		// Flattens the lines over the fill with "over" blending: a line alpha of 0.25 gives 75%
 		// fill plus 25% line colour. Assumes the lines texture is at least as large as the fill.
 		for (int x = 0; x < _tex.width; x++) {
 			for (int y = 0; y < _tex.height; y++) {
-				_c = _tex.GetPixel(x,y);
-				_c2 = _line_tex.GetPixel(x,y);
+				_fillCol = _tex.GetPixel(x,y);
+				_lineCol = _line_tex.GetPixel(x,y);
 				// Fully opaque line pixels are copied unchanged.
-				if(_c2.a < 1) {
-					float _oa = 1-_c2.a;
-					Color _c3 = new Color(_oa * _c.r + _c2.a * _c2.r, _oa * _c.g + _c2.a * _c2.g, _oa * _c.b + _c2.a * _c2.b, _oa * _c.a + _c2.a);
-					fl_tex.SetPixel(x,y,_c3);
+				if(_lineCol.a < 1) {
+					float _oa = 1-_lineCol.a;
+					Color _flatCol = new Color(_oa * _fillCol.r + _lineCol.a * _lineCol.r, _oa * _fillCol.g + _lineCol.a * _lineCol.g, _oa * _fillCol.b + _lineCol.a * _lineCol.b, _oa * _fillCol.a + _lineCol.a);
+					fl_tex.SetPixel(x,y,_flatCol);
 				} else {
-					fl_tex.SetPixel(x,y,_c2);
+					fl_tex.SetPixel(x,y,_lineCol);
 				}
 			}
 		}
