@@ -231,11 +231,11 @@ public class DrawingScene : SB_GameScene {
 		}
 	}
 
-	private void ColourSelection(int num) {
+	private void ColourSelection(int index) {
 		((GameObject)_colourHits [_selectedColour]).transform.Find ("Select").gameObject.SetActive (false);
-		_selectedColour = num;
+		_selectedColour = index;
 		((GameObject)_colourHits [_selectedColour]).transform.Find ("Select").gameObject.SetActive (true);
-		_drawingArea.SetColour ((Color) _colours[num]);
+		_drawingArea.SetColour ((Color) _colours[index]);
 		SetToolColours ();
 	}
 
@@ -248,9 +248,9 @@ public class DrawingScene : SB_GameScene {
 		}
 	}
 
-	private void ToolSelection(int num) {
+	private void ToolSelection(int index) {
 		((GameObject)_tools [_selectedTool]).transform.Find ("Select").gameObject.SetActive (false);
-		_selectedTool = num;
+		_selectedTool = index;
 		((GameObject)_tools [_selectedTool]).transform.Find ("Select").gameObject.SetActive (true);	
 		if (lowMem) {
 			_drawingArea.SetTexture (lowTextures [_selectedTool]);
