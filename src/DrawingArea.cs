@@ -332,10 +332,10 @@ public class DrawingArea : MonoBehaviour
 								// Each glitter channel is lowered by how far the texel falls below
 								// white, so a white texel shows the full glitterColour.
 								Color newColc 				= new Color( glitterColour.r - (1-colorb.r), glitterColour.g - (1-colorb.g), glitterColour.b - (1-colorb.b), colorb.a);
-								float th2 					= 1 - newColc.a;
+								float invAlpha 				= 1 - newColc.a;
 								// Blends over the pixel by alpha and leaves the result fully
 								// opaque.
-								Color col 					= new Color( (th2 * colora.r) + (newColc.a * newColc.r), (th2 * colora.g) + (newColc.a * newColc.g), (th2 * colora.b) + (newColc.a * newColc.b), 1);						
+								Color col 					= new Color( (invAlpha * colora.r) + (newColc.a * newColc.r), (invAlpha * colora.g) + (newColc.a * newColc.g), (invAlpha * colora.b) + (newColc.a * newColc.b), 1);						
 								texture.SetPixel(ex+y, ey+x, col);
 							}
 						}
@@ -373,12 +373,12 @@ public class DrawingArea : MonoBehaviour
 									// blends toward the brush colour.
 									if(_erasing)
 									{
-										float th1 					= 1 - colorb.a;
+										float invAlpha 				= 1 - colorb.a;
 										Color wht 					= Color.white;
 								
 										if(colorb.a<1)
 										{
-											Color col 					= new Color( (th1 * colora.r) + (colorb.a * wht.r), (th1 * colora.g) + (colorb.a * wht.g), (th1 * colora.b) + (colorb.a * wht.b), 1);
+											Color col 					= new Color( (invAlpha * colora.r) + (colorb.a * wht.r), (invAlpha * colora.g) + (colorb.a * wht.g), (invAlpha * colora.b) + (colorb.a * wht.b), 1);
 											texture.SetPixel(ex+y, ey+x, col);
 										}
 										else
@@ -390,8 +390,8 @@ public class DrawingArea : MonoBehaviour
 									{
 										if(colorb.a<1)
 										{
-											float th2 					= 1 - colorb.a;
-											Color col 					= new Color( (th2 * colora.r) + (colorb.a * colorb.r), (th2 * colora.g) + (colorb.a * colorb.g), (th2 * colora.b) + (colorb.a * colorb.b), 1);
+											float invAlpha 				= 1 - colorb.a;
+											Color col 					= new Color( (invAlpha * colora.r) + (colorb.a * colorb.r), (invAlpha * colora.g) + (colorb.a * colorb.g), (invAlpha * colora.b) + (colorb.a * colorb.b), 1);
 											texture.SetPixel(ex+y, ey+x, col);
 										}
 										else
