@@ -165,8 +165,8 @@ public class DrawingArea : MonoBehaviour
 			}
 			
 			// Half-size offsets centre the stamp on the touch point. A 32-pixel brush gives -16.
-			txmin					= 0 - tex.width/2;
-			tymin					= 0 - tex.height/2;
+			txmin					= -tex.width/2;
+			tymin					= -tex.height/2;
 			twid					= tex.width;
 			thgt					= tex.height;
 		}

@@ -193,8 +193,8 @@ public class LoadedDrawingArea : MonoBehaviour {
 		}
 		// Offsets centre the brush on the touch point: a 64-wide brush starts 32 pixels to the
 		// left.
-		txmin = 0-tex.width /2;
-		tymin = 0-tex.height /2;
+		txmin = -tex.width /2;
+		tymin = -tex.height /2;
 		twid = tex.width;
 		thgt = tex.height;
 	}
@@ -322,8 +322,8 @@ public class LoadedDrawingArea : MonoBehaviour {
 	private void DoDraw() {
 		while (_drawPoints.Count > 0) {
 			Vector3 drpt = (Vector3)_drawPoints[0];
-			int tx = (int)drpt.x + 0;
-			int ty = (int)drpt.y + 0;
+			int tx = (int)drpt.x;
+			int ty = (int)drpt.y;
 			
 			for (int x = 0; x < twid; x++) {
 				for (int y = 0; y < thgt; y++) {

@@ -181,10 +181,10 @@ namespace ValnoNor.CALVOZO
 
             // Order is bottom-left, bottom-right, top-left, top-right, in world space.
             var coords = new ArrayList();
-            coords.Add( transform.TransformPoint( new Vector2( 0 - (Texture.width/2f*pixScale), 0 - (Texture.height/2f*pixScale) ) ) );
-            coords.Add( transform.TransformPoint( new Vector2( 0 + (Texture.width/2f*pixScale), 0 - (Texture.height/2f*pixScale) ) ) );
-            coords.Add( transform.TransformPoint( new Vector2( 0 - (Texture.width/2f*pixScale), 0 + (Texture.height/2f*pixScale) ) ) );
-            coords.Add( transform.TransformPoint( new Vector2( 0 + (Texture.width/2f*pixScale), 0 + (Texture.height/2f*pixScale) ) ) );
+            coords.Add( transform.TransformPoint( new Vector2( -(Texture.width/2f*pixScale), -(Texture.height/2f*pixScale) ) ) );
+            coords.Add( transform.TransformPoint( new Vector2( Texture.width/2f*pixScale, -(Texture.height/2f*pixScale) ) ) );
+            coords.Add( transform.TransformPoint( new Vector2( -(Texture.width/2f*pixScale), Texture.height/2f*pixScale ) ) );
+            coords.Add( transform.TransformPoint( new Vector2( Texture.width/2f*pixScale, Texture.height/2f*pixScale ) ) );
             
             return coords;
         }
