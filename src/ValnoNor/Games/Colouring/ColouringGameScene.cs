@@ -54,8 +54,8 @@ namespace ValnoNor.Games.Colouring
 
 			//Instantiate game data VO
 			//Read in configuration XML node for scene information
-			_gameXML				= SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", "2");
-			_gameHelpPopupVO        = new SB_PopupVO(4, "Games/Colouring/Colouring_GameHelp_Prefab");
+			_gameXML				= SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO        = new SB_PopupVO(SB_PopupVO.TYPE_GAME_HELP, "Games/Colouring/Colouring_GameHelp_Prefab");
 
 			// Tints the background by asset subtype. Other subtypes keep the default colour.
 			if (_filename != string.Empty) {

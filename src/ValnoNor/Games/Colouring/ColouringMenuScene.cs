@@ -32,7 +32,7 @@ namespace ValnoNor.Games.Colouring
 		override protected void Start()
 		{
 			// Looks up this game's config node by its id attribute, here "2".
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", 2.ToString());
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
             _gameHelpPopupVO = new SB_PopupVO( LayoutManager.SB_LookType.HELP, "Games/Common/GenericSwipe_GameHelp_Prefab", String.Empty, String.Empty, null );
 			
 			// A colourPage value from the calling scene reopens the menu on that page; without one
