@@ -50,7 +50,7 @@ namespace ValnoNor.Games.Colouring
 			_uiControls.ShowButtons( new List<string>() { "ui_back_btn", "ui_pause_btn"	} ); 
 			
 			// The menu must be found before the pack request below, because OnBiosLoaded fills it.
-			_menu = transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>() as SwipeMenu;
+			_menu = transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>();
 			
 			MelmeVioPackManager.instance.GetPackAssetList(MelmeVioAssetType.ColouringIn, OnBiosLoaded, string.Empty);
 		}
@@ -128,7 +128,7 @@ namespace ValnoNor.Games.Colouring
 					// Each item is a clone of the SwipeMenu/SwipeMenuItem template, so the
 					// template has to stay in the scene.
 					GameObject go						= (GameObject)GameObject.Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-					MelmeVioSwipeMenuItem itemScript		= (MelmeVioSwipeMenuItem)go.GetComponent<MelmeVioSwipeMenuItem>();
+					MelmeVioSwipeMenuItem itemScript		= go.GetComponent<MelmeVioSwipeMenuItem>();
 					
 					itemScript.SetMelmeVioItem(temp);
 					itemList.Add(itemScript);
