@@ -124,13 +124,13 @@ namespace ValnoNor.Games.Colouring
 				
 				for(int i =0; i< newList.Count; i++)
 				{
-					MelmeVioPackAsset temp					= newList[i] as MelmeVioPackAsset;
+					MelmeVioPackAsset asset					= newList[i] as MelmeVioPackAsset;
 					// Each item is a clone of the SwipeMenu/SwipeMenuItem template, so the
 					// template has to stay in the scene.
 					GameObject go						= (GameObject)GameObject.Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
 					MelmeVioSwipeMenuItem itemScript		= go.GetComponent<MelmeVioSwipeMenuItem>();
 					
-					itemScript.SetMelmeVioItem(temp);
+					itemScript.SetMelmeVioItem(asset);
 					itemList.Add(itemScript);
 				}
 				
