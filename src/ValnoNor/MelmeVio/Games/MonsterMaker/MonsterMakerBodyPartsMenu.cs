@@ -76,19 +76,19 @@ namespace ValnoNor.MelmeVio.Games.MonsterMaker
 		
 		private void MenuItemSelected(SwipeMenuItem item)
 		{
-			MelmeVioSwipeMenuItem page = (MelmeVioSwipeMenuItem)item;
+			MelmeVioSwipeMenuItem menuItem = (MelmeVioSwipeMenuItem)item;
 			// The shop promo item has no asset data, so it has to be checked before assetData is
 			// read.
-			if(page.shopLink)
+			if(menuItem.shopLink)
 			{
 				LogButtonEvent("ShopButton", null, false);
 				ShowShopGating();
 			}
-			else if(!page.assetData.locked)
+			else if(!menuItem.assetData.locked)
 			{
 				Dictionary<string, string> parameters = new Dictionary<string, string>
 				{
-					{ "Item", page.assetData.assetName}
+					{ "Item", menuItem.assetData.assetName}
 				};
 				
 				LogButtonEvent("MonsterPartSelected", parameters, false);
@@ -97,7 +97,7 @@ namespace ValnoNor.MelmeVio.Games.MonsterMaker
 				RemoveListeners();
 				
 				KeyValueObject outroPassInObject = new KeyValueObject();
-				outroPassInObject.SetKeyValue(GameConfig.MONSTER_MAKER_PART, page.assetData);
+				outroPassInObject.SetKeyValue(GameConfig.MONSTER_MAKER_PART, menuItem.assetData);
 				outroPassInObject.SetKeyValue(GameConfig.MONSTER_MAKER_PAGE, _menu.GetCurrentPageNumber());
 				outroPassInObject.SetKeyValue(GameConfig.MONSTER_MAKER_NEW_CREATION, _newMonster);
 				
@@ -173,10 +173,10 @@ namespace ValnoNor.MelmeVio.Games.MonsterMaker
 					if( asset.subtype == type )
 					{
 						GameObject item = (GameObject)Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-						MelmeVioSwipeMenuItem justity = item.GetComponent<MelmeVioSwipeMenuItem>();
-						justity.SetMelmeVioItem(asset);
+						MelmeVioSwipeMenuItem menuItem = item.GetComponent<MelmeVioSwipeMenuItem>();
+						menuItem.SetMelmeVioItem(asset);
 						
-						menu.Add( justity );
+						menu.Add( menuItem );
 					}
 				}
 
