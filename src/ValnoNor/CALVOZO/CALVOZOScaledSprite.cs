@@ -53,7 +53,5 @@ namespace ValnoNor.CALVOZO
             scale.y = _scaler;
             transform.localScale = scale;
         }
-
-        private static Dictionary<string, int> dl;
     }
 }

@@ -19,7 +19,6 @@ namespace ValnoNor.Games.Colouring
     public class ColouringGameScene : DrawingScene
     {
         private MelmeVioPackAsset packAsset = null;
-        private static Dictionary<string, int> dn;
 
         private float _maxIdleReset = 15f;
         private float _minIdleReset = 10f;
