@@ -25,7 +25,7 @@ public class Drawing : MonoBehaviour
 	{
 		GameObject drawAreas = transform.Find("DrawAreas").gameObject;
 		SpriteRenderer rd 			= drawAreas.transform.Find("DrawingArea1/DrawingArea").gameObject.GetComponent<SpriteRenderer>();
-		Texture2D tex					= rd.sprite.texture as Texture2D;
+		Texture2D tex					= rd.sprite.texture;
 		// The profile id prefix keeps each user's drawing apart.
 		SB_TextureLoader.SaveTexture(SB_UserProfileManager.instance.CurrentProfile.profileId+"_"+drawingName, tex);
 	}
@@ -34,7 +34,7 @@ public class Drawing : MonoBehaviour
 	{
 		GameObject drawAreas = transform.Find("DrawAreas").gameObject;
 		SpriteRenderer rd 			= drawAreas.transform.Find("DrawingArea1/DrawingArea").gameObject.GetComponent<SpriteRenderer>();
-		Texture2D tex				= rd.sprite.texture as Texture2D;
+		Texture2D tex				= rd.sprite.texture;
 		string fileToLoad			= SB_ShopUtils.GetLocalAssetDirectoryPath()+"/colourin/"+filename;
 		StartCoroutine(SB_TextureLoader.LoadTexture(fileToLoad,tex));
 	}
@@ -48,7 +48,7 @@ public class Drawing : MonoBehaviour
 	{
 		GameObject drawAreas 		= transform.Find("DrawAreas").gameObject;
 		SpriteRenderer rd 			= drawAreas.transform.Find("DrawingArea1/DrawingArea").gameObject.GetComponent<SpriteRenderer>();
-		Texture2D tex				= rd.sprite.texture as Texture2D;
+		Texture2D tex				= rd.sprite.texture;
 		
 		Texture2D mtexture			= null;
 		yield return StartCoroutine(loadAsset(SB_UserProfileManager.instance.CurrentProfile.profileId+"_"+drawingName, tex, (Texture2D value) => 

@@ -40,7 +40,7 @@ public class DrawingArea : MonoBehaviour
 		void Start()
 		{
 			_back 					= transform.gameObject.GetComponent<SpriteRenderer>();
-			texture					= _back.sprite.texture as Texture2D;
+			texture					= _back.sprite.texture;
 			// Copies the starting pixels, indexed [x, y]. Their alpha decides what resetArea
 			// restores and how far a stamp may reach.
 			originalTex = new Color[texture.width, texture.height];
