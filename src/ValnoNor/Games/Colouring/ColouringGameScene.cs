@@ -19,7 +19,6 @@ namespace ValnoNor.Games.Colouring
     public class ColouringGameScene : DrawingScene
     {
         private MelmeVioPackAsset packAsset = null;
-        private static Dictionary<string, int> dn;
 
         private float _maxIdleReset = 15f;
         private float _minIdleReset = 10f;
@@ -54,8 +53,8 @@ namespace ValnoNor.Games.Colouring
 
 			//Instantiate game data VO
 			//Read in configuration XML node for scene information
-			_gameXML				= SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", "2");
-			_gameHelpPopupVO        = new SB_PopupVO(4, "Games/Colouring/Colouring_GameHelp_Prefab");
+			_gameXML				= SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
+			_gameHelpPopupVO        = new SB_PopupVO(SB_PopupVO.TYPE_GAME_HELP, "Games/Colouring/Colouring_GameHelp_Prefab");
 
 			// Tints the background by asset subtype. Other subtypes keep the default colour.
 			if (_filename != string.Empty) {

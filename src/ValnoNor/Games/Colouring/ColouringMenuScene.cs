@@ -32,7 +32,7 @@ namespace ValnoNor.Games.Colouring
 		override protected void Start()
 		{
 			// Looks up this game's config node by its id attribute, here "2".
-			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", 2.ToString());
+			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
             _gameHelpPopupVO = new SB_PopupVO( LayoutManager.SB_LookType.HELP, "Games/Common/GenericSwipe_GameHelp_Prefab", String.Empty, String.Empty, null );
 			
 			// A colourPage value from the calling scene reopens the menu on that page; without one
@@ -50,7 +50,7 @@ namespace ValnoNor.Games.Colouring
 			_uiControls.ShowButtons( new List<string>() { "ui_back_btn", "ui_pause_btn"	} ); 
 			
 			// The menu must be found before the pack request below, because OnBiosLoaded fills it.
-			_menu = transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>() as SwipeMenu;
+			_menu = transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>();
 			
 			MelmeVioPackManager.instance.GetPackAssetList(MelmeVioAssetType.ColouringIn, OnBiosLoaded, string.Empty);
 		}
@@ -124,13 +124,13 @@ namespace ValnoNor.Games.Colouring
 				
 				for(int i =0; i< newList.Count; i++)
 				{
-					MelmeVioPackAsset temp					= newList[i] as MelmeVioPackAsset;
+					MelmeVioPackAsset asset					= newList[i] as MelmeVioPackAsset;
 					// Each item is a clone of the SwipeMenu/SwipeMenuItem template, so the
 					// template has to stay in the scene.
 					GameObject go						= (GameObject)GameObject.Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-					MelmeVioSwipeMenuItem itemScript		= (MelmeVioSwipeMenuItem)go.GetComponent<MelmeVioSwipeMenuItem>();
+					MelmeVioSwipeMenuItem itemScript		= go.GetComponent<MelmeVioSwipeMenuItem>();
 					
-					itemScript.SetMelmeVioItem(temp);
+					itemScript.SetMelmeVioItem(asset);
 					itemList.Add(itemScript);
 				}
 				
