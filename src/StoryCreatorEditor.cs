@@ -118,7 +118,7 @@ public class StoryCreatorEditor : StoryCreatorBase
         }
 
 
-        _gameHelpPopupVO = new SB_PopupVO(4,
+        _gameHelpPopupVO = new SB_PopupVO(SB_Popup.HELP,
                                                    "Games/StoryCreator/StoryCreator_GameHelp_Prefab",
                                                    string.Empty,
                                                    string.Empty,

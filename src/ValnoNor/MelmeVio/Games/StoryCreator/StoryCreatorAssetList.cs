@@ -48,7 +48,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
 			
 			// Game help popup
-			_gameHelpPopupVO = new SB_PopupVO(4, "Games/Common/GenericSwipe_GameHelp_Prefab", "");
+			_gameHelpPopupVO = new SB_PopupVO(SB_Popup.HELP, "Games/Common/GenericSwipe_GameHelp_Prefab", "");
 			
 			// A stored ASSET_MENU_KV is set when leaving for the parents area or shop. It takes
 			// over the scene config here so the same list reopens. It is cleared after that, so
