@@ -672,7 +672,7 @@ public class StoryCreatorEditor : StoryCreatorBase
             
             XmlNodeList items = cellElement.ChildNodes;
             
-            ArrayList backgroundItemsList = new ArrayList();
+            ArrayList cellItems = new ArrayList();
             bool chosenCell = false; 
             foreach (XmlNode item in items) 
             {
@@ -703,21 +703,21 @@ public class StoryCreatorEditor : StoryCreatorBase
                 }
 
                 if(backgroundLoading == false)
-                    backgroundItemsList.Add(item);
+                    cellItems.Add(item);
                 
             }
             
             // A cell whose items were all skipped, or that has no items, is never queued. It adds
             // nothing to the loading list.
-            if(backgroundItemsList.Count > 0)
+            if(cellItems.Count > 0)
             {
                 if(chosenCell)
                 {
-                    _loadingList.Insert(0, backgroundItemsList);
+                    _loadingList.Insert(0, cellItems);
                 }
                 else
                 {
-                    _loadingList.Add(backgroundItemsList);
+                    _loadingList.Add(cellItems);
                 }
             }
         }
@@ -740,8 +740,8 @@ public class StoryCreatorEditor : StoryCreatorBase
             
             while(itemList.Count > 0)
             {
-                XmlNode nextCell = (XmlNode)itemList[0];
-                LoadCellContent(nextCell);
+                XmlNode nextItem = (XmlNode)itemList[0];
+                LoadCellContent(nextItem);
                 
                 itemList.RemoveAt(0);
             }
@@ -1713,7 +1713,7 @@ public class StoryCreatorEditor : StoryCreatorBase
     /// 1 characters, 2 monster creations, 3 props, 4 speech and 5 sounds. Sounds open their own
     /// asset list scene.
     /// </summary>
-    private void SelectTool(int tnum)
+    private void SelectTool(int toolIndex)
     {
         
         SaveStory(false);
@@ -1721,7 +1721,7 @@ public class StoryCreatorEditor : StoryCreatorBase
         string sceneName = "StoryCreator_AssetList";
         
         SB_SoundManager.instance.PlaySound("Audio/SFX/UI/SndButton2", 0.5f, -1);
-        if(tnum == 0)
+        if(toolIndex == 0)
         {
             LogButtonEvent("AssetBtn_Backgrounds", null, false);
             kvo.SetKeyValue("AssetType", MelmeVioAssetType.Background);
@@ -1731,7 +1731,7 @@ public class StoryCreatorEditor : StoryCreatorBase
 
         }
         else
-            if(tnum == 1)
+            if(toolIndex == 1)
         {
             LogButtonEvent("AssetBtn_Characters", null, false);
             kvo.SetKeyValue("AssetType", MelmeVioAssetType.AllCharacters);
@@ -1740,25 +1740,25 @@ public class StoryCreatorEditor : StoryCreatorBase
 
         }
         else
-            if(tnum == 2)
+            if(toolIndex == 2)
         {
             LogButtonEvent("AssetBtn_MonsterCreations", null, false);
             kvo.SetKeyValue("AssetType", MelmeVioAssetType.MonsterMakerCreations);
         }
         else
-            if(tnum == 3)
+            if(toolIndex == 3)
         {
             LogButtonEvent("AssetBtn_Props", null, false);
             kvo.SetKeyValue("AssetType", MelmeVioAssetType.Prop);
         }
         else
-            if(tnum == 4)
+            if(toolIndex == 4)
         {
             LogButtonEvent("AssetBtn_Speech", null, false);
             kvo.SetKeyValue("AssetType", MelmeVioAssetType.SpeechBubble);
         }
         else
-            if(tnum == 5)
+            if(toolIndex == 5)
         {
             LogButtonEvent("AssetBtn_Sounds", null, false);
             sceneName = "StoryCreator_SoundAssetList";
@@ -1855,9 +1855,9 @@ public class StoryCreatorEditor : StoryCreatorBase
     /// <summary>
     /// An empty string is returned when the text field is not inside a canvas sprite.
     /// </summary>
-    private string GetAssetId(Text _currentTextField)
+    private string GetAssetId(Text textField)
     {
-        CALVOZOCanvasSprite spr = _currentTextField.transform.GetComponentInParent<CALVOZOCanvasSprite>();
+        CALVOZOCanvasSprite spr = textField.transform.GetComponentInParent<CALVOZOCanvasSprite>();
         
         if(spr != null)
         {
@@ -1908,9 +1908,9 @@ public class StoryCreatorEditor : StoryCreatorBase
                 {
                     RectTransform rt = spr.transform.GetChild(0).GetComponent<RectTransform>();
                 
-                Vector2 scale2 = rt.localScale;
-                scale2.x = scale2.x * -1;
-                rt.localScale = scale2;
+                Vector2 textScale = rt.localScale;
+                textScale.x = textScale.x * -1;
+                rt.localScale = textScale;
                 
                 Vector3 pos = rt.localPosition;
                 pos.x = pos.x * -1;
@@ -1928,9 +1928,9 @@ public class StoryCreatorEditor : StoryCreatorBase
                 {
                     RectTransform rt = spr.transform.GetChild(0).GetComponent<RectTransform>();
                 
-                Vector2 scale2 = rt.localScale;
-                scale2.y = scale2.y * -1;
-                rt.localScale = scale2;
+                Vector2 textScale = rt.localScale;
+                textScale.y = textScale.y * -1;
+                rt.localScale = textScale;
                 
                 Vector3 pos = rt.localPosition;
                 pos.y = pos.y * -1;
@@ -2162,26 +2162,26 @@ public class StoryCreatorEditor : StoryCreatorBase
         
         if(updateThumbnailPic)
         {
-            string folderPath = StoryManager.instance.StoriesRootFolder + "/" + GameConfig.STORY_EDITOR_SETTINGS.StoryID + "/c_page" + GameConfig.STORY_EDITOR_SETTINGS.CurrentPageData.PageNum + ".jpg";
+            string thumbnailPath = StoryManager.instance.StoriesRootFolder + "/" + GameConfig.STORY_EDITOR_SETTINGS.StoryID + "/c_page" + GameConfig.STORY_EDITOR_SETTINGS.CurrentPageData.PageNum + ".jpg";
             warn("---_storyPage.Rect: " + _storyPage.Rect);
             
-            warn("filename: " + folderPath);
+            warn("filename: " + thumbnailPath);
 
             // The thumbnail size follows the 2D Toolkit platform. At 206x292 base: "2x" gives
             // 206x292, "4x" gives 412x584, and any other platform gives 103x146.
-            float quality = 1f;
+            float thumbnailScale = 1f;
 
 
             switch(tk2dSystem.CurrentPlatform)
             {
                 case "2x":
-                    quality = 1f;
+                    thumbnailScale = 1f;
                     break;
                 case "4x":
-                    quality = 2f;
+                    thumbnailScale = 2f;
                     break;
                 default:
-                    quality = 0.5f;
+                    thumbnailScale = 0.5f;
                     break;
             }
 
@@ -2189,7 +2189,7 @@ public class StoryCreatorEditor : StoryCreatorBase
             // Sound-effect icons are hidden only for the screen capture. They are turned back on
             // at the end of the frame, after the capture has read the screen.
             _storyPage.SoundFXIconsVisible(false);
-            SaveScreenArea(_storyPage.Rect, folderPath, new Vector2(206 * quality, 292 * quality));
+            SaveScreenArea(_storyPage.Rect, thumbnailPath, new Vector2(206 * thumbnailScale, 292 * thumbnailScale));
             StartCoroutine(WaitThenShowSoundFXIcons());
         }
     }
