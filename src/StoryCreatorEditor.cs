@@ -867,13 +867,12 @@ public class StoryCreatorEditor : StoryCreatorBase
                 {
                     warn("\t\tFOUND MONSTER CREATION PNG!!! pngFile.FullName: " + pngFile.FullName);
                     
-                    string assetName = file;     
                     
                     
                     MelmeVioPackAsset packAsset = new MelmeVioPackAsset{
                         id = monsterID,
                         type = MelmeVioAssetType.MonsterMakerCreations,
-                        assetName = assetName,
+                        assetName = file,
                     };
                     
                     AddSprite(packAsset, content);

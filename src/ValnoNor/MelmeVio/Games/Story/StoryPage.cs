@@ -228,12 +228,11 @@ namespace ValnoNor.MelmeVio.Games.Story {
 					// The match is a substring test on the first PNG's path; the first folder that
 					// matches wins and the search stops.
 					if (_path.IndexOf(file) > -1) {
-						string filename = file;
 
 						MelmeVioPackAsset item = new MelmeVioPackAsset () {
 							id = id,
 							type = MelmeVioAssetType.MonsterMakerCreations,
-							assetName = filename
+							assetName = file
 						};
 
 						AddSprite (item, content);
