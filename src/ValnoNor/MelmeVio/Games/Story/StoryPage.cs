@@ -16,7 +16,7 @@ namespace ValnoNor.MelmeVio.Games.Story {
 		private int _numCells = 0;
 
 		private Text _titleText;
-		private StoryPageData _stData;
+		private StoryPageData _storyPageData;
 		private bool _startedLoading = false;
 		
 		// editor variable
@@ -145,21 +145,21 @@ namespace ValnoNor.MelmeVio.Games.Story {
 		}
 
 		public void SetStoryData( StoryPageData storyPageData ) {
-			_stData = storyPageData;
+			_storyPageData = storyPageData;
 		}
 
 		public void LoadAllCells() {
-			if (_stData == null ) {
+			if (_storyPageData == null ) {
 				return;
 			}
 			
 			ArrayList assetList = new ArrayList();
 			
-			foreach (XmlNode pageNode in _stData.PageXML) {
-				// Each page node is expected to carry a name attribute; a missing one throws
+			foreach (XmlNode cellNode in _storyPageData.PageXML) {
+				// Each cell node is expected to carry a name attribute; a missing one throws
 				// before its contents are read.
-				string cellName = pageNode.Attributes.GetNamedItem("name").Value;
-				XmlNodeList cellContents = pageNode.ChildNodes;
+				string cellName = cellNode.Attributes.GetNamedItem("name").Value;
+				XmlNodeList cellContents = cellNode.ChildNodes;
 				ArrayList validCells = new ArrayList();
 				bool correctPage = false;
 				
@@ -179,9 +179,9 @@ namespace ValnoNor.MelmeVio.Games.Story {
 			}
 
 			// The page is ready only once every cell reports its sprites loaded.
-			for ( int page = 0; page < NumberOfCells; ++page )
+			for ( int cellIndex = 0; cellIndex < NumberOfCells; ++cellIndex )
 			{
-				StoryPageCell cell = GetCell(page);
+				StoryPageCell cell = GetCell(cellIndex);
 				if ( !cell.SpritesLoaded() ) {
 					return false;
 				}
@@ -223,11 +223,11 @@ namespace ValnoNor.MelmeVio.Games.Story {
 				
 				if (files.Count > 0) {
 					System.IO.FileInfo fileinfo = (System.IO.FileInfo)files[0];
-					string _path = fileinfo.FullName.Replace ("\\", "/");
+					string pngPath = fileinfo.FullName.Replace ("\\", "/");
 					
 					// The match is a substring test on the first PNG's path; the first folder that
 					// matches wins and the search stops.
-					if (_path.IndexOf(file) > -1) {
+					if (pngPath.IndexOf(file) > -1) {
 
 						MelmeVioPackAsset item = new MelmeVioPackAsset () {
 							id = id,
@@ -293,7 +293,7 @@ namespace ValnoNor.MelmeVio.Games.Story {
 			_background  = null;
 			_titleText = null;
 			
-			_stData = null;
+			_storyPageData = null;
 		}
 	}
 }
