@@ -203,13 +203,13 @@ public class StoryPageCell : SB_Base
 
             if (assetData.type == MelmeVioAssetType.SpeechBubble)
             {
-                string perfabLocation = "Prefabs/StoryCreator/TextAreaPrefab";
+                string prefabLocation = "Prefabs/StoryCreator/TextAreaPrefab";
                 // An empty BodyFontPrefab falls back to the default text area prefab.
                 if (assetData.BodyFontPrefab.Length > 0)
                 {
-                    perfabLocation = "Prefabs/StoryCreator/" + assetData.BodyFontPrefab;
+                    prefabLocation = "Prefabs/StoryCreator/" + assetData.BodyFontPrefab;
                 }
-                GameObject textAreaGameObj = (GameObject)Resources.Load(perfabLocation, typeof(GameObject));
+                GameObject textAreaGameObj = (GameObject)Resources.Load(prefabLocation, typeof(GameObject));
                 GameObject textField = (GameObject)Instantiate(textAreaGameObj);
                 textField.transform.SetParent(spr.transform, true);
                 textField.transform.localPosition = Vector3.zero;
