@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
+using ValnoNor;
 using ValnoNor.Base;
 using ValnoNor.CALVOZO;
 using ValnoNor.Utils;
@@ -364,7 +365,7 @@ public class StoryPageCell : SB_Base
         {
             // Channel 7 of the shared sound manager is used, so other users of that channel are
             // interrupted.
-            _audioSource = SB_SoundManager.instance.GetSoundChannel(7);
+            _audioSource = SB_SoundManager.instance.GetSoundChannel(SB_Globals.CH_GAME_B);
 
             _audioSource.clip = www.GetAudioClip(false, stream, audioType);
             _audioSource.loop = loop;
