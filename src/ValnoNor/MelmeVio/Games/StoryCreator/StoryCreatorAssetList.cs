@@ -115,7 +115,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			string textID = string.Empty;
 			bool pair = false;
 			
-			if((int)_assetType == (int)MelmeVioAssetType.Background)
+			if(_assetType == MelmeVioAssetType.Background)
 			{
 				trackingID = "Backgrounds";
 				textID = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_creator/asset_menu/text","title_backgrounds","id");
@@ -166,7 +166,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			AddListeners();
 			
 			// Check for tutorials
-			if(TutorialScene.IsCurrentTutorial("AddBackground3") && (int)_assetType == (int)MelmeVioAssetType.Background)
+			if(TutorialScene.IsCurrentTutorial("AddBackground3") && _assetType == MelmeVioAssetType.Background)
 			{
 				ShowTutorial();
 			}
@@ -269,17 +269,17 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			ArrayList combinedList = new ArrayList();
 			for(int p=0; p<unlockedList.Count; p++)
 			{
-				combinedList.Add((MelmeVioPackAsset)unlockedList[p]);
+				combinedList.Add(unlockedList[p]);
 			}
 			for(int q=0; q<lockedList.Count; q++)
 			{
-				combinedList.Add ((MelmeVioPackAsset)lockedList[q]);
+				combinedList.Add (lockedList[q]);
 			}
 			
 			// Add the pages
 			for(int n=0; n<menuTypes.Count; n++)
 			{
-				MelmeVioAssetType menuType = (MelmeVioAssetType)(int)menuTypes[n];
+				MelmeVioAssetType menuType = (MelmeVioAssetType)menuTypes[n];
 				ArrayList tempList = new ArrayList();
 				
 				for(int j=0; j<combinedList.Count; j++)
@@ -296,7 +296,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 					if(placementType == menuType)
 					{
 						GameObject obj = (GameObject)Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-						MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>() as MelmeVioSwipeMenuItem;
+						MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>();
 						menuItem.SetMelmeVioItem(tempData);
 						
 						// The colour follows the screen's type, not the item's subtype. This means
@@ -355,7 +355,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				if(isBtmSwipeSection && tempList.Count > 0)
 				{
 					GameObject obj = (GameObject)Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-					MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>() as MelmeVioSwipeMenuItem;
+					MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>();
 					menuItem.MakeShopPromo();
 					tempList.Add(menuItem);
 				}

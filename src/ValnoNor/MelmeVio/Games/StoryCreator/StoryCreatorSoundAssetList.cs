@@ -43,7 +43,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
         protected override void Init()
 		{
 			// Set the label
-			Text titleLabel = this.transform.Find ("title/label").GetComponent<Text>() as Text;
+			Text titleLabel = this.transform.Find ("title/label").GetComponent<Text>();
 			string titleText = SB_Utils.GetNodeValueFromConfigXML (SB_Globals.COPY_XML_ROOT + @"/story_creator/asset_menu/text", "title_sound_assets", "id");
 			titleLabel.text = SB_Utils.SanitizeString (titleText);
 
@@ -78,12 +78,12 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
             ArrayList combinedLists = new ArrayList();
             for (int i = 0; i < avaliable.Count; i++)
             {
-                combinedLists.Add((MelmeVioPackAsset)avaliable[i]);
+                combinedLists.Add(avaliable[i]);
             }
 
             for (int i = 0; i < locked.Count; i++)
             {
-                combinedLists.Add((MelmeVioPackAsset)locked[i]);
+                combinedLists.Add(locked[i]);
             }
 
             // Now create the menu items
@@ -93,7 +93,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
                 MelmeVioPackAsset asset = (MelmeVioPackAsset)combinedLists[i];
 
                 GameObject swipeMenuItemObj = (GameObject)Instantiate(this.transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-                MelmeVioSoundSwipeMenuItem melmevioSwipeItem = swipeMenuItemObj.GetComponent<MelmeVioSoundSwipeMenuItem>() as MelmeVioSoundSwipeMenuItem;
+                MelmeVioSoundSwipeMenuItem melmevioSwipeItem = swipeMenuItemObj.GetComponent<MelmeVioSoundSwipeMenuItem>();
                 melmevioSwipeItem.SetMelmeVioItem(asset);
 
                 itemArray.Add(melmevioSwipeItem);
@@ -104,7 +104,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
             
             // The promo item is always added last, even when the list is empty.
             GameObject promoObj = (GameObject)Instantiate(this.transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-            MelmeVioSoundSwipeMenuItem promoItem = promoObj.GetComponent<MelmeVioSoundSwipeMenuItem>() as MelmeVioSoundSwipeMenuItem;
+            MelmeVioSoundSwipeMenuItem promoItem = promoObj.GetComponent<MelmeVioSoundSwipeMenuItem>();
             promoItem.MakeShopPromo();
             itemArray.Add(promoItem);
 
