@@ -432,13 +432,13 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		/// </summary>
 		protected virtual void MenuItemSelected(ValnoNor.UI.SwipeMenu.SwipeMenuItem item)
 		{
-			MelmeVioSwipeMenuItem itemDr = (MelmeVioSwipeMenuItem)item;
-			if(itemDr.shopLink)
+			MelmeVioSwipeMenuItem menuItem = (MelmeVioSwipeMenuItem)item;
+			if(menuItem.shopLink)
 			{
 				LogButtonEvent("ShopButton");
 				ShowShopGating();
 			}
-			else if(!itemDr.assetData.locked)
+			else if(!menuItem.assetData.locked)
 			{
 				_menu.enabled = false;
 				RemoveListeners();
@@ -447,15 +447,15 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				// Check if character
 				if(_assetType == MelmeVioAssetType.AllCharacters)
 				{
-					Dictionary<string,string> dic1 = new Dictionary<string,string>{
-						{GAEvents.PARAMETER_POSE, itemDr.assetData.id}
+					Dictionary<string,string> eventParameters = new Dictionary<string,string>{
+						{GAEvents.PARAMETER_POSE, menuItem.assetData.id}
 					};
-					LogButtonEvent("Character", dic1);
+					LogButtonEvent("Character", eventParameters);
 					
 					// A character tap reopens this scene filtered to that character's poses. The
 					// current page is kept so the back button can return to it.
-					kvObj.SetKeyValue("AssetType", itemDr.assetData.subtype);
-					kvObj.SetKeyValue("FilterAssetsByID", itemDr.assetData.id);
+					kvObj.SetKeyValue("AssetType", menuItem.assetData.subtype);
+					kvObj.SetKeyValue("FilterAssetsByID", menuItem.assetData.id);
 					kvObj.SetKeyValue("LastPage", _menu.GetCurrentPageNumber());
 					
 					PlayOutroAndLoad("StoryCreator_AssetList", "Outro", kvObj);
@@ -468,8 +468,8 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 					}
 					else
 					{
-						Dictionary<string,string> dic1 = new Dictionary<string,string>{
-							{GAEvents.PARAMETER_ITEM, itemDr.assetData.assetName}
+						Dictionary<string,string> eventParameters = new Dictionary<string,string>{
+							{GAEvents.PARAMETER_ITEM, menuItem.assetData.assetName}
 						};
 
 
@@ -498,9 +498,9 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 						{
 							trackingEvent += "VisualEffect";
 						}
-						LogButtonEvent(trackingEvent, dic1);
+						LogButtonEvent(trackingEvent, eventParameters);
 					}
-					kvObj.SetKeyValue("AssetData", itemDr.assetData);
+					kvObj.SetKeyValue("AssetData", menuItem.assetData);
 					PlayOutroAndLoad("StoryCreator_Editor", "Outro", kvObj);
 				}
 			}

@@ -58,7 +58,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
         protected override void OnAssetsLoaded(List<MelmeVioPackAsset> contentList)
         {
             // Split up the lists
-            ArrayList avaliable = new ArrayList();
+            ArrayList available = new ArrayList();
             ArrayList locked = new ArrayList();
             for (int i = 0; i < contentList.Count; i++)
             {
@@ -70,15 +70,15 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
                 }
                 else
                 {
-                    avaliable.Add(asset);
+                    available.Add(asset);
                 }
             }
 
             // Combine them together in the right order
             ArrayList combinedLists = new ArrayList();
-            for (int i = 0; i < avaliable.Count; i++)
+            for (int i = 0; i < available.Count; i++)
             {
-                combinedLists.Add(avaliable[i]);
+                combinedLists.Add(available[i]);
             }
 
             for (int i = 0; i < locked.Count; i++)
@@ -119,24 +119,24 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 
         protected override void MenuItemSelected(SwipeMenuItem item)
 		{
-            MelmeVioSoundSwipeMenuItem drItem = (MelmeVioSoundSwipeMenuItem)item;
+            MelmeVioSoundSwipeMenuItem soundItem = (MelmeVioSoundSwipeMenuItem)item;
 
             // The promo item opens shop gating. Locked sounds fall through and nothing happens.
-            if (drItem.shopLink)
+            if (soundItem.shopLink)
             {
                 LogButtonEvent("ShopButton");
 
                 ShowShopGating();
             }
-            else if(!drItem.assetData.locked)
+            else if(!soundItem.assetData.locked)
 			{
                 if(_selectedItem != null)
                     _selectedItem.SetItemColour(new Color(42.0f / 255.0f, 169.0f / 255.0f, 225.0f / 255.0f, 1.0f));
 
-                _selectedItem = drItem;
+                _selectedItem = soundItem;
                 _selectedItem.SetItemColour(new Color(26.0f / 255.0f, 135.0f / 255.0f, 173.0f / 255.0f, 1.0f));
 
-                _selectedAsset = drItem.assetData;
+                _selectedAsset = soundItem.assetData;
                 GameObject tickObj = this.transform.Find("tick_btn").gameObject;
 
                 // The tick button shows only once a sound is chosen, so SoundSelected always has a
@@ -147,7 +147,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
                 StopSoundEffect();
                 StartCoroutine(LoadAudioClip(_selectedAsset.FileName));
 
-                LogButtonEvent("SoundPreview", new Dictionary<string, string> { { "Sound", drItem.assetData.id } });
+                LogButtonEvent("SoundPreview", new Dictionary<string, string> { { "Sound", soundItem.assetData.id } });
             }
 		}
 
