@@ -80,7 +80,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				// Shrinks a template to thumbnail size: 156/3000 is about 0.052.
 				storyPage.transform.localScale 		= new Vector2(156.0f/3000.0f, 156.0f/3000.0f);
 				
-				itemGO.transform.SetParent(((GameObject)menuItemGO.transform.Find("Content").gameObject).transform);
+				itemGO.transform.SetParent(menuItemGO.transform.Find("Content").gameObject.transform);
 				
 				itemArray.Add(menuItem);
 			}
@@ -100,10 +100,9 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			// picker.
 			SB_SceneHistory.instance.RemoveLastItem();
 			
-			SwipeMenuItem smi				= item as SwipeMenuItem;
 			
 			GameConfig.STORY_EDITOR_SETTINGS.CurrentPageData.Reset();
-			GameConfig.STORY_EDITOR_SETTINGS.CurrentPageData.PageLayoutType 		= smi.id;
+			GameConfig.STORY_EDITOR_SETTINGS.CurrentPageData.PageLayoutType 		= item.id;
 			// New page number equals the current page count; with pages 0 to 3 the new page is 4.
 			GameConfig.STORY_EDITOR_SETTINGS.CurrentPageData.PageNum				= GameConfig.STORY_EDITOR_SETTINGS.NumberOfPages;
 

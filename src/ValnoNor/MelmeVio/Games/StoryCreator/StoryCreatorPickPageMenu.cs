@@ -139,12 +139,12 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				GameObject menuItemGO		= (GameObject)Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
 				MelmeVioPageSwipeMenuItem item	= menuItemGO.GetComponent<MelmeVioPageSwipeMenuItem>();
 
-				((GameObject)menuItemGO.transform.Find("Background").gameObject).SetActive(false);
-				((GameObject)menuItemGO.transform.Find("NewIcon").gameObject).SetActive(false);
+				menuItemGO.transform.Find("Background").gameObject.SetActive(false);
+				menuItemGO.transform.Find("NewIcon").gameObject.SetActive(false);
 				
 				// Page 0 never gets a delete button.
 				if(pageNum == 0)
-					((GameObject)menuItemGO.transform.Find("btn_delete").gameObject).SetActive(false);
+					menuItemGO.transform.Find("btn_delete").gameObject.SetActive(false);
 				
 				StoryPageData pageData				= new StoryPageData();
 				
@@ -168,7 +168,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				item.id						= NEW_BTN_ID;								
 				menuItemGO.name				= NEW_BTN_ID;
 				
-				((GameObject)menuItemGO.transform.Find("btn_delete").gameObject).SetActive(false);
+				menuItemGO.transform.Find("btn_delete").gameObject.SetActive(false);
 				
 				itemArray.Add(item);
 			}
@@ -290,7 +290,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				{
 					LogButtonEvent("CreateNewPage");
 					
-					((GameObject)transform.Find("Loader").gameObject).SetActive(true);
+					transform.Find("Loader").gameObject.SetActive(true);
 					
 					LoadScene("StoryCreator_PageLayoutMenu", null, true);
 					
@@ -312,7 +312,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 					{
 						LogButtonEvent("EditPage");
 						
-						((GameObject)transform.Find("Loader").gameObject).SetActive(true);
+						transform.Find("Loader").gameObject.SetActive(true);
 						
 						// The editor opens on the tapped page's data, including its XML node.
 						GameConfig.STORY_EDITOR_SETTINGS.CurrentPageData				= smi.pageData;
@@ -325,7 +325,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		
 		private void ShowDeletePopup(MelmeVioPageSwipeMenuItem item)
 		{
-			((Text)transform.Find("ConfirmPopup/PopupHolder/Text").GetComponent<Text>()).text = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_creator/chooser/text", "confirm_delete_page");
+			transform.Find("ConfirmPopup/PopupHolder/Text").GetComponent<Text>().text = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_creator/chooser/text", "confirm_delete_page");
 			
 			_menu.Enable(false);
 			
@@ -376,7 +376,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 						
 						CloseDeletePopup();
 					}
-					else if (btn == ((GameObject)transform.Find("preview_btn").gameObject).GetComponent<SB_Button>())
+					else if (btn == transform.Find("preview_btn").gameObject.GetComponent<SB_Button>())
 					{
 						LogButtonEvent("PreviewStory");
 						

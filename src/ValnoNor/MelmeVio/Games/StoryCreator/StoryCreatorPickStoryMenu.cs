@@ -52,7 +52,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
         protected override void Start()
 		{
 			// Set the label
-			Text titleLabel = this.transform.Find ("title/label").GetComponent<Text>() as Text;
+			Text titleLabel = this.transform.Find ("title/label").GetComponent<Text>();
 			string titleText = SB_Utils.GetNodeValueFromConfigXML (SB_Globals.COPY_XML_ROOT + @"/story_creator/chooser/text", "title", "id");
 			titleLabel.text = SB_Utils.SanitizeString (titleText);
 				
@@ -63,7 +63,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
             // only after it.
             base.Start();
 
-            _menu = this.transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>() as SwipeMenu;
+            _menu = this.transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>();
 
             warn("*************************************");
             warn (GameConfig.STORY_EDITOR_SETTINGS.ToString());
@@ -147,7 +147,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 
                     // Each item is cloned from the template "SwipeMenu/SwipeMenuItem" child.
                     GameObject swipeMenuItemObj = (GameObject)Instantiate(this.transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-                    MelmeVioStorySwipeMenuItem melmevioSwipeItem = swipeMenuItemObj.GetComponent<MelmeVioStorySwipeMenuItem>() as MelmeVioStorySwipeMenuItem;
+                    MelmeVioStorySwipeMenuItem melmevioSwipeItem = swipeMenuItemObj.GetComponent<MelmeVioStorySwipeMenuItem>();
                     swipeMenuItemObj.transform.Find("Background").gameObject.SetActive(false);
                     swipeMenuItemObj.transform.Find("NewIcon").gameObject.SetActive(false);
 
@@ -163,7 +163,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
             if (itemsAddedToMenu < StoryManager.MAX_STORIES)
             {
                 GameObject swipeMenuItemObj = (GameObject)Instantiate(this.transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-                MelmeVioStorySwipeMenuItem melmevioSwipeItem = swipeMenuItemObj.GetComponent<MelmeVioStorySwipeMenuItem>() as MelmeVioStorySwipeMenuItem;
+                MelmeVioStorySwipeMenuItem melmevioSwipeItem = swipeMenuItemObj.GetComponent<MelmeVioStorySwipeMenuItem>();
                 melmevioSwipeItem.id = NEW_BTN_ID;
                 swipeMenuItemObj.name = NEW_BTN_ID;
                 // The "new story" item keeps its background and new icon but has no delete button.
@@ -261,7 +261,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
         /// </summary>
         private void ShowDeletePopup(MelmeVioStorySwipeMenuItem item)
         {
-            Text t = this.transform.Find("ConfirmPopup/PopupHolder/Text").GetComponent<Text>() as Text;
+            Text t = this.transform.Find("ConfirmPopup/PopupHolder/Text").GetComponent<Text>();
             t.text = SB_Utils.GetNodeValueFromConfigXML(SB_Globals.COPY_XML_ROOT + @"/story_creator/chooser/text", "confirm_delete_story", "id");
 
             _menu.Enable(false);
