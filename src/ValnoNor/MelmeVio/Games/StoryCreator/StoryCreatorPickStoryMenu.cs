@@ -209,9 +209,9 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
             // Taps are ignored while a delete confirmation is pending (_deleteItem is set).
             if (_deleteItem == null)
             {
-                MelmeVioStorySwipeMenuItem drItem = (MelmeVioStorySwipeMenuItem)item;
+                MelmeVioStorySwipeMenuItem storyItem = (MelmeVioStorySwipeMenuItem)item;
 
-                if (drItem.id == NEW_BTN_ID)
+                if (storyItem.id == NEW_BTN_ID)
                 {
                     LogButtonEvent("CreateNewStory");
 
@@ -233,19 +233,19 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
                     // DeletePressed can hit-test the item's delete button.
                     Vector3 pressPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-                    if (drItem.DeletePressed(new Vector2(pressPos.x, pressPos.y)))
+                    if (storyItem.DeletePressed(new Vector2(pressPos.x, pressPos.y)))
                     {
 
                         LogButtonEvent("DeleteStory");
 
-                        ShowDeletePopup(drItem);
+                        ShowDeletePopup(storyItem);
                     }
                     else
                     {
                         LogButtonEvent("EditStory");
 
-                        GameConfig.STORY_EDITOR_SETTINGS.StoryID = drItem.storyID;
-                        GameConfig.STORY_EDITOR_SETTINGS.StoryFile = drItem.storyFile;
+                        GameConfig.STORY_EDITOR_SETTINGS.StoryID = storyItem.storyID;
+                        GameConfig.STORY_EDITOR_SETTINGS.StoryFile = storyItem.storyFile;
 
                         PlayOutroAndLoad("StoryCreator_PickPageMenu", "Outro");
                     }
