@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
+using ValnoNor;
 using ValnoNor.Base;
 using ValnoNor.CALVOZO;
 using ValnoNor.Utils;
@@ -203,13 +204,13 @@ public class StoryPageCell : SB_Base
 
             if (assetData.type == MelmeVioAssetType.SpeechBubble)
             {
-                string perfabLocation = "Prefabs/StoryCreator/TextAreaPrefab";
+                string prefabLocation = "Prefabs/StoryCreator/TextAreaPrefab";
                 // An empty BodyFontPrefab falls back to the default text area prefab.
                 if (assetData.BodyFontPrefab.Length > 0)
                 {
-                    perfabLocation = "Prefabs/StoryCreator/" + assetData.BodyFontPrefab;
+                    prefabLocation = "Prefabs/StoryCreator/" + assetData.BodyFontPrefab;
                 }
-                GameObject textAreaGameObj = (GameObject)Resources.Load(perfabLocation, typeof(GameObject));
+                GameObject textAreaGameObj = (GameObject)Resources.Load(prefabLocation, typeof(GameObject));
                 GameObject textField = (GameObject)Instantiate(textAreaGameObj);
                 textField.transform.SetParent(spr.transform, true);
                 textField.transform.localPosition = Vector3.zero;
@@ -364,7 +365,7 @@ public class StoryPageCell : SB_Base
         {
             // Channel 7 of the shared sound manager is used, so other users of that channel are
             // interrupted.
-            _audioSource = SB_SoundManager.instance.GetSoundChannel(7);
+            _audioSource = SB_SoundManager.instance.GetSoundChannel(SB_Globals.CH_GAME_B);
 
             _audioSource.clip = www.GetAudioClip(false, stream, audioType);
             _audioSource.loop = loop;

@@ -48,7 +48,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			_gameXML = SB_Globals.CONFIG_XML.GetNode("config/games/game", "id", GameConfig.GAME_ID.ToString());
 			
 			// Game help popup
-			_gameHelpPopupVO = new SB_PopupVO(4, "Games/Common/GenericSwipe_GameHelp_Prefab", "");
+			_gameHelpPopupVO = new SB_PopupVO(SB_Popup.HELP, "Games/Common/GenericSwipe_GameHelp_Prefab", "");
 			
 			// A stored ASSET_MENU_KV is set when leaving for the parents area or shop. It takes
 			// over the scene config here so the same list reopens. It is cleared after that, so
@@ -115,7 +115,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			string textID = string.Empty;
 			bool pair = false;
 			
-			if((int)_assetType == (int)MelmeVioAssetType.Background)
+			if(_assetType == MelmeVioAssetType.Background)
 			{
 				trackingID = "Backgrounds";
 				textID = SB_Utils.GetNodeValueFromConfigXML("config/copy/story_creator/asset_menu/text","title_backgrounds","id");
@@ -166,7 +166,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			AddListeners();
 			
 			// Check for tutorials
-			if(TutorialScene.IsCurrentTutorial("AddBackground3") && (int)_assetType == (int)MelmeVioAssetType.Background)
+			if(TutorialScene.IsCurrentTutorial("AddBackground3") && _assetType == MelmeVioAssetType.Background)
 			{
 				ShowTutorial();
 			}
@@ -269,17 +269,17 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 			ArrayList combinedList = new ArrayList();
 			for(int p=0; p<unlockedList.Count; p++)
 			{
-				combinedList.Add((MelmeVioPackAsset)unlockedList[p]);
+				combinedList.Add(unlockedList[p]);
 			}
 			for(int q=0; q<lockedList.Count; q++)
 			{
-				combinedList.Add ((MelmeVioPackAsset)lockedList[q]);
+				combinedList.Add (lockedList[q]);
 			}
 			
 			// Add the pages
 			for(int n=0; n<menuTypes.Count; n++)
 			{
-				MelmeVioAssetType menuType = (MelmeVioAssetType)(int)menuTypes[n];
+				MelmeVioAssetType menuType = (MelmeVioAssetType)menuTypes[n];
 				ArrayList tempList = new ArrayList();
 				
 				for(int j=0; j<combinedList.Count; j++)
@@ -296,7 +296,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 					if(placementType == menuType)
 					{
 						GameObject obj = (GameObject)Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-						MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>() as MelmeVioSwipeMenuItem;
+						MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>();
 						menuItem.SetMelmeVioItem(tempData);
 						
 						// The colour follows the screen's type, not the item's subtype. This means
@@ -355,7 +355,7 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				if(isBtmSwipeSection && tempList.Count > 0)
 				{
 					GameObject obj = (GameObject)Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-					MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>() as MelmeVioSwipeMenuItem;
+					MelmeVioSwipeMenuItem menuItem = obj.GetComponent<MelmeVioSwipeMenuItem>();
 					menuItem.MakeShopPromo();
 					tempList.Add(menuItem);
 				}
@@ -432,13 +432,13 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 		/// </summary>
 		protected virtual void MenuItemSelected(ValnoNor.UI.SwipeMenu.SwipeMenuItem item)
 		{
-			MelmeVioSwipeMenuItem itemDr = (MelmeVioSwipeMenuItem)item;
-			if(itemDr.shopLink)
+			MelmeVioSwipeMenuItem menuItem = (MelmeVioSwipeMenuItem)item;
+			if(menuItem.shopLink)
 			{
 				LogButtonEvent("ShopButton");
 				ShowShopGating();
 			}
-			else if(!itemDr.assetData.locked)
+			else if(!menuItem.assetData.locked)
 			{
 				_menu.enabled = false;
 				RemoveListeners();
@@ -447,15 +447,15 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 				// Check if character
 				if(_assetType == MelmeVioAssetType.AllCharacters)
 				{
-					Dictionary<string,string> dic1 = new Dictionary<string,string>{
-						{GAEvents.PARAMETER_POSE, itemDr.assetData.id}
+					Dictionary<string,string> eventParameters = new Dictionary<string,string>{
+						{GAEvents.PARAMETER_POSE, menuItem.assetData.id}
 					};
-					LogButtonEvent("Character", dic1);
+					LogButtonEvent("Character", eventParameters);
 					
 					// A character tap reopens this scene filtered to that character's poses. The
 					// current page is kept so the back button can return to it.
-					kvObj.SetKeyValue("AssetType", itemDr.assetData.subtype);
-					kvObj.SetKeyValue("FilterAssetsByID", itemDr.assetData.id);
+					kvObj.SetKeyValue("AssetType", menuItem.assetData.subtype);
+					kvObj.SetKeyValue("FilterAssetsByID", menuItem.assetData.id);
 					kvObj.SetKeyValue("LastPage", _menu.GetCurrentPageNumber());
 					
 					PlayOutroAndLoad("StoryCreator_AssetList", "Outro", kvObj);
@@ -468,8 +468,8 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 					}
 					else
 					{
-						Dictionary<string,string> dic1 = new Dictionary<string,string>{
-							{GAEvents.PARAMETER_ITEM, itemDr.assetData.assetName}
+						Dictionary<string,string> eventParameters = new Dictionary<string,string>{
+							{GAEvents.PARAMETER_ITEM, menuItem.assetData.assetName}
 						};
 
 
@@ -498,9 +498,9 @@ namespace ValnoNor.MelmeVio.Games.StoryCreator
 						{
 							trackingEvent += "VisualEffect";
 						}
-						LogButtonEvent(trackingEvent, dic1);
+						LogButtonEvent(trackingEvent, eventParameters);
 					}
-					kvObj.SetKeyValue("AssetData", itemDr.assetData);
+					kvObj.SetKeyValue("AssetData", menuItem.assetData);
 					PlayOutroAndLoad("StoryCreator_Editor", "Outro", kvObj);
 				}
 			}
