@@ -142,7 +142,7 @@ namespace ValnoNor.UI.SwipeMenu
             // -10, 0 and 10.
             float spos_x = -grid.x * gaps.x / 2 + gaps.x / 2;
             float spos_y = +grid.y * gaps.y / 2 - gaps.y / 2;
-            int pgix = -1;
+            int insertIndex = -1;
             // When a set is rebuilt under its old ID, its new pages go before the first page of
             // any higher set, so sets stay in ID order.
             if (pageSetID >= 0)
@@ -152,7 +152,7 @@ namespace ValnoNor.UI.SwipeMenu
                     SwipeMenuPage ct_page = (SwipeMenuPage)_pages[i];
                     if(ct_page.pageSetID > pageSetID)
                     {
-                        pgix = i;
+                        insertIndex = i;
                         break;
                     }
                 }
@@ -167,10 +167,10 @@ namespace ValnoNor.UI.SwipeMenu
                 if(i%pageMax == 0)
                 {
                     page = ((GameObject)GameObject.Instantiate(transform.Find("SwipeMenuPage").gameObject)).GetComponent<SwipeMenuPage>();
-                    if(pgix >= 0)
+                    if(insertIndex >= 0)
                     {
-                        _pages.Insert(pgix,page);
-                        pgix ++;
+                        _pages.Insert(insertIndex,page);
+                        insertIndex ++;
                     }
                     else
                     {
@@ -292,11 +292,11 @@ namespace ValnoNor.UI.SwipeMenu
             }
             // Rebuilding the set resets to page 0, so the old page number is stored and restored
             // after, or the last page left if the set has lost the page it was.
-            int oc = _currentPage;
+            int oldPage = _currentPage;
             DeletePageSet(pageSet);
             // Re-adds the remaining items so the gap left by the deleted one is closed up.
             AddPageSet(pageSetItems,grid,gaps,pageSet);
-            ResetToPage(Math.Min(oc, _pages.Count - 1));
+            ResetToPage(Math.Min(oldPage, _pages.Count - 1));
             ShowArrows();
         }
 
@@ -404,11 +404,11 @@ namespace ValnoNor.UI.SwipeMenu
 
         private void SetCurrentPage(int pnum)
         {
-            int tbtn = -1;
+            int previousPageSetID = -1;
             if(_currentPage >= 0 && _currentPage < _pages.Count)
             {
                 SwipeMenuPage page = (SwipeMenuPage)_pages[_currentPage];
-                tbtn = page.pageSetID;
+                previousPageSetID = page.pageSetID;
             }
             _currentPage = pnum;
 
@@ -416,7 +416,7 @@ namespace ValnoNor.UI.SwipeMenu
             SwipeMenuPage cpage = CurrentPage;
             // Raises OnPageSetChanged only when the move goes into a different page set, not
             // between pages of one set; an emptied menu has no page to raise it for.
-            if(cpage != null && cpage.pageSetID != tbtn)
+            if(cpage != null && cpage.pageSetID != previousPageSetID)
             {
                 if(OnPageSetChanged != null)
                 {
@@ -611,16 +611,16 @@ namespace ValnoNor.UI.SwipeMenu
                                 _mouseDown = false;
                                 if(!_arrowPress)
                                 {
-                                    bool tgot = false;
+                                    bool tapHandled = false;
                                     float tdx = mpos.x-_tapStartPos.x;
                                     float tdy = mpos.y-_tapStartPos.y;
-                                    float tsqr = Mathf.Sqrt(tdx*tdx+tdy*tdy);
+                                    float tapDist = Mathf.Sqrt(tdx*tdx+tdy*tdy);
                                     if(_tapItem != null)
                                     {
                                         // A tap counts only if it is released within 1 second,
                                         // within 10 world units of where it started, and over the
                                         // same item.
-                                        if((Time.time - _startTapTime) < TAP_SENSITIVITY && tsqr < TAP_DIST && ((SwipeMenuPage)_pages[_currentPage]).GetMenuItemAtLocation(mpos) == _tapItem)
+                                        if((Time.time - _startTapTime) < TAP_SENSITIVITY && tapDist < TAP_DIST && ((SwipeMenuPage)_pages[_currentPage]).GetMenuItemAtLocation(mpos) == _tapItem)
                                         {
                                             SB_SoundManager.instance.PlaySound("Audio/SFX/UI/SndButton1",0.5f,BTN_SOUND_CHANNEL);
                                             if(OnHandleTap != null)
@@ -628,19 +628,19 @@ namespace ValnoNor.UI.SwipeMenu
                                                 OnHandleTap(_tapItem);
                                             }
                                             _tapItem = null;
-                                            tgot = true;
+                                            tapHandled = true;
                                             
                                         }
                                     }
                                     else if(_arrowDirection != 0)
                                     {
-                                        if(tsqr < TAP_DIST)
+                                        if(tapDist < TAP_DIST)
                                         {
                                             ArrowMove();
-                                            tgot = true;
+                                            tapHandled = true;
                                         }
                                     }
-                                    if(!tgot)
+                                    if(!tapHandled)
                                     {
                                         SnapBack();
                                     }

@@ -53,9 +53,9 @@ namespace ValnoNor.UI.SwipeMenu
             for (int i = 0; i < _menuItems.Count; i += 1)
             {
                 SwipeMenuItem item = (SwipeMenuItem)_menuItems[i];
-                BoxCollider2D btn = item.GetComponent<BoxCollider2D>();
+                BoxCollider2D col = item.GetComponent<BoxCollider2D>();
                 // Turns off item colliders, so hit tests fail while the menu is disabled.
-                btn.enabled = val;
+                col.enabled = val;
             }
         }
         protected void OnDestroy()
