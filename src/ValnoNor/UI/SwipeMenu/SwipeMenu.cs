@@ -195,7 +195,7 @@ namespace ValnoNor.UI.SwipeMenu
                 mitem.gameObject.transform.SetParent(page.transform);
                 int x = (int)(i%grid.x); // layout grid is portrait, so we move across 1st then down
                 int y = (int)((i%pageMax)/grid.x);
-                mitem.gameObject.transform.position = new Vector2(spos_x + (float)x*gaps.x,spos_y - (float)y*gaps.y);
+                mitem.gameObject.transform.position = new Vector2(spos_x + x*gaps.x,spos_y - y*gaps.y);
                 page.AddMenuItem(mitem);
             }
             // Every page set added moves the view back to the first page.

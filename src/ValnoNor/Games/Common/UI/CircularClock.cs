@@ -60,7 +60,7 @@ namespace ValnoNor.Games.Common.UI
 			base.UpdateTick ();
 
 			// Progress in degrees, from 0 at the start to 360 when elapsed equals duration.
-			float currentPosition = (float)_elapsed / (float)_duration * (float)360; // 0 - 360
+			float currentPosition = _elapsed / _duration * 360f; // 0 - 360
 			float delta = _rotationSpeed * Time.deltaTime;
 
 			_hand.transform.Rotate (0, 0, -delta);
