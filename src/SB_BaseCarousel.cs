@@ -716,7 +716,7 @@ public class SB_BaseCarousel : SB_Base
 										_contentLayer.transform.position = new Vector3( _contentLayer.transform.position.x + Time.deltaTime * _snapSpeed, _contentLayer.transform.position.y, _contentLayer.transform.position.z );
 										resizing = true;
 										_resizing = true;
-										toTargRat = 0.0f - Time.deltaTime * _snapSpeed;
+										toTargRat = -Time.deltaTime * _snapSpeed;
 										if ( _targetPos.x < _contentLayer.transform.position.x )
 										{
 											_contentLayer.transform.position = _targetPos;
