@@ -954,12 +954,12 @@ public class SB_BaseCarousel : SB_Base
 			return;
 		_centralItem = _centralCarouselDataItem.gameObject;
 
-		tk2dSprite _sprite = _centralItem.GetComponentInChildren<tk2dSprite>();
+		tk2dSprite sprite = _centralItem.GetComponentInChildren<tk2dSprite>();
 
-		string _colour = "custom";
+		string colour = "custom";
 		
-		if(_sprite != null)
-			_colour = _sprite.CurrentSprite.name;
+		if(sprite != null)
+			colour = sprite.CurrentSprite.name;
 		
 		// The layer target x is the carousel x plus the parent x minus the item x, which brings the
 		// item's world x to the carousel's centre, where it was measured from.
