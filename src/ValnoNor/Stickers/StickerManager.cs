@@ -164,14 +164,14 @@ namespace ValnoNor.Stickers
 		/// The index counts enabled backgrounds only, so 0 means the first enabled one in config
 		/// order, not the array slot. Returns null past the last enabled background.
 		/// </summary>
-		public BackgroundDataVO GetBackgroundAt(int id)
+		public BackgroundDataVO GetBackgroundAt(int index)
 		{
 			int currentIndex = 0;
 			foreach(BackgroundDataVO backgroundVO in _allBackgrounds)
 			{
 				if(backgroundVO.enabled)
 				{
-					if (currentIndex == id) return backgroundVO;
+					if (currentIndex == index) return backgroundVO;
 					currentIndex ++;
 				}
 			}
@@ -244,8 +244,8 @@ namespace ValnoNor.Stickers
 			XmlNodeList packList = SB_Globals.CONFIG_XML.GetNodeList("config/packs/pack");
 			foreach(XmlElement packElem in packList)
 			{
-				int packType = int.Parse(packElem.GetAttribute("id"));
-				if(packType == packId)
+				int elemPackId = int.Parse(packElem.GetAttribute("id"));
+				if(elemPackId == packId)
 				{
 					int stickerIndex = 0;
 					string stickersString = packElem.GetAttribute("stickers");
@@ -371,13 +371,13 @@ namespace ValnoNor.Stickers
 		/// </summary>
 		public ArrayList GetBackgrounds(bool enabled = true)
 		{
-			ArrayList _backgrounds = new ArrayList();
+			ArrayList backgrounds = new ArrayList();
 			
 			foreach(BackgroundDataVO backgroundVO in _allBackgrounds)
 			{
-				if(backgroundVO.enabled == enabled) _backgrounds.Add(backgroundVO);
+				if(backgroundVO.enabled == enabled) backgrounds.Add(backgroundVO);
 			}
-			return _backgrounds;
+			return backgrounds;
 		}
 	}
 }
