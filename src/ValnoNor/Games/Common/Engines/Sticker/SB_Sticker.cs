@@ -115,7 +115,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		/// </summary>
 		public void SetStickerType( int item_type )
 		{
-			if (item_type >= 0 && item_type <= 2)
+			if (item_type >= BACKGROUND_STICKER && item_type <= FLOATING_STICKER)
 			{
 				_stickerType = item_type;
 			}
