@@ -403,11 +403,11 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 		/// </summary>
 		private void ScaleSticker()
 		{
-			float s = _minimumStickerScale + _stickerScaleFactor;
+			float fullScale = _minimumStickerScale + _stickerScaleFactor;
 
 			if (_stickerType == FLOATING_STICKER)
 			{
-				_spriteAnimator.Sprite.scale = new Vector3( s, s, 1 );
+				_spriteAnimator.Sprite.scale = new Vector3( fullScale, fullScale, 1 );
 				return;
 			}
 			Vector3 pos = transform.position;
@@ -419,7 +419,7 @@ namespace ValnoNor.Games.Common.Engines.Sticker
 
 			if (screenPos <= _lowerBoundary)
 			{
-				scale.z = s;
+				scale.z = fullScale;
 			}
 			else if( screenPos >= _upperBoundary )
 			{
