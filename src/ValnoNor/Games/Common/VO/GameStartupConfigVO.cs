@@ -14,8 +14,7 @@ namespace ValnoNor.Games.Common.VO
 
 		public override string ToString ()
 		{
-			var str = "hasIntro: " + hasIntro + ", hasDifficultySelect: " + hasDifficultySelect;
-			return str;
+			return "hasIntro: " + hasIntro + ", hasDifficultySelect: " + hasDifficultySelect;
 		}
 	}
 }
