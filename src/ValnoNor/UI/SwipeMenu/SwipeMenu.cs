@@ -497,7 +497,7 @@ namespace ValnoNor.UI.SwipeMenu
         }
         private void GetNearestPage()
         {
-            int np = -1;
+            int nearestPage = -1;
             // Only pages less than a screen width from centre count; if none is, the current page
             // stays.
             float cdist = _screenWidth;
@@ -507,13 +507,13 @@ namespace ValnoNor.UI.SwipeMenu
                 float pdist = Mathf.Abs((page.transform.position.x-_centre.x));
                 if(pdist < cdist)
                 {
-                    np = i;
+                    nearestPage = i;
                     cdist = pdist;
                 }
             }
-            if(np >= 0)
+            if(nearestPage >= 0)
             {
-                SetCurrentPage(np);
+                SetCurrentPage(nearestPage);
             }
         }
         // Update is called once per frame
