@@ -79,7 +79,7 @@ public class SB_BaseCarousel : SB_Base
 	private GameObject _centralItem;
 	private int _intialItem = -1;
 	private float isScrollingDist = 10.0f;
-	private float baseLockPos = -1000.0f;
+	private float baseLockPos = BASE_LOCK_OFF;
 
 	// PUBLIC PROPERTIES
 	public bool MouseDown
