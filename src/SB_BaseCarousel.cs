@@ -642,10 +642,10 @@ public class SB_BaseCarousel : SB_Base
 			float dis = pos.x - obj.transform.position.x;
 			float vel = spd * Time.deltaTime;
 			obj.transform.position = new Vector3( obj.transform.position.x + ( dis / disMag ) * vel, obj.transform.position.y, obj.transform.position.z );
-			float dis2 = pos.x - obj.transform.position.x;
+			float disAfter = pos.x - obj.transform.position.x;
 			// A sign change between the distance before and after the step means the target was
 			// crossed, so x is clamped onto it.
-			if ( ( dis2 < 0 && dis > 0 )  || ( dis < 0 && dis2 > 0 ) )
+			if ( ( disAfter < 0 && dis > 0 )  || ( dis < 0 && disAfter > 0 ) )
 				obj.transform.position = new Vector3( pos.x, obj.transform.position.y, obj.transform.position.z );			
 		}
 	}
