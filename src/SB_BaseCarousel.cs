@@ -79,7 +79,7 @@ public class SB_BaseCarousel : SB_Base
 	private GameObject _centralItem;
 	private int _intialItem = -1;
 	private float isScrollingDist = 10.0f;
-	private float baseLockPos = -1000.0f;
+	private float baseLockPos = BASE_LOCK_OFF;
 
 	// PUBLIC PROPERTIES
 	public bool MouseDown
@@ -642,10 +642,10 @@ public class SB_BaseCarousel : SB_Base
 			float dis = pos.x - obj.transform.position.x;
 			float vel = spd * Time.deltaTime;
 			obj.transform.position = new Vector3( obj.transform.position.x + ( dis / disMag ) * vel, obj.transform.position.y, obj.transform.position.z );
-			float dis2 = pos.x - obj.transform.position.x;
+			float disAfter = pos.x - obj.transform.position.x;
 			// A sign change between the distance before and after the step means the target was
 			// crossed, so x is clamped onto it.
-			if ( ( dis2 < 0 && dis > 0 )  || ( dis < 0 && dis2 > 0 ) )
+			if ( ( disAfter < 0 && dis > 0 )  || ( dis < 0 && disAfter > 0 ) )
 				obj.transform.position = new Vector3( pos.x, obj.transform.position.y, obj.transform.position.z );			
 		}
 	}
@@ -716,7 +716,7 @@ public class SB_BaseCarousel : SB_Base
 										_contentLayer.transform.position = new Vector3( _contentLayer.transform.position.x + Time.deltaTime * _snapSpeed, _contentLayer.transform.position.y, _contentLayer.transform.position.z );
 										resizing = true;
 										_resizing = true;
-										toTargRat = 0.0f - Time.deltaTime * _snapSpeed;
+										toTargRat = -Time.deltaTime * _snapSpeed;
 										if ( _targetPos.x < _contentLayer.transform.position.x )
 										{
 											_contentLayer.transform.position = _targetPos;
@@ -954,12 +954,12 @@ public class SB_BaseCarousel : SB_Base
 			return;
 		_centralItem = _centralCarouselDataItem.gameObject;
 
-		tk2dSprite _sprite = _centralItem.GetComponentInChildren<tk2dSprite>();
+		tk2dSprite sprite = _centralItem.GetComponentInChildren<tk2dSprite>();
 
-		string _colour = "custom";
+		string colour = "custom";
 		
-		if(_sprite != null)
-			_colour = _sprite.CurrentSprite.name;
+		if(sprite != null)
+			colour = sprite.CurrentSprite.name;
 		
 		// The layer target x is the carousel x plus the parent x minus the item x, which brings the
 		// item's world x to the carousel's centre, where it was measured from.
