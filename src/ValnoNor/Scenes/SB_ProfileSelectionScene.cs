@@ -209,49 +209,49 @@ namespace ValnoNor.Scenes
 		{
 			GameObject profile = GetProfile(profileVO.profileId);
 			profile.SetActive(true);
-			SB_TextField component = profile.transform.Find("name").GetComponent<SB_TextField>();
-			component.text = profileVO.name;
+			SB_TextField nameField = profile.transform.Find("name").GetComponent<SB_TextField>();
+			nameField.text = profileVO.name;
 			// Profiles with no name get no delete button. Nothing in the shown code turns that
 			// button back on.
-			if (component.text == string.Empty)
+			if (nameField.text == string.Empty)
 			{
-				GameObject gameObject = profile.transform.Find("btn_profile" + profileVO.profileId + "_delete").gameObject;
-				gameObject.SetActive(false);
+				GameObject deleteButton = profile.transform.Find("btn_profile" + profileVO.profileId + "_delete").gameObject;
+				deleteButton.SetActive(false);
 			}
-			tk2dSprite component2 = profile.transform.Find("pic").GetComponent<tk2dSprite>();
+			tk2dSprite picSprite = profile.transform.Find("pic").GetComponent<tk2dSprite>();
 			// A "custom" or empty avatarId falls back to the blank sprite. The photo object is
 			// shown separately further down.
 			if (profileVO.avatarId != string.Empty && profileVO.avatarId != "custom")
 			{
-				component2.SetSprite(profileVO.avatarId);
+				picSprite.SetSprite(profileVO.avatarId);
 			}
 			else
 			{
-				component2.SetSprite("profile_blank");
+				picSprite.SetSprite("profile_blank");
 			}
-			GameObject gameObject2 = profile.transform.Find("picture_border").gameObject;
-			GameObject gameObject3 = profile.transform.Find("custom_pic").gameObject;
-			GameObject gameObject4 = profile.transform.Find("pic").gameObject;
+			GameObject pictureBorder = profile.transform.Find("picture_border").gameObject;
+			GameObject customPic = profile.transform.Find("custom_pic").gameObject;
+			GameObject pic = profile.transform.Find("pic").gameObject;
 			if (profileVO.avatarId != "custom")
 			{
 				log("--not a custom pic");
-				gameObject4.SetActive(value: true);
-				gameObject2.SetActive(value: false);
-				gameObject3.gameObject.SetActive(value: false);
-				gameObject3.renderer.enabled = false;
+				pic.SetActive(true);
+				pictureBorder.SetActive(false);
+				customPic.SetActive(false);
+				customPic.renderer.enabled = false;
 			}
 			else
 			{
 				log("--using a custom pic");
-				gameObject4.SetActive(value: false);
-				gameObject2.SetActive(value: true);
-				gameObject3.gameObject.SetActive(value: true);
-				MeshRenderer component3 = gameObject3.GetComponent<MeshRenderer>();
+				pic.SetActive(false);
+				pictureBorder.SetActive(true);
+				customPic.SetActive(true);
+				MeshRenderer customPicRenderer = customPic.GetComponent<MeshRenderer>();
 				// The texture comes straight from the profile data. The sorting layer and order
 				// put the photo in front of the slot's other sprites.
-				component3.renderer.material.mainTexture = profileVO.customProfilePic;
-				component3.renderer.sortingLayerID = 1;
-				component3.renderer.sortingOrder = 4;
+				customPicRenderer.renderer.material.mainTexture = profileVO.customProfilePic;
+				customPicRenderer.renderer.sortingLayerID = 1;
+				customPicRenderer.renderer.sortingOrder = 4;
 			}
 			StartCoroutine(WaitThenContinueSetupProfile(profileVO));
 		}
