@@ -52,9 +52,9 @@ namespace ValnoNor.Scenes
 			base.Start();
 			_uiControls.ShowButtons(new List<string>(new string[3] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
 			_debugEnabled = false;
-			_profile1 = base.transform.Find("btn_profile1").gameObject;
-			_profile2 = base.transform.Find("btn_profile2").gameObject;
-			_profile3 = base.transform.Find("btn_profile3").gameObject;
+			_profile1 = transform.Find("btn_profile1").gameObject;
+			_profile2 = transform.Find("btn_profile2").gameObject;
+			_profile3 = transform.Find("btn_profile3").gameObject;
 			// All three slots start hidden. SetupProfile shows a slot once its data arrives
 			// through SetupUserProfile.
 			HideProfile(1);
@@ -83,12 +83,11 @@ namespace ValnoNor.Scenes
 			base.OnBtnHandler(btn, eventType);
 			// Any button event, not only MouseUp, resets the idle timer.
 			resetIdle();
-			if (!(eventType == "MouseUp"))
+			if (eventType != "MouseUp")
 			{
 				return;
 			}
-			string name = btn.name;
-			switch (name)
+			switch (btn.name)
 			{
 			case "ui_parents_area_btn":
 				ShowPopup(0);
@@ -150,8 +149,7 @@ namespace ValnoNor.Scenes
 		{
 			base.HandleOnPopupEvent(popup, eventType);
 			int currentPopupType = _popupManager.CurrentPopupType;
-			string text = eventType;
-			switch (text)
+			switch (eventType)
 			{
 			case "gatingSuccess":
 				if (currentPopupType == 0)
@@ -166,13 +164,10 @@ namespace ValnoNor.Scenes
 				}
 				break;
 			case "optionOk":
-			{
 				// The value returned from the delete is shown again in the same slot, so the slot
 				// is redrawn right away.
-				SB_ProfileVO item = SB_UserProfileManager.instance.DeleteProfileData(SB_UserProfileManager.instance.CurrentProfile);
-				SetupProfile(item);
+				SetupProfile(SB_UserProfileManager.instance.DeleteProfileData(SB_UserProfileManager.instance.CurrentProfile));
 				break;
-			}
 			case "optionCancel":
 			case "optionClose":
 				// On cancel or close, the profile picked for deletion is cleared.
@@ -289,13 +284,13 @@ namespace ValnoNor.Scenes
 
 		protected override void StartLoadingNextScene()
 		{
-			base.transform.Find("Loader").gameObject.SetActive(true);
+			transform.Find("Loader").gameObject.SetActive(true);
 			base.StartLoadingNextScene();
 		}
 
 		protected override void OnDestroy()
 		{
-			Object.Destroy(base.transform.Find("Loader").gameObject);
+			Object.Destroy(transform.Find("Loader").gameObject);
 			_profile1 = null;
 			_profile2 = null;
 			_profile3 = null;
