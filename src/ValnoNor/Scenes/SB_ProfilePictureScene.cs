@@ -127,24 +127,24 @@ namespace ValnoNor.Scenes
 			// SetupBounds runs again at the end, after the carousel has been moved, so its bounds
 			// match the final position.
 			_carousel.SetupBounds();
-			tk2dBaseSprite component = base.transform.Find("Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
-			_carouselWidth = component.GetBounds().size.x;
-			_carouselHeight = component.GetBounds().size.y / (SB_GameCamera.defaultZoom / tk2dCamera.Instance.ZoomFactor);
+			tk2dBaseSprite carouselBackground = base.transform.Find("Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
+			_carouselWidth = carouselBackground.GetBounds().size.x;
+			_carouselHeight = carouselBackground.GetBounds().size.y / (SB_GameCamera.defaultZoom / tk2dCamera.Instance.ZoomFactor);
 			// Moves the background so its left edge meets the left edge of the screen. For
 			// example, a 1200-wide background on a 1024-wide screen gives x = 88.
-			float num2 = 0f + (_carouselWidth - _screenWidth) / 2f;
-			base.transform.Find("Carousel/CarouselBackground").transform.position = new Vector3(num2, component.transform.position.y, component.transform.position.z);
-			float num4 = 140f;
+			float backgroundX = (_carouselWidth - _screenWidth) / 2f;
+			base.transform.Find("Carousel/CarouselBackground").transform.position = new Vector3(backgroundX, carouselBackground.transform.position.y, carouselBackground.transform.position.z);
+			float cameraSlotWidth = 140f;
 			// Centres the 140-wide camera slot at the left edge of the screen. For example, a
 			// 1024-wide screen gives x = -442.
-			float num5 = 0f + (num4 - _screenWidth) / 2f;
+			float cameraButtonX = (cameraSlotWidth - _screenWidth) / 2f;
 			// Height of the strip's top edge measured from the bottom of the zoomed screen. The
 			// Update slide targets are derived from this value.
-			_carouselTop = 0f - ZoomPoint(_screenHeight) / 2f + _carouselHeight;
+			_carouselTop = -ZoomPoint(_screenHeight) / 2f + _carouselHeight;
 			_carousel.Disable();
-			_carousel.transform.position = new Vector3(_carousel.transform.position.x, 0f - _screenHeight / 2f + _carouselTop / 2f, _carousel.transform.position.z);
+			_carousel.transform.position = new Vector3(_carousel.transform.position.x, -_screenHeight / 2f + _carouselTop / 2f, _carousel.transform.position.z);
 			_cameraButton = base.transform.Find("CameraButton").GetComponent<SB_Button>();
-			_cameraButton.transform.position = new Vector3(num5, 0f - _screenHeight / 2f + _carouselTop / 2f, _cameraButton.transform.position.z);
+			_cameraButton.transform.position = new Vector3(cameraButtonX, -_screenHeight / 2f + _carouselTop / 2f, _cameraButton.transform.position.z);
 			if (!_cameraActive)
 			{
 				_cameraButton.gameObject.SetActive(false);
@@ -226,13 +226,13 @@ namespace ValnoNor.Scenes
 		{
 			for (int i = 0; i < SB_Globals.AVATARS_CAROUSEL.Length; i++)
 			{
-				GameObject gameObject = (GameObject)Object.Instantiate(_carouselItemPrefab, default(Vector3), Quaternion.identity);
-				tk2dBaseSprite component = gameObject.GetComponent<tk2dBaseSprite>();
-				SB_CarouselDataItem component2 = gameObject.GetComponent<SB_CarouselDataItem>();
-				component2.objectId = i;
-				component2.objectRef = SB_Globals.AVATARS_CAROUSEL[i];
-				component.SetSprite(SB_Globals.AVATARS_CAROUSEL[i]);
-				_carouselItems.Add(gameObject);
+				GameObject carouselItem = (GameObject)Object.Instantiate(_carouselItemPrefab, default(Vector3), Quaternion.identity);
+				tk2dBaseSprite itemSprite = carouselItem.GetComponent<tk2dBaseSprite>();
+				SB_CarouselDataItem itemData = carouselItem.GetComponent<SB_CarouselDataItem>();
+				itemData.objectId = i;
+				itemData.objectRef = SB_Globals.AVATARS_CAROUSEL[i];
+				itemSprite.SetSprite(SB_Globals.AVATARS_CAROUSEL[i]);
+				_carouselItems.Add(carouselItem);
 			}
 		}
 
@@ -337,7 +337,7 @@ namespace ValnoNor.Scenes
 			PlayOutroAndLoad("ProfileSelection");
 		}
 
-		private void OnWelcomeCelebrateComplete(tk2dSpriteAnimator arg1, tk2dSpriteAnimationClip arg2)
+		private void OnWelcomeCelebrateComplete(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip)
 		{
 			PlayOutroAndLoad("ProfileSelection");
 		}
@@ -368,7 +368,7 @@ namespace ValnoNor.Scenes
 			{
 				// Slides down until the strip passes the _carouselTop line. Nothing in the shown
 				// code ever sets state 2.
-				if (_carousel.transform.position.y > 0f - _screenHeight / 2f + _carouselTop)
+				if (_carousel.transform.position.y > -_screenHeight / 2f + _carouselTop)
 				{
 					_carousel.transform.position = new Vector3(_carousel.transform.position.x, _carousel.transform.position.y - _carouselSpeed * Time.deltaTime, _carousel.transform.position.z);
 					if (_cameraActive)
@@ -381,7 +381,7 @@ namespace ValnoNor.Scenes
 			{
 				// Slides up only while the next step would still stay below the resting y. The
 				// else branch then snaps to the exact resting y, so the strip never overshoots.
-				if (_carousel.transform.position.y + _carouselSpeed * Time.deltaTime < 0f - _screenHeight / 2f - _carouselTop / 2f)
+				if (_carousel.transform.position.y + _carouselSpeed * Time.deltaTime < -_screenHeight / 2f - _carouselTop / 2f)
 				{
 					_carousel.transform.position = new Vector3(_carousel.transform.position.x, _carousel.transform.position.y + _carouselSpeed * Time.deltaTime, _carousel.transform.position.z);
 					if (_cameraActive)
@@ -393,10 +393,10 @@ namespace ValnoNor.Scenes
 				{
 					// The resting y here differs from the one used in SetupCarousel, which was
 					// -_screenHeight/2 + _carouselTop/2.
-					_carousel.transform.position = new Vector3(_carousel.transform.position.x, 0f - _screenHeight / 2f - _carouselTop / 2f, _carousel.transform.position.z);
+					_carousel.transform.position = new Vector3(_carousel.transform.position.x, -_screenHeight / 2f - _carouselTop / 2f, _carousel.transform.position.z);
 					if (_cameraActive)
 					{
-						_cameraButton.transform.position = new Vector3(_cameraButton.transform.position.x, 0f - _screenHeight / 2f - _carouselTop / 2f, _cameraButton.transform.position.z);
+						_cameraButton.transform.position = new Vector3(_cameraButton.transform.position.x, -_screenHeight / 2f - _carouselTop / 2f, _cameraButton.transform.position.z);
 					}
 					_carousel.Enable();
 					// The carousel only takes input once it has finished sliding in.
