@@ -83,7 +83,7 @@ namespace ValnoNor.Scenes
 			// _carouselTop is worked out.
 			_screenWidth = ZoomPoint(tk2dCamera.Instance.ScreenExtents.size.x);
 			_screenHeight = tk2dCamera.Instance.ScreenExtents.size.y;
-			_profile = base.transform.Find("profile").gameObject;
+			_profile = transform.Find("profile").gameObject;
 			_profileAvatar = _profile.transform.Find("avatar").GetComponent<tk2dSprite>();
 			_profileAvatarBorder = _profile.transform.Find("avatar_border").GetComponent<tk2dSprite>();
 			_profileNameText = _profile.transform.Find("name").GetComponent<DynamicText>();
@@ -92,8 +92,8 @@ namespace ValnoNor.Scenes
 			_customAvatar.renderer.enabled = false;
 			_profileAvatarBorder.renderer.enabled = false;
 			_profileAvatar.SetSprite(_selectedPicId);
-			_carouselItemPrefab = base.transform.Find("CarouselItem").gameObject;
-			_okButton = base.transform.Find("ok_btn").gameObject;
+			_carouselItemPrefab = transform.Find("CarouselItem").gameObject;
+			_okButton = transform.Find("ok_btn").gameObject;
 			_okButton.SetActive(false);
 			// _cameraActive has to be set before SetupCarousel, which uses it to pick the left
 			// offset and to hide the camera button.
@@ -113,7 +113,7 @@ namespace ValnoNor.Scenes
 		/// </summary>
 		private void SetupCarousel()
 		{
-			_carousel = base.transform.Find("Carousel").gameObject.GetComponent<SB_BaseCarousel>();
+			_carousel = transform.Find("Carousel").gameObject.GetComponent<SB_BaseCarousel>();
 			// With a camera there is a 130-unit left margin so the carousel clears the camera
 			// button. Without one the margin is only 10.
 			if (_cameraActive)
@@ -127,13 +127,13 @@ namespace ValnoNor.Scenes
 			// SetupBounds runs again at the end, after the carousel has been moved, so its bounds
 			// match the final position.
 			_carousel.SetupBounds();
-			tk2dBaseSprite carouselBackground = base.transform.Find("Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
+			tk2dBaseSprite carouselBackground = transform.Find("Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
 			_carouselWidth = carouselBackground.GetBounds().size.x;
 			_carouselHeight = carouselBackground.GetBounds().size.y / (SB_GameCamera.defaultZoom / tk2dCamera.Instance.ZoomFactor);
 			// Moves the background so its left edge meets the left edge of the screen. For
 			// example, a 1200-wide background on a 1024-wide screen gives x = 88.
 			float backgroundX = (_carouselWidth - _screenWidth) / 2f;
-			base.transform.Find("Carousel/CarouselBackground").transform.position = new Vector3(backgroundX, carouselBackground.transform.position.y, carouselBackground.transform.position.z);
+			transform.Find("Carousel/CarouselBackground").transform.position = new Vector3(backgroundX, carouselBackground.transform.position.y, carouselBackground.transform.position.z);
 			float cameraSlotWidth = 140f;
 			// Centres the 140-wide camera slot at the left edge of the screen. For example, a
 			// 1024-wide screen gives x = -442.
@@ -143,7 +143,7 @@ namespace ValnoNor.Scenes
 			_carouselTop = -ZoomPoint(_screenHeight) / 2f + _carouselHeight;
 			_carousel.Disable();
 			_carousel.transform.position = new Vector3(_carousel.transform.position.x, -_screenHeight / 2f + _carouselTop / 2f, _carousel.transform.position.z);
-			_cameraButton = base.transform.Find("CameraButton").GetComponent<SB_Button>();
+			_cameraButton = transform.Find("CameraButton").GetComponent<SB_Button>();
 			_cameraButton.transform.position = new Vector3(cameraButtonX, -_screenHeight / 2f + _carouselTop / 2f, _cameraButton.transform.position.z);
 			if (!_cameraActive)
 			{
@@ -252,12 +252,11 @@ namespace ValnoNor.Scenes
 		protected override void OnBtnHandler(SB_Button btn, string eventType)
 		{
 			base.OnBtnHandler(btn, eventType);
-			if (!(eventType == "MouseUp"))
+			if (eventType != "MouseUp")
 			{
 				return;
 			}
-			string name = btn.name;
-			switch (name)
+			switch (btn.name)
 			{
 			case "ui_parents_area_btn":
 				ShowPopup(0);
@@ -304,8 +303,7 @@ namespace ValnoNor.Scenes
 			// The popup type is read after the base handler has run, and it tells the
 			// parents'-gate popup (0) apart from the camera popup (7).
 			int currentPopupType = _popupManager.CurrentPopupType;
-			string text = eventType;
-			switch (text)
+			switch (eventType)
 			{
 			case "popupClosed":
 				_carousel.Enable();
@@ -408,7 +406,7 @@ namespace ValnoNor.Scenes
 
 		protected override void StartLoadingNextScene()
 		{
-			base.transform.Find("Loader").gameObject.SetActive(true);
+			transform.Find("Loader").gameObject.SetActive(true);
 			base.StartLoadingNextScene();
 		}
 
@@ -417,7 +415,7 @@ namespace ValnoNor.Scenes
 		/// </summary>
 		protected override void OnDestroy()
 		{
-			Object.Destroy(base.transform.Find("Loader").gameObject);
+			Object.Destroy(transform.Find("Loader").gameObject);
 			_profile = null;
 			if (_titleText != null)
 			{
