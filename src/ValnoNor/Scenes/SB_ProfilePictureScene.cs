@@ -276,7 +276,7 @@ namespace ValnoNor.Scenes
 						SB_UserProfileManager.instance.SaveProfileData(currentProfile);
 					}
 					SB_UIControls.instance.HideButtons();
-					SetState("statePicChosen");
+					SetState(STATE_PIC_CHOSEN);
 					_okButton.SetActive(false);
 					_carousel.Disable();
 					_animationController.PlayAnimation("OutroWelcome");
@@ -345,7 +345,7 @@ namespace ValnoNor.Scenes
 			base.Update();
 			// Ready state. A mouse-up anywhere resets the idle timer, and only a tap on a carousel
 			// item changes the selection.
-			if (_pageState == 1)
+			if (_pageState == PSTATE_READY)
 			{
 				if (Input.GetMouseButtonUp(0))
 				{
@@ -362,7 +362,7 @@ namespace ValnoNor.Scenes
 					PlayIdle();
 				}
 			}
-			else if (_pageState == 2)
+			else if (_pageState == PSTATE_CAROUSELOFF)
 			{
 				// Slides down until the strip passes the _carouselTop line. Nothing in the shown
 				// code ever sets state 2.
@@ -375,7 +375,7 @@ namespace ValnoNor.Scenes
 					}
 				}
 			}
-			else if (_pageState == 0)
+			else if (_pageState == PSTATE_CAROUSELON)
 			{
 				// Slides up only while the next step would still stay below the resting y. The
 				// else branch then snaps to the exact resting y, so the strip never overshoots.
@@ -399,7 +399,7 @@ namespace ValnoNor.Scenes
 					_carousel.Enable();
 					// The carousel only takes input once it has finished sliding in.
 					_carousel.ScrollOn(2, 0.7f);
-					_pageState = 1;
+					_pageState = PSTATE_READY;
 				}
 			}
 		}
