@@ -96,7 +96,7 @@ namespace ValnoNor.Scenes.Shop
     private void StoreLoaded()
     {
       error("-- StoreLoaded()");
-      Debug.LogError((object) "************** STORE LOADED **************");
+      Debug.LogError("************** STORE LOADED **************");
       for (int index = 0; index < SB_IAPManager.instance.IAPItemCount(); ++index)
       {
         SB_IAPItem iapItemAtIndex = SB_IAPManager.instance.GetIAPItemAtIndex(index);
@@ -112,7 +112,7 @@ namespace ValnoNor.Scenes.Shop
       AddListeners();
       // AddListeners runs before this, but the initial page set is handled by a direct call so the
       // title and empty message are set even if no change event fires.
-      error("_menu.CurrentPage.pageSetID: " + (object) _menu.CurrentPage.pageSetID);
+      error("_menu.CurrentPage.pageSetID: " + _menu.CurrentPage.pageSetID);
       HandleMenuPageSetChanged(_menu.CurrentPage.pageSetID);
       error("Hiding info message");
       ShowInfoMessage(false, string.Empty);
@@ -204,7 +204,7 @@ namespace ValnoNor.Scenes.Shop
       }
       else if (btn.name == "restore_purchases_btn")
       {
-        LogButtonEvent("RestorePurchases", (Dictionary<string, string>) null, false);
+        LogButtonEvent("RestorePurchases", null, false);
         RestorePurchases();
       }
       // This switch runs whether or not details are showing, so these buttons also work from the
@@ -215,8 +215,8 @@ namespace ValnoNor.Scenes.Shop
           _openIABWrapper.QueryInventory();
           break;
         case "ui_parents_area_btn":
-          LogButtonEvent("Parents", (Dictionary<string, string>) null, false);
-          LoadScene("ParentsArea", (KeyValueObject) null, true);
+          LogButtonEvent("Parents", null, false);
+          LoadScene("ParentsArea", null, true);
           break;
       }
     }
@@ -289,7 +289,7 @@ namespace ValnoNor.Scenes.Shop
 
     private void HandleMenuPageSetChanged(int pageSet)
     {
-      error("-- HandleMenuPageSetChanged(" + (object) pageSet + ")");
+      error("-- HandleMenuPageSetChanged(" + pageSet + ")");
       _shopMessageText.text = string.Empty;
       // Holds the title for the selected page set; an unknown page set leaves the title empty.
       string empty = string.Empty;
@@ -297,22 +297,22 @@ namespace ValnoNor.Scenes.Shop
       {
         case 0:
           error("-- ..about to LogSceneEvent 'MenuPage_Store'");
-          LogSceneEvent("MenuPage_Store", (Dictionary<string, string>) null, false);
+          LogSceneEvent("MenuPage_Store", null, false);
           empty = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
-          error("-- _storeItemsPageSet.Count: " + (object) _storeItemsPageSet.Count);
+          error("-- _storeItemsPageSet.Count: " + _storeItemsPageSet.Count);
           if (_storeItemsPageSet.Count == 0)
           {
-            LogSceneEvent("MenuPage_Store_no_items_available", (Dictionary<string, string>) null, false);
+            LogSceneEvent("MenuPage_Store_no_items_available", null, false);
             _shopMessageText.text = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "no_items_available", "id");
           }
           error("-- END ..about to LogSceneEvent 'MenuPage_Store'");
           break;
         case 1:
-          LogSceneEvent("MenuPage_MyPurchases", (Dictionary<string, string>) null, false);
+          LogSceneEvent("MenuPage_MyPurchases", null, false);
           empty = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "title", "id");
           if (_myPurchasedItemsPageSet.Count == 0)
           {
-            LogSceneEvent("MenuPage_MyPurchases_no_items_available", (Dictionary<string, string>) null, false);
+            LogSceneEvent("MenuPage_MyPurchases_no_items_available", null, false);
             _shopMessageText.text = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "no_items_available", "id");
             break;
           }
@@ -320,7 +320,7 @@ namespace ValnoNor.Scenes.Shop
       }
       // The screen title follows the page set, switching between the store and my-purchases copy.
       transform.Find("title/label").GetComponent<Text>().text = SB_Utils.SanitizeString(empty);
-      error("-- END HandleMenuPageSetChanged(" + (object) pageSet + ")");
+      error("-- END HandleMenuPageSetChanged(" + pageSet + ")");
     }
 
     private void DownloadFailedPacks(KeyValueObject failedPacks)
@@ -340,7 +340,7 @@ namespace ValnoNor.Scenes.Shop
     {
       error("-- HandleOnPopupEvent() " + eventType);
       base.HandleOnPopupEvent(popup, eventType);
-      error("HandleOnPopupEvent - SHOP STATE: " + (object) _shopState);
+      error("HandleOnPopupEvent - SHOP STATE: " + _shopState);
       switch (eventType)
       {
         case "gatingSuccess":
@@ -384,7 +384,7 @@ namespace ValnoNor.Scenes.Shop
     {
       error("-- SetupShopMenu() ");
       warn("********* SetupShopMenu");
-      warn("********* SB_IAPManager.instance.IAPItemCount() " + (object) SB_IAPManager.instance.IAPItemCount());
+      warn("********* SB_IAPManager.instance.IAPItemCount() " + SB_IAPManager.instance.IAPItemCount());
       _storeItemsPageSet = new ArrayList();
       for (int index = 0; index < SB_IAPManager.instance.IAPItemCount(); ++index)
       {
@@ -420,7 +420,7 @@ namespace ValnoNor.Scenes.Shop
           }
           else
           {
-            SkuDetails skuDetails = (SkuDetails) null;
+            SkuDetails skuDetails = null;
             if (_openIABWrapper.Inventory == null)
               error("*** (1) _openIABWrapper.Inventory is null!!!!!!");
             if (_openIABWrapper.Inventory.HasDetails(iapItemAtIndex.sku))
@@ -439,9 +439,9 @@ namespace ValnoNor.Scenes.Shop
           component.SetupIAPItem(iapItemAtIndex);
           // Items waiting to download go to the front so they appear before items for sale.
           if (iapItemAtIndex.toDownload)
-            _storeItemsPageSet.Insert(0, (object) component);
+            _storeItemsPageSet.Insert(0, component);
           else
-            _storeItemsPageSet.Add((object) component);
+            _storeItemsPageSet.Add(component);
         }
       }
       // An empty store adds no page set; HandleMenuPageSetChanged then shows the no-items message
@@ -471,10 +471,10 @@ namespace ValnoNor.Scenes.Shop
           // Purchased packs are listed for display only; disabling the component keeps them from
           // acting as store items.
           component.enabled = false;
-          _myPurchasedItemsPageSet.Add((object) component);
+          _myPurchasedItemsPageSet.Add(component);
         }
         else
-          Debug.LogError((object) ("(2)_openIABWrapper.Inventory is null!!!!  pack details: " + packItemAtIndex.ToString()));
+          Debug.LogError("(2)_openIABWrapper.Inventory is null!!!!  pack details: " + packItemAtIndex.ToString());
       }
       if (_myPurchasedItemsPageSet.Count > 0)
       {
@@ -490,20 +490,20 @@ namespace ValnoNor.Scenes.Shop
       ArrayList arrayList = new ArrayList();
       GameObject gameObject = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItemEmpty").gameObject) as GameObject;
       ShopMenuItem component = gameObject.GetComponent<ShopMenuItem>();
-      arrayList.Add((object) component);
+      arrayList.Add(component);
       return arrayList;
     }
 
     private void AddListeners()
     {
-      _menu.OnHandleTap = (Action<SwipeMenuItem>) (item => MenuItemSelected(item));
-      _menu.OnPageSetChanged = (Action<int>) (pageSet => HandleMenuPageSetChanged(pageSet));
+      _menu.OnHandleTap = item => MenuItemSelected(item);
+      _menu.OnPageSetChanged = pageSet => HandleMenuPageSetChanged(pageSet);
     }
 
     private void RemoveListeners()
     {
-      _menu.OnHandleTap = (Action<SwipeMenuItem>) null;
-      _menu.OnPageSetChanged = (Action<int>) null;
+      _menu.OnHandleTap = null;
+      _menu.OnPageSetChanged = null;
     }
 
     private void CheckCachedShopImages()
@@ -537,28 +537,28 @@ namespace ValnoNor.Scenes.Shop
     {
       return new ArrayList()
       {
-        (object) "pack1"
+        "pack1"
       };
     }
 
     protected override void OnDestroy()
     {
-      _menu = (SwipeMenu) null;
-      _shopMessageText = (Text) null;
+      _menu = null;
+      _shopMessageText = null;
       if (_storeItemsPageSet != null)
       {
         _storeItemsPageSet.Clear();
-        _storeItemsPageSet = (ArrayList) null;
+        _storeItemsPageSet = null;
       }
       if (_myPurchasedItemsPageSet != null)
       {
         _myPurchasedItemsPageSet.Clear();
-        _myPurchasedItemsPageSet = (ArrayList) null;
+        _myPurchasedItemsPageSet = null;
       }
-      _restorePurchasesBtn = (SB_Button) null;
-      _details = (ShopItemDetails) null;
-      _detailBackBtn = (SB_Button) null;
-      _buyBtn = (SB_Button) null;
+      _restorePurchasesBtn = null;
+      _details = null;
+      _detailBackBtn = null;
+      _buyBtn = null;
       // The info message object is destroyed here, when the scene is torn down.
       Destroy(transform.Find("ShopInfoMessage").gameObject);
       base.OnDestroy();
