@@ -41,9 +41,9 @@ namespace ValnoNor.Scenes.Shop
     protected override void Start()
     {
       base.Start();
-      Text component1 = transform.Find("title/label").GetComponent<Text>();
-      string nodeValueFromConfigXml1 = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
-      component1.text = SB_Utils.SanitizeString(nodeValueFromConfigXml1);
+      Text titleLabel = transform.Find("title/label").GetComponent<Text>();
+      string title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
+      titleLabel.text = SB_Utils.SanitizeString(title);
       _menu = transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>();
       _shopMessageText = transform.Find("Message").GetComponent<Text>();
       _restorePurchasesBtn = transform.Find("restore_purchases_btn").GetComponent<SB_Button>();
@@ -141,8 +141,7 @@ namespace ValnoNor.Scenes.Shop
       error("-- ItemAlreadyBought()");
       base.ItemAlreadyBought();
       HideDetails();
-      string nodeValueFromConfigXml = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "msg_already_bought", "id");
-      ShowAlertPopup(nodeValueFromConfigXml, string.Empty, false);
+      ShowAlertPopup(SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "msg_already_bought", "id"), string.Empty, false);
       ShowInfoMessage(false, string.Empty);
       UpdateMenu();
     }
@@ -191,14 +190,14 @@ namespace ValnoNor.Scenes.Shop
           HideDetails();
         else if (btn == _buyBtn && _details.currentItem != null)
         {
-          Dictionary<string, string> dictionary = new Dictionary<string, string>()
+          Dictionary<string, string> parameters = new Dictionary<string, string>()
           {
             {
               "SKU",
               _details.currentItem.sku
             }
           };
-          LogButtonEvent("BuyItem", dictionary, false);
+          LogButtonEvent("BuyItem", parameters, false);
           BuyItem(_details.currentItem);
         }
       }
@@ -254,14 +253,14 @@ namespace ValnoNor.Scenes.Shop
     public void ShowDetails(SB_IAPItem iapData)
     {
       error("-- ShowDetails()");
-      Dictionary<string, string> dictionary = new Dictionary<string, string>()
+      Dictionary<string, string> parameters = new Dictionary<string, string>()
       {
         {
           "SKU",
           iapData.sku
         }
       };
-      LogSceneEvent("ShowDetails", dictionary, false);
+      LogSceneEvent("ShowDetails", parameters, false);
       // Items of type 1 log the event but never open the details panel.
       if (iapData.type == 1)
         return;
@@ -292,13 +291,13 @@ namespace ValnoNor.Scenes.Shop
       error("-- HandleMenuPageSetChanged(" + pageSet + ")");
       _shopMessageText.text = string.Empty;
       // Holds the title for the selected page set; an unknown page set leaves the title empty.
-      string empty = string.Empty;
+      string title = string.Empty;
       switch (pageSet)
       {
         case 0:
           error("-- ..about to LogSceneEvent 'MenuPage_Store'");
           LogSceneEvent("MenuPage_Store", null, false);
-          empty = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
+          title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
           error("-- _storeItemsPageSet.Count: " + _storeItemsPageSet.Count);
           if (_storeItemsPageSet.Count == 0)
           {
@@ -309,7 +308,7 @@ namespace ValnoNor.Scenes.Shop
           break;
         case 1:
           LogSceneEvent("MenuPage_MyPurchases", null, false);
-          empty = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "title", "id");
+          title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "title", "id");
           if (_myPurchasedItemsPageSet.Count == 0)
           {
             LogSceneEvent("MenuPage_MyPurchases_no_items_available", null, false);
@@ -319,7 +318,7 @@ namespace ValnoNor.Scenes.Shop
           break;
       }
       // The screen title follows the page set, switching between the store and my-purchases copy.
-      transform.Find("title/label").GetComponent<Text>().text = SB_Utils.SanitizeString(empty);
+      transform.Find("title/label").GetComponent<Text>().text = SB_Utils.SanitizeString(title);
       error("-- END HandleMenuPageSetChanged(" + pageSet + ")");
     }
 
@@ -398,25 +397,25 @@ namespace ValnoNor.Scenes.Shop
         {
           error("*** creating menu item");
           // Each entry is a clone of the template item under the SwipeMenu.
-          Transform transform = this.transform.Find("SwipeMenu/SwipeMenuItem");
-          if (transform == null)
+          Transform swipeMenuItemTrans = transform.Find("SwipeMenu/SwipeMenuItem");
+          if (swipeMenuItemTrans == null)
             error("*** swipeMenuItemTrans is null!!!!!!!!!!!!");
-          GameObject gameObject = UnityEngine.Object.Instantiate(transform.gameObject) as GameObject;
-          if (gameObject == null)
+          GameObject menuItem = UnityEngine.Object.Instantiate(swipeMenuItemTrans.gameObject) as GameObject;
+          if (menuItem == null)
             error("*** menuItem is null!!!!!!!!!!!!");
           error("*** menuItem created");
-          ShopMenuItem component = gameObject.GetComponent<ShopMenuItem>();
+          ShopMenuItem menuItemData = menuItem.GetComponent<ShopMenuItem>();
           error("*** menuItemData created");
-          string str1 = string.Empty;
-          string str2 = string.Empty;
+          string price = string.Empty;
+          string cost = string.Empty;
           if (iapItemAtIndex == null)
             error("*** iapItem is null!!!!!!!!!!!!");
           if (iapItemAtIndex.toDownload)
-            str2 = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/buttons/button", "shop_iap_download", "id");
+            cost = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/buttons/button", "shop_iap_download", "id");
           else if (iapItemAtIndex.isFree)
           {
             warn("ITEM IS FREEEEEEEE!");
-            str2 = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/text", "item_free_price", "id");
+            cost = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/text", "item_free_price", "id");
           }
           else
           {
@@ -429,19 +428,19 @@ namespace ValnoNor.Scenes.Shop
               warn("tsku: " + skuDetails);
             }
             // Shown as the price when the store returns no SKU details for the item.
-            str1 = "99999";
+            price = "99999";
             if (skuDetails != null)
-              str1 = skuDetails.Price;
-            str2 = str1;
+              price = skuDetails.Price;
+            cost = price;
           }
-          iapItemAtIndex.cost = str2;
+          iapItemAtIndex.cost = cost;
           error("*** about to call menuItemData.SetupIAPItem()");
-          component.SetupIAPItem(iapItemAtIndex);
+          menuItemData.SetupIAPItem(iapItemAtIndex);
           // Items waiting to download go to the front so they appear before items for sale.
           if (iapItemAtIndex.toDownload)
-            _storeItemsPageSet.Insert(0, component);
+            _storeItemsPageSet.Insert(0, menuItemData);
           else
-            _storeItemsPageSet.Add(component);
+            _storeItemsPageSet.Add(menuItemData);
         }
       }
       // An empty store adds no page set; HandleMenuPageSetChanged then shows the no-items message
@@ -465,13 +464,13 @@ namespace ValnoNor.Scenes.Shop
           flag = true;
         if (flag)
         {
-          GameObject gameObject = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject) as GameObject;
-          ShopMenuItem component = gameObject.GetComponent<ShopMenuItem>();
-          component.SetupPackItem(packItemAtIndex);
+          GameObject menuItem = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject) as GameObject;
+          ShopMenuItem menuItemData = menuItem.GetComponent<ShopMenuItem>();
+          menuItemData.SetupPackItem(packItemAtIndex);
           // Purchased packs are listed for display only; disabling the component keeps them from
           // acting as store items.
-          component.enabled = false;
-          _myPurchasedItemsPageSet.Add(component);
+          menuItemData.enabled = false;
+          _myPurchasedItemsPageSet.Add(menuItemData);
         }
         else
           Debug.LogError("(2)_openIABWrapper.Inventory is null!!!!  pack details: " + packItemAtIndex.ToString());
@@ -487,11 +486,11 @@ namespace ValnoNor.Scenes.Shop
     private ArrayList CreateEmptyPageSet()
     {
       error("-- CreateEmptyPageSet() ");
-      ArrayList arrayList = new ArrayList();
-      GameObject gameObject = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItemEmpty").gameObject) as GameObject;
-      ShopMenuItem component = gameObject.GetComponent<ShopMenuItem>();
-      arrayList.Add(component);
-      return arrayList;
+      ArrayList pageSet = new ArrayList();
+      GameObject menuItem = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItemEmpty").gameObject) as GameObject;
+      ShopMenuItem menuItemData = menuItem.GetComponent<ShopMenuItem>();
+      pageSet.Add(menuItemData);
+      return pageSet;
     }
 
     private void AddListeners()
