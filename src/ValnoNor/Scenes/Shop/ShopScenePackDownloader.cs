@@ -23,7 +23,7 @@ namespace ValnoNor.Scenes.Shop
 
     public void DownloadPack(string packID)
     {
-      DownloadPack(packID, new Action<SB_PackDownloaderResponse>(OnPackDownloadHandler));
+      DownloadPack(packID, OnPackDownloadHandler);
     }
 
     public void DownloadFailedPacks(KeyValueObject failedPacks)
@@ -57,13 +57,13 @@ namespace ValnoNor.Scenes.Shop
           {
             // Errors are joined with newlines after a leading blank line, so the list starts on a
             // new line below any text it is appended to.
-            string str1 = "\n";
+            string errorList = "\n";
 
-            foreach (string str2 in response.Errors)
-              str1 = str1 + "\n" + str2;
+            foreach (string packError in response.Errors)
+              errorList = errorList + "\n" + packError;
 
             if (OnDownloadComplete != null)
-              OnDownloadComplete.Invoke(false, str1, response.PackId);
+              OnDownloadComplete.Invoke(false, errorList, response.PackId);
           }
           else if (OnDownloadComplete != null)
             OnDownloadComplete.Invoke(true, string.Empty, response.PackId);
@@ -103,13 +103,13 @@ namespace ValnoNor.Scenes.Shop
       if (response.PackXML != null)
       {
           Debug.LogWarning("----------------- PACK XML -----------------");
-          MelmeVioPackContents melmeVioPackContents = new MelmeVioPackContents(response.PackXML);
+          MelmeVioPackContents packContents = new MelmeVioPackContents(response.PackXML);
       }
     }
 
     protected override void OnDestroy()
     {
-      OnDownloadComplete = (Action<bool, string, string>) null;
+      OnDownloadComplete = null;
       base.OnDestroy();
     }
   }
