@@ -24,14 +24,14 @@ public class ShopInfoMessage : MonoBehaviour
 	public void SetText(string msg = "", int posY = 12)
 	{
 		_msg = msg;
-		Transform transform = base.transform.Find("text");
-		if (transform != null && transform.GetComponent<Text>() != null)
+		Transform textObject = transform.Find("text");
+		if (textObject != null && textObject.GetComponent<Text>() != null)
 		{
-			Text component = transform.GetComponent<Text>();
-			component.text = _msg;
-			Vector3 localPosition = transform.localPosition;
+			Text label = textObject.GetComponent<Text>();
+			label.text = _msg;
+			Vector3 localPosition = textObject.localPosition;
 			localPosition.y = posY;
-			transform.localPosition = localPosition;
+			textObject.localPosition = localPosition;
 		}
 	}
 }
