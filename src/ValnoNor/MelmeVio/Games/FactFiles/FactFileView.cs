@@ -122,8 +122,8 @@ namespace ValnoNor.MelmeVio.Games.FactFiles
 			_screenHeight = SB_Utils.ZoomPoint(tk2dCamera.Instance.ScreenExtents.size.y);
 			
 			//Get height & position of the content panel
-			float panelHeight = contentPanel.localPosition.y;
-			// Neither this value nor panelHeight is read later; the fit check uses sizeDelta
+			float panelY = contentPanel.localPosition.y;
+			// Neither this value nor panelY is read later; the fit check uses sizeDelta
 			// directly.
 			float sizeDelta = contentPanel.sizeDelta.y;
 			

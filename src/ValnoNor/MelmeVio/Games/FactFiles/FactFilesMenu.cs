@@ -116,9 +116,9 @@ namespace ValnoNor.MelmeVio.Games.FactFiles
 					if( asset.subtype == type )
 					{
 		            	GameObject item = (GameObject)Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject);
-						MelmeVioSwipeMenuItem justity = item.GetComponent<MelmeVioSwipeMenuItem>();
-						justity.SetMelmeVioItem(asset);
-						menu.Add( justity );
+						MelmeVioSwipeMenuItem menuItem = item.GetComponent<MelmeVioSwipeMenuItem>();
+						menuItem.SetMelmeVioItem(asset);
+						menu.Add( menuItem );
 					}
 				}
 				
