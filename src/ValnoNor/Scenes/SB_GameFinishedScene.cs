@@ -147,7 +147,7 @@ namespace ValnoNor.Scenes
 			
 			for (int i=0; i<_stickerIDs.Length; i++)
 			{
-				int id = (int)_stickerIDs[i];
+				int id = _stickerIDs[i];
 				StickerDataVO stickerDataVO = stickerManager.GetSticker(id);
 				
 				if (stickerDataVO.enabled)
@@ -156,7 +156,7 @@ namespace ValnoNor.Scenes
 					
 					for (int j=0; j<userStickerStrs.Length; j++)
 					{
-						int sid = (int)int.Parse(userStickerStrs[j]);
+						int sid = int.Parse(userStickerStrs[j]);
 					
 						if (sid == id)
 						{
