@@ -106,8 +106,8 @@ namespace ValnoNor.Scenes.Shop
       int page = 0;
       // A caller can open the shop on a given page by putting an int under the same key as
       // KEY_MENU_DEEPLINK; without it the menu starts at page 0.
-      if (SB_BaseScene.SCENE_CONFIG_OBJECT != null && SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue("MenuDeeplinkToPage") != null)
-        page = (int) SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue("MenuDeeplinkToPage");
+      if (SB_BaseScene.SCENE_CONFIG_OBJECT != null && SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue(KEY_MENU_DEEPLINK) != null)
+        page = (int) SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue(KEY_MENU_DEEPLINK);
       _menu.ResetToPage(page);
       AddListeners();
       // AddListeners runs before this, but the initial page set is handled by a direct call so the
@@ -120,7 +120,7 @@ namespace ValnoNor.Scenes.Shop
       // Storing the shop's NewItemsVersion records that the player has now seen the current set of
       // new items.
       if (SB_IAPManager.instance.ShopConfig != null)
-        PlayerPrefs.SetInt("LastSeenNewItemsVersion", SB_IAPManager.instance.ShopConfig.NewItemsVersion);
+        PlayerPrefs.SetInt(SHOP_LAST_SEEN_NEW_ITEMS_VERSION_KEY, SB_IAPManager.instance.ShopConfig.NewItemsVersion);
       else
         error("SB_IAPManager.instance.ShopConfig is null!!!!!!!");
     }
@@ -283,7 +283,7 @@ namespace ValnoNor.Scenes.Shop
       _detailsShowing = false;
       ShowRestorePurchcasesButton(true);
       // Returns the shop to state 2, the same state "optionClose" falls back to after state 10.
-      _shopState = 2;
+      _shopState = SHOP_STATE_IDLE;
     }
 
     private void HandleMenuPageSetChanged(int pageSet)
@@ -294,7 +294,7 @@ namespace ValnoNor.Scenes.Shop
       string title = string.Empty;
       switch (pageSet)
       {
-        case 0:
+        case PAGESET_STORE:
           error("-- ..about to LogSceneEvent 'MenuPage_Store'");
           LogSceneEvent("MenuPage_Store", null, false);
           title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
@@ -306,7 +306,7 @@ namespace ValnoNor.Scenes.Shop
           }
           error("-- END ..about to LogSceneEvent 'MenuPage_Store'");
           break;
-        case 1:
+        case PAGESET_MY_PURCHASES:
           LogSceneEvent("MenuPage_MyPurchases", null, false);
           title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "title", "id");
           if (_myPurchasedItemsPageSet.Count == 0)
@@ -346,14 +346,14 @@ namespace ValnoNor.Scenes.Shop
           break;
         case "optionOK":
           // Retries run only in state 10 and only when at least one pack failed.
-          if (_shopState != 10 || _failedPacks == null || _failedPacks.Count <= 0)
+          if (_shopState != SHOP_STATE_DOWNLOAD_FAILED || _failedPacks == null || _failedPacks.Count <= 0)
             break;
           DownloadFailedPacks(_failedPacks);
           break;
         case "optionClose":
-          if (_shopState != 10)
+          if (_shopState != SHOP_STATE_DOWNLOAD_FAILED)
             break;
-          _shopState = 2;
+          _shopState = SHOP_STATE_IDLE;
           break;
       }
     }
@@ -448,7 +448,7 @@ namespace ValnoNor.Scenes.Shop
       if (_storeItemsPageSet.Count > 0)
       {
         // Laid out in 3 columns by 1 row of 155 x 220 cells, tagged as page set 0.
-        _menu.AddPageSet(_storeItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), 0);
+        _menu.AddPageSet(_storeItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), PAGESET_STORE);
       }
     }
 
@@ -478,7 +478,7 @@ namespace ValnoNor.Scenes.Shop
       if (_myPurchasedItemsPageSet.Count > 0)
       {
         // Same 3 x 1 grid as the store, tagged as page set 1.
-        _menu.AddPageSet(_myPurchasedItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), 1);
+        _menu.AddPageSet(_myPurchasedItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), PAGESET_MY_PURCHASES);
       }
       error("-- END SetupMyPurchasedPacksMenu()");
     }
