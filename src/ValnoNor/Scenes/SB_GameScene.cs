@@ -279,7 +279,7 @@ namespace ValnoNor.Scenes
 					
 					case "ui_parents_area_btn":
 						LogButtonEvent("shop");
-						ShowPopup(0);
+						ShowPopup((int)PopupTypes.GATING);
 						break;
 					
 					case "btn_skip":
@@ -438,8 +438,8 @@ namespace ValnoNor.Scenes
 				
 				case "optionClose":
 					
-					if (popupType == 0 ||
-						popupType == 4)
+					if (popupType == (int)PopupTypes.GATING ||
+						popupType == SB_Popup.HELP)
 					{
 						// Returning from shop or help popups goes back to pause if the player had
 						// paused.
@@ -462,7 +462,7 @@ namespace ValnoNor.Scenes
 					
 				case "optionHowToPlay":
 				
-					ShowPopup(4, _gameHelpPopupVO);
+					ShowPopup(SB_Popup.HELP, _gameHelpPopupVO);
 					
 					break;
 					
@@ -594,8 +594,8 @@ namespace ValnoNor.Scenes
 			string title 	= SB_Utils.GetNodeValueFromConfigXML("config/copy/gating_popup/parents/text", "title_shop", "id");
 			string body 	= SB_Utils.GetNodeValueFromConfigXML("config/copy/gating_popup/parents/text", "body", "id");
 
-			SB_PopupVO vo = new SB_PopupVO(0, "Prefabs/SB_GatingPopup_Prefab", title, body, "ShopScene_Menu");
-			ShowPopup(0, vo);
+			SB_PopupVO vo = new SB_PopupVO((int)PopupTypes.GATING, "Prefabs/SB_GatingPopup_Prefab", title, body, "ShopScene_Menu");
+			ShowPopup((int)PopupTypes.GATING, vo);
 		}
 		
 		protected override void OnDestroy()

@@ -4,6 +4,7 @@ using ValnoNor.Controls;
 using ValnoNor.Utils;
 using ValnoNor.Sound;
 using ValnoNor.History;
+using ValnoNor.Popups;
 using UnityEngine;
 
 namespace ValnoNor.Scenes
@@ -85,7 +86,7 @@ namespace ValnoNor.Scenes
 		
 		protected virtual void OnParentsButton()
 		{
-		    ShowPopup(0);
+		    ShowPopup((int)PopupTypes.GATING);
 		}
 		
 		void resetIdle()

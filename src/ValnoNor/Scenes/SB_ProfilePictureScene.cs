@@ -1,5 +1,6 @@
 using ValnoNor.Base;
 using ValnoNor.History;
+using ValnoNor.Popups;
 using ValnoNor.Cam;
 using ValnoNor.Controls;
 using ValnoNor.Sound;
@@ -259,7 +260,7 @@ namespace ValnoNor.Scenes
 			switch (btn.name)
 			{
 			case "ui_parents_area_btn":
-				ShowPopup(0);
+				ShowPopup((int)PopupTypes.GATING);
 				break;
 			case "ok_btn":
 				// When no current profile exists, nothing is saved, but the scene still moves on
@@ -309,7 +310,7 @@ namespace ValnoNor.Scenes
 				_carousel.Enable();
 				break;
 			case "gatingSuccess":
-				if (currentPopupType == 0)
+				if (currentPopupType == (int)PopupTypes.GATING)
 				{
 					LoadScene("ParentsArea");
 				}

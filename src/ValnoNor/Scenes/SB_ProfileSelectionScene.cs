@@ -1,5 +1,6 @@
 using ValnoNor.Base;
 using ValnoNor.History;
+using ValnoNor.Popups;
 using ValnoNor.Controls;
 using ValnoNor.Sound;
 using ValnoNor.UI;
@@ -90,7 +91,7 @@ namespace ValnoNor.Scenes
 			switch (btn.name)
 			{
 			case "ui_parents_area_btn":
-				ShowPopup(0);
+				ShowPopup((int)PopupTypes.GATING);
 				break;
 			case "btn_profile1":
 				ProfileSelected(1);
@@ -152,7 +153,7 @@ namespace ValnoNor.Scenes
 			switch (eventType)
 			{
 			case "gatingSuccess":
-				if (currentPopupType == 0)
+				if (currentPopupType == (int)PopupTypes.GATING)
 				{
 					// Delete flow: the parents' gate (popup 1) must pass first, then popup 2 asks
 					// for confirmation.
