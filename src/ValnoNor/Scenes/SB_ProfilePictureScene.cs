@@ -79,7 +79,7 @@ namespace ValnoNor.Scenes
 		protected override void Start()
 		{
 			base.Start();
-			_uiControls.ShowButtons(new List<string>(new string[3] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
+			_uiControls.ShowButtons(new List<string>(new string[] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
 			// Only the width goes through ZoomPoint. The height stays raw here and is zoomed where
 			// _carouselTop is worked out.
 			_screenWidth = ZoomPoint(tk2dCamera.Instance.ScreenExtents.size.x);
@@ -103,7 +103,7 @@ namespace ValnoNor.Scenes
 			SetupCarousel();
 			SetupCarouselItems();
 			_carousel.SetupItems(_carouselItems);
-			_animationStates = new List<string>(new string[3] { "Intro", "Outro", "OutroWelcome" });
+			_animationStates = new List<string>(new string[] { "Intro", "Outro", "OutroWelcome" });
 			_animationController.animationStates = _animationStates;
 		}
 

@@ -51,7 +51,7 @@ namespace ValnoNor.Scenes
 			SB_SceneHistory.instance.Reset();
 			SB_SceneHistory.instance.AddScene("TitleMenu");
 			base.Start();
-			_uiControls.ShowButtons(new List<string>(new string[3] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
+			_uiControls.ShowButtons(new List<string>(new string[] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
 			_debugEnabled = false;
 			_profile1 = transform.Find("btn_profile1").gameObject;
 			_profile2 = transform.Find("btn_profile2").gameObject;
