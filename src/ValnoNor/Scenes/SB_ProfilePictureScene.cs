@@ -1,5 +1,6 @@
 using ValnoNor.Base;
 using ValnoNor.History;
+using ValnoNor.Popups;
 using ValnoNor.Cam;
 using ValnoNor.Controls;
 using ValnoNor.Sound;
@@ -78,12 +79,12 @@ namespace ValnoNor.Scenes
 		protected override void Start()
 		{
 			base.Start();
-			_uiControls.ShowButtons(new List<string>(new string[3] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
+			_uiControls.ShowButtons(new List<string>(new string[] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
 			// Only the width goes through ZoomPoint. The height stays raw here and is zoomed where
 			// _carouselTop is worked out.
 			_screenWidth = ZoomPoint(tk2dCamera.Instance.ScreenExtents.size.x);
 			_screenHeight = tk2dCamera.Instance.ScreenExtents.size.y;
-			_profile = base.transform.Find("profile").gameObject;
+			_profile = transform.Find("profile").gameObject;
 			_profileAvatar = _profile.transform.Find("avatar").GetComponent<tk2dSprite>();
 			_profileAvatarBorder = _profile.transform.Find("avatar_border").GetComponent<tk2dSprite>();
 			_profileNameText = _profile.transform.Find("name").GetComponent<DynamicText>();
@@ -92,8 +93,8 @@ namespace ValnoNor.Scenes
 			_customAvatar.renderer.enabled = false;
 			_profileAvatarBorder.renderer.enabled = false;
 			_profileAvatar.SetSprite(_selectedPicId);
-			_carouselItemPrefab = base.transform.Find("CarouselItem").gameObject;
-			_okButton = base.transform.Find("ok_btn").gameObject;
+			_carouselItemPrefab = transform.Find("CarouselItem").gameObject;
+			_okButton = transform.Find("ok_btn").gameObject;
 			_okButton.SetActive(false);
 			// _cameraActive has to be set before SetupCarousel, which uses it to pick the left
 			// offset and to hide the camera button.
@@ -102,7 +103,7 @@ namespace ValnoNor.Scenes
 			SetupCarousel();
 			SetupCarouselItems();
 			_carousel.SetupItems(_carouselItems);
-			_animationStates = new List<string>(new string[3] { "Intro", "Outro", "OutroWelcome" });
+			_animationStates = new List<string>(new string[] { "Intro", "Outro", "OutroWelcome" });
 			_animationController.animationStates = _animationStates;
 		}
 
@@ -113,7 +114,7 @@ namespace ValnoNor.Scenes
 		/// </summary>
 		private void SetupCarousel()
 		{
-			_carousel = base.transform.Find("Carousel").gameObject.GetComponent<SB_BaseCarousel>();
+			_carousel = transform.Find("Carousel").gameObject.GetComponent<SB_BaseCarousel>();
 			// With a camera there is a 130-unit left margin so the carousel clears the camera
 			// button. Without one the margin is only 10.
 			if (_cameraActive)
@@ -127,24 +128,24 @@ namespace ValnoNor.Scenes
 			// SetupBounds runs again at the end, after the carousel has been moved, so its bounds
 			// match the final position.
 			_carousel.SetupBounds();
-			tk2dBaseSprite component = base.transform.Find("Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
-			_carouselWidth = component.GetBounds().size.x;
-			_carouselHeight = component.GetBounds().size.y / (SB_GameCamera.defaultZoom / tk2dCamera.Instance.ZoomFactor);
+			tk2dBaseSprite carouselBackground = transform.Find("Carousel/CarouselBackground").gameObject.GetComponent<tk2dBaseSprite>();
+			_carouselWidth = carouselBackground.GetBounds().size.x;
+			_carouselHeight = carouselBackground.GetBounds().size.y / (SB_GameCamera.defaultZoom / tk2dCamera.Instance.ZoomFactor);
 			// Moves the background so its left edge meets the left edge of the screen. For
 			// example, a 1200-wide background on a 1024-wide screen gives x = 88.
-			float num2 = 0f + (_carouselWidth - _screenWidth) / 2f;
-			base.transform.Find("Carousel/CarouselBackground").transform.position = new Vector3(num2, component.transform.position.y, component.transform.position.z);
-			float num4 = 140f;
+			float backgroundX = (_carouselWidth - _screenWidth) / 2f;
+			transform.Find("Carousel/CarouselBackground").transform.position = new Vector3(backgroundX, carouselBackground.transform.position.y, carouselBackground.transform.position.z);
+			float cameraSlotWidth = 140f;
 			// Centres the 140-wide camera slot at the left edge of the screen. For example, a
 			// 1024-wide screen gives x = -442.
-			float num5 = 0f + (num4 - _screenWidth) / 2f;
+			float cameraButtonX = (cameraSlotWidth - _screenWidth) / 2f;
 			// Height of the strip's top edge measured from the bottom of the zoomed screen. The
 			// Update slide targets are derived from this value.
-			_carouselTop = 0f - ZoomPoint(_screenHeight) / 2f + _carouselHeight;
+			_carouselTop = -ZoomPoint(_screenHeight) / 2f + _carouselHeight;
 			_carousel.Disable();
-			_carousel.transform.position = new Vector3(_carousel.transform.position.x, 0f - _screenHeight / 2f + _carouselTop / 2f, _carousel.transform.position.z);
-			_cameraButton = base.transform.Find("CameraButton").GetComponent<SB_Button>();
-			_cameraButton.transform.position = new Vector3(num5, 0f - _screenHeight / 2f + _carouselTop / 2f, _cameraButton.transform.position.z);
+			_carousel.transform.position = new Vector3(_carousel.transform.position.x, -_screenHeight / 2f + _carouselTop / 2f, _carousel.transform.position.z);
+			_cameraButton = transform.Find("CameraButton").GetComponent<SB_Button>();
+			_cameraButton.transform.position = new Vector3(cameraButtonX, -_screenHeight / 2f + _carouselTop / 2f, _cameraButton.transform.position.z);
 			if (!_cameraActive)
 			{
 				_cameraButton.gameObject.SetActive(false);
@@ -226,13 +227,13 @@ namespace ValnoNor.Scenes
 		{
 			for (int i = 0; i < SB_Globals.AVATARS_CAROUSEL.Length; i++)
 			{
-				GameObject gameObject = (GameObject)Object.Instantiate(_carouselItemPrefab, default(Vector3), Quaternion.identity);
-				tk2dBaseSprite component = gameObject.GetComponent<tk2dBaseSprite>();
-				SB_CarouselDataItem component2 = gameObject.GetComponent<SB_CarouselDataItem>();
-				component2.objectId = i;
-				component2.objectRef = SB_Globals.AVATARS_CAROUSEL[i];
-				component.SetSprite(SB_Globals.AVATARS_CAROUSEL[i]);
-				_carouselItems.Add(gameObject);
+				GameObject carouselItem = (GameObject)Object.Instantiate(_carouselItemPrefab, default(Vector3), Quaternion.identity);
+				tk2dBaseSprite itemSprite = carouselItem.GetComponent<tk2dBaseSprite>();
+				SB_CarouselDataItem itemData = carouselItem.GetComponent<SB_CarouselDataItem>();
+				itemData.objectId = i;
+				itemData.objectRef = SB_Globals.AVATARS_CAROUSEL[i];
+				itemSprite.SetSprite(SB_Globals.AVATARS_CAROUSEL[i]);
+				_carouselItems.Add(carouselItem);
 			}
 		}
 
@@ -252,15 +253,14 @@ namespace ValnoNor.Scenes
 		protected override void OnBtnHandler(SB_Button btn, string eventType)
 		{
 			base.OnBtnHandler(btn, eventType);
-			if (!(eventType == "MouseUp"))
+			if (eventType != "MouseUp")
 			{
 				return;
 			}
-			string name = btn.name;
-			switch (name)
+			switch (btn.name)
 			{
 			case "ui_parents_area_btn":
-				ShowPopup(0);
+				ShowPopup((int)PopupTypes.GATING);
 				break;
 			case "ok_btn":
 				// When no current profile exists, nothing is saved, but the scene still moves on
@@ -277,7 +277,7 @@ namespace ValnoNor.Scenes
 						SB_UserProfileManager.instance.SaveProfileData(currentProfile);
 					}
 					SB_UIControls.instance.HideButtons();
-					SetState("statePicChosen");
+					SetState(STATE_PIC_CHOSEN);
 					_okButton.SetActive(false);
 					_carousel.Disable();
 					_animationController.PlayAnimation("OutroWelcome");
@@ -304,14 +304,13 @@ namespace ValnoNor.Scenes
 			// The popup type is read after the base handler has run, and it tells the
 			// parents'-gate popup (0) apart from the camera popup (7).
 			int currentPopupType = _popupManager.CurrentPopupType;
-			string text = eventType;
-			switch (text)
+			switch (eventType)
 			{
 			case "popupClosed":
 				_carousel.Enable();
 				break;
 			case "gatingSuccess":
-				if (currentPopupType == 0)
+				if (currentPopupType == (int)PopupTypes.GATING)
 				{
 					LoadScene("ParentsArea");
 				}
@@ -337,7 +336,7 @@ namespace ValnoNor.Scenes
 			PlayOutroAndLoad("ProfileSelection");
 		}
 
-		private void OnWelcomeCelebrateComplete(tk2dSpriteAnimator arg1, tk2dSpriteAnimationClip arg2)
+		private void OnWelcomeCelebrateComplete(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip clip)
 		{
 			PlayOutroAndLoad("ProfileSelection");
 		}
@@ -347,7 +346,7 @@ namespace ValnoNor.Scenes
 			base.Update();
 			// Ready state. A mouse-up anywhere resets the idle timer, and only a tap on a carousel
 			// item changes the selection.
-			if (_pageState == 1)
+			if (_pageState == PSTATE_READY)
 			{
 				if (Input.GetMouseButtonUp(0))
 				{
@@ -364,11 +363,11 @@ namespace ValnoNor.Scenes
 					PlayIdle();
 				}
 			}
-			else if (_pageState == 2)
+			else if (_pageState == PSTATE_CAROUSELOFF)
 			{
 				// Slides down until the strip passes the _carouselTop line. Nothing in the shown
 				// code ever sets state 2.
-				if (_carousel.transform.position.y > 0f - _screenHeight / 2f + _carouselTop)
+				if (_carousel.transform.position.y > -_screenHeight / 2f + _carouselTop)
 				{
 					_carousel.transform.position = new Vector3(_carousel.transform.position.x, _carousel.transform.position.y - _carouselSpeed * Time.deltaTime, _carousel.transform.position.z);
 					if (_cameraActive)
@@ -377,11 +376,11 @@ namespace ValnoNor.Scenes
 					}
 				}
 			}
-			else if (_pageState == 0)
+			else if (_pageState == PSTATE_CAROUSELON)
 			{
 				// Slides up only while the next step would still stay below the resting y. The
 				// else branch then snaps to the exact resting y, so the strip never overshoots.
-				if (_carousel.transform.position.y + _carouselSpeed * Time.deltaTime < 0f - _screenHeight / 2f - _carouselTop / 2f)
+				if (_carousel.transform.position.y + _carouselSpeed * Time.deltaTime < -_screenHeight / 2f - _carouselTop / 2f)
 				{
 					_carousel.transform.position = new Vector3(_carousel.transform.position.x, _carousel.transform.position.y + _carouselSpeed * Time.deltaTime, _carousel.transform.position.z);
 					if (_cameraActive)
@@ -393,22 +392,22 @@ namespace ValnoNor.Scenes
 				{
 					// The resting y here differs from the one used in SetupCarousel, which was
 					// -_screenHeight/2 + _carouselTop/2.
-					_carousel.transform.position = new Vector3(_carousel.transform.position.x, 0f - _screenHeight / 2f - _carouselTop / 2f, _carousel.transform.position.z);
+					_carousel.transform.position = new Vector3(_carousel.transform.position.x, -_screenHeight / 2f - _carouselTop / 2f, _carousel.transform.position.z);
 					if (_cameraActive)
 					{
-						_cameraButton.transform.position = new Vector3(_cameraButton.transform.position.x, 0f - _screenHeight / 2f - _carouselTop / 2f, _cameraButton.transform.position.z);
+						_cameraButton.transform.position = new Vector3(_cameraButton.transform.position.x, -_screenHeight / 2f - _carouselTop / 2f, _cameraButton.transform.position.z);
 					}
 					_carousel.Enable();
 					// The carousel only takes input once it has finished sliding in.
 					_carousel.ScrollOn(2, 0.7f);
-					_pageState = 1;
+					_pageState = PSTATE_READY;
 				}
 			}
 		}
 
 		protected override void StartLoadingNextScene()
 		{
-			base.transform.Find("Loader").gameObject.SetActive(true);
+			transform.Find("Loader").gameObject.SetActive(true);
 			base.StartLoadingNextScene();
 		}
 
@@ -417,7 +416,7 @@ namespace ValnoNor.Scenes
 		/// </summary>
 		protected override void OnDestroy()
 		{
-			Object.Destroy(base.transform.Find("Loader").gameObject);
+			Object.Destroy(transform.Find("Loader").gameObject);
 			_profile = null;
 			if (_titleText != null)
 			{

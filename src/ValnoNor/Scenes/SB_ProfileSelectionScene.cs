@@ -1,5 +1,6 @@
 using ValnoNor.Base;
 using ValnoNor.History;
+using ValnoNor.Popups;
 using ValnoNor.Controls;
 using ValnoNor.Sound;
 using ValnoNor.UI;
@@ -50,11 +51,11 @@ namespace ValnoNor.Scenes
 			SB_SceneHistory.instance.Reset();
 			SB_SceneHistory.instance.AddScene("TitleMenu");
 			base.Start();
-			_uiControls.ShowButtons(new List<string>(new string[3] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
+			_uiControls.ShowButtons(new List<string>(new string[] { "ui_back_btn", "SB_SoundToggleControls", "ui_parents_area_btn" }));
 			_debugEnabled = false;
-			_profile1 = base.transform.Find("btn_profile1").gameObject;
-			_profile2 = base.transform.Find("btn_profile2").gameObject;
-			_profile3 = base.transform.Find("btn_profile3").gameObject;
+			_profile1 = transform.Find("btn_profile1").gameObject;
+			_profile2 = transform.Find("btn_profile2").gameObject;
+			_profile3 = transform.Find("btn_profile3").gameObject;
 			// All three slots start hidden. SetupProfile shows a slot once its data arrives
 			// through SetupUserProfile.
 			HideProfile(1);
@@ -83,15 +84,14 @@ namespace ValnoNor.Scenes
 			base.OnBtnHandler(btn, eventType);
 			// Any button event, not only MouseUp, resets the idle timer.
 			resetIdle();
-			if (!(eventType == "MouseUp"))
+			if (eventType != "MouseUp")
 			{
 				return;
 			}
-			string name = btn.name;
-			switch (name)
+			switch (btn.name)
 			{
 			case "ui_parents_area_btn":
-				ShowPopup(0);
+				ShowPopup((int)PopupTypes.GATING);
 				break;
 			case "btn_profile1":
 				ProfileSelected(1);
@@ -150,11 +150,10 @@ namespace ValnoNor.Scenes
 		{
 			base.HandleOnPopupEvent(popup, eventType);
 			int currentPopupType = _popupManager.CurrentPopupType;
-			string text = eventType;
-			switch (text)
+			switch (eventType)
 			{
 			case "gatingSuccess":
-				if (currentPopupType == 0)
+				if (currentPopupType == (int)PopupTypes.GATING)
 				{
 					// Delete flow: the parents' gate (popup 1) must pass first, then popup 2 asks
 					// for confirmation.
@@ -166,13 +165,10 @@ namespace ValnoNor.Scenes
 				}
 				break;
 			case "optionOk":
-			{
 				// The value returned from the delete is shown again in the same slot, so the slot
 				// is redrawn right away.
-				SB_ProfileVO item = SB_UserProfileManager.instance.DeleteProfileData(SB_UserProfileManager.instance.CurrentProfile);
-				SetupProfile(item);
+				SetupProfile(SB_UserProfileManager.instance.DeleteProfileData(SB_UserProfileManager.instance.CurrentProfile));
 				break;
-			}
 			case "optionCancel":
 			case "optionClose":
 				// On cancel or close, the profile picked for deletion is cleared.
@@ -209,49 +205,49 @@ namespace ValnoNor.Scenes
 		{
 			GameObject profile = GetProfile(profileVO.profileId);
 			profile.SetActive(true);
-			SB_TextField component = profile.transform.Find("name").GetComponent<SB_TextField>();
-			component.text = profileVO.name;
+			SB_TextField nameField = profile.transform.Find("name").GetComponent<SB_TextField>();
+			nameField.text = profileVO.name;
 			// Profiles with no name get no delete button. Nothing in the shown code turns that
 			// button back on.
-			if (component.text == string.Empty)
+			if (nameField.text == string.Empty)
 			{
-				GameObject gameObject = profile.transform.Find("btn_profile" + profileVO.profileId + "_delete").gameObject;
-				gameObject.SetActive(false);
+				GameObject deleteButton = profile.transform.Find("btn_profile" + profileVO.profileId + "_delete").gameObject;
+				deleteButton.SetActive(false);
 			}
-			tk2dSprite component2 = profile.transform.Find("pic").GetComponent<tk2dSprite>();
+			tk2dSprite picSprite = profile.transform.Find("pic").GetComponent<tk2dSprite>();
 			// A "custom" or empty avatarId falls back to the blank sprite. The photo object is
 			// shown separately further down.
 			if (profileVO.avatarId != string.Empty && profileVO.avatarId != "custom")
 			{
-				component2.SetSprite(profileVO.avatarId);
+				picSprite.SetSprite(profileVO.avatarId);
 			}
 			else
 			{
-				component2.SetSprite("profile_blank");
+				picSprite.SetSprite("profile_blank");
 			}
-			GameObject gameObject2 = profile.transform.Find("picture_border").gameObject;
-			GameObject gameObject3 = profile.transform.Find("custom_pic").gameObject;
-			GameObject gameObject4 = profile.transform.Find("pic").gameObject;
+			GameObject pictureBorder = profile.transform.Find("picture_border").gameObject;
+			GameObject customPic = profile.transform.Find("custom_pic").gameObject;
+			GameObject pic = profile.transform.Find("pic").gameObject;
 			if (profileVO.avatarId != "custom")
 			{
 				log("--not a custom pic");
-				gameObject4.SetActive(value: true);
-				gameObject2.SetActive(value: false);
-				gameObject3.gameObject.SetActive(value: false);
-				gameObject3.renderer.enabled = false;
+				pic.SetActive(true);
+				pictureBorder.SetActive(false);
+				customPic.SetActive(false);
+				customPic.renderer.enabled = false;
 			}
 			else
 			{
 				log("--using a custom pic");
-				gameObject4.SetActive(value: false);
-				gameObject2.SetActive(value: true);
-				gameObject3.gameObject.SetActive(value: true);
-				MeshRenderer component3 = gameObject3.GetComponent<MeshRenderer>();
+				pic.SetActive(false);
+				pictureBorder.SetActive(true);
+				customPic.SetActive(true);
+				MeshRenderer customPicRenderer = customPic.GetComponent<MeshRenderer>();
 				// The texture comes straight from the profile data. The sorting layer and order
 				// put the photo in front of the slot's other sprites.
-				component3.renderer.material.mainTexture = profileVO.customProfilePic;
-				component3.renderer.sortingLayerID = 1;
-				component3.renderer.sortingOrder = 4;
+				customPicRenderer.renderer.material.mainTexture = profileVO.customProfilePic;
+				customPicRenderer.renderer.sortingLayerID = 1;
+				customPicRenderer.renderer.sortingOrder = 4;
 			}
 			StartCoroutine(WaitThenContinueSetupProfile(profileVO));
 		}
@@ -289,13 +285,13 @@ namespace ValnoNor.Scenes
 
 		protected override void StartLoadingNextScene()
 		{
-			base.transform.Find("Loader").gameObject.SetActive(true);
+			transform.Find("Loader").gameObject.SetActive(true);
 			base.StartLoadingNextScene();
 		}
 
 		protected override void OnDestroy()
 		{
-			Object.Destroy(base.transform.Find("Loader").gameObject);
+			Object.Destroy(transform.Find("Loader").gameObject);
 			_profile1 = null;
 			_profile2 = null;
 			_profile3 = null;

@@ -41,9 +41,9 @@ namespace ValnoNor.Scenes.Shop
     protected override void Start()
     {
       base.Start();
-      Text component1 = transform.Find("title/label").GetComponent<Text>();
-      string nodeValueFromConfigXml1 = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
-      component1.text = SB_Utils.SanitizeString(nodeValueFromConfigXml1);
+      Text titleLabel = transform.Find("title/label").GetComponent<Text>();
+      string title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
+      titleLabel.text = SB_Utils.SanitizeString(title);
       _menu = transform.Find("SwipeMenu").gameObject.GetComponent<SwipeMenu>();
       _shopMessageText = transform.Find("Message").GetComponent<Text>();
       _restorePurchasesBtn = transform.Find("restore_purchases_btn").GetComponent<SB_Button>();
@@ -96,7 +96,7 @@ namespace ValnoNor.Scenes.Shop
     private void StoreLoaded()
     {
       error("-- StoreLoaded()");
-      Debug.LogError((object) "************** STORE LOADED **************");
+      Debug.LogError("************** STORE LOADED **************");
       for (int index = 0; index < SB_IAPManager.instance.IAPItemCount(); ++index)
       {
         SB_IAPItem iapItemAtIndex = SB_IAPManager.instance.GetIAPItemAtIndex(index);
@@ -106,13 +106,13 @@ namespace ValnoNor.Scenes.Shop
       int page = 0;
       // A caller can open the shop on a given page by putting an int under the same key as
       // KEY_MENU_DEEPLINK; without it the menu starts at page 0.
-      if (SB_BaseScene.SCENE_CONFIG_OBJECT != null && SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue("MenuDeeplinkToPage") != null)
-        page = (int) SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue("MenuDeeplinkToPage");
+      if (SB_BaseScene.SCENE_CONFIG_OBJECT != null && SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue(KEY_MENU_DEEPLINK) != null)
+        page = (int) SB_BaseScene.SCENE_CONFIG_OBJECT.GetValue(KEY_MENU_DEEPLINK);
       _menu.ResetToPage(page);
       AddListeners();
       // AddListeners runs before this, but the initial page set is handled by a direct call so the
       // title and empty message are set even if no change event fires.
-      error("_menu.CurrentPage.pageSetID: " + (object) _menu.CurrentPage.pageSetID);
+      error("_menu.CurrentPage.pageSetID: " + _menu.CurrentPage.pageSetID);
       HandleMenuPageSetChanged(_menu.CurrentPage.pageSetID);
       error("Hiding info message");
       ShowInfoMessage(false, string.Empty);
@@ -120,7 +120,7 @@ namespace ValnoNor.Scenes.Shop
       // Storing the shop's NewItemsVersion records that the player has now seen the current set of
       // new items.
       if (SB_IAPManager.instance.ShopConfig != null)
-        PlayerPrefs.SetInt("LastSeenNewItemsVersion", SB_IAPManager.instance.ShopConfig.NewItemsVersion);
+        PlayerPrefs.SetInt(SHOP_LAST_SEEN_NEW_ITEMS_VERSION_KEY, SB_IAPManager.instance.ShopConfig.NewItemsVersion);
       else
         error("SB_IAPManager.instance.ShopConfig is null!!!!!!!");
     }
@@ -141,8 +141,7 @@ namespace ValnoNor.Scenes.Shop
       error("-- ItemAlreadyBought()");
       base.ItemAlreadyBought();
       HideDetails();
-      string nodeValueFromConfigXml = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "msg_already_bought", "id");
-      ShowAlertPopup(nodeValueFromConfigXml, string.Empty, false);
+      ShowAlertPopup(SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "msg_already_bought", "id"), string.Empty, false);
       ShowInfoMessage(false, string.Empty);
       UpdateMenu();
     }
@@ -191,20 +190,20 @@ namespace ValnoNor.Scenes.Shop
           HideDetails();
         else if (btn == _buyBtn && _details.currentItem != null)
         {
-          Dictionary<string, string> dictionary = new Dictionary<string, string>()
+          Dictionary<string, string> parameters = new Dictionary<string, string>()
           {
             {
               "SKU",
               _details.currentItem.sku
             }
           };
-          LogButtonEvent("BuyItem", dictionary, false);
+          LogButtonEvent("BuyItem", parameters, false);
           BuyItem(_details.currentItem);
         }
       }
       else if (btn.name == "restore_purchases_btn")
       {
-        LogButtonEvent("RestorePurchases", (Dictionary<string, string>) null, false);
+        LogButtonEvent("RestorePurchases", null, false);
         RestorePurchases();
       }
       // This switch runs whether or not details are showing, so these buttons also work from the
@@ -215,8 +214,8 @@ namespace ValnoNor.Scenes.Shop
           _openIABWrapper.QueryInventory();
           break;
         case "ui_parents_area_btn":
-          LogButtonEvent("Parents", (Dictionary<string, string>) null, false);
-          LoadScene("ParentsArea", (KeyValueObject) null, true);
+          LogButtonEvent("Parents", null, false);
+          LoadScene("ParentsArea", null, true);
           break;
       }
     }
@@ -254,14 +253,14 @@ namespace ValnoNor.Scenes.Shop
     public void ShowDetails(SB_IAPItem iapData)
     {
       error("-- ShowDetails()");
-      Dictionary<string, string> dictionary = new Dictionary<string, string>()
+      Dictionary<string, string> parameters = new Dictionary<string, string>()
       {
         {
           "SKU",
           iapData.sku
         }
       };
-      LogSceneEvent("ShowDetails", dictionary, false);
+      LogSceneEvent("ShowDetails", parameters, false);
       // Items of type 1 log the event but never open the details panel.
       if (iapData.type == 1)
         return;
@@ -284,43 +283,43 @@ namespace ValnoNor.Scenes.Shop
       _detailsShowing = false;
       ShowRestorePurchcasesButton(true);
       // Returns the shop to state 2, the same state "optionClose" falls back to after state 10.
-      _shopState = 2;
+      _shopState = SHOP_STATE_IDLE;
     }
 
     private void HandleMenuPageSetChanged(int pageSet)
     {
-      error("-- HandleMenuPageSetChanged(" + (object) pageSet + ")");
+      error("-- HandleMenuPageSetChanged(" + pageSet + ")");
       _shopMessageText.text = string.Empty;
       // Holds the title for the selected page set; an unknown page set leaves the title empty.
-      string empty = string.Empty;
+      string title = string.Empty;
       switch (pageSet)
       {
-        case 0:
+        case PAGESET_STORE:
           error("-- ..about to LogSceneEvent 'MenuPage_Store'");
-          LogSceneEvent("MenuPage_Store", (Dictionary<string, string>) null, false);
-          empty = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
-          error("-- _storeItemsPageSet.Count: " + (object) _storeItemsPageSet.Count);
+          LogSceneEvent("MenuPage_Store", null, false);
+          title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "title", "id");
+          error("-- _storeItemsPageSet.Count: " + _storeItemsPageSet.Count);
           if (_storeItemsPageSet.Count == 0)
           {
-            LogSceneEvent("MenuPage_Store_no_items_available", (Dictionary<string, string>) null, false);
+            LogSceneEvent("MenuPage_Store_no_items_available", null, false);
             _shopMessageText.text = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/store/text", "no_items_available", "id");
           }
           error("-- END ..about to LogSceneEvent 'MenuPage_Store'");
           break;
-        case 1:
-          LogSceneEvent("MenuPage_MyPurchases", (Dictionary<string, string>) null, false);
-          empty = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "title", "id");
+        case PAGESET_MY_PURCHASES:
+          LogSceneEvent("MenuPage_MyPurchases", null, false);
+          title = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "title", "id");
           if (_myPurchasedItemsPageSet.Count == 0)
           {
-            LogSceneEvent("MenuPage_MyPurchases_no_items_available", (Dictionary<string, string>) null, false);
+            LogSceneEvent("MenuPage_MyPurchases_no_items_available", null, false);
             _shopMessageText.text = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/my_purchases/text", "no_items_available", "id");
             break;
           }
           break;
       }
       // The screen title follows the page set, switching between the store and my-purchases copy.
-      transform.Find("title/label").GetComponent<Text>().text = SB_Utils.SanitizeString(empty);
-      error("-- END HandleMenuPageSetChanged(" + (object) pageSet + ")");
+      transform.Find("title/label").GetComponent<Text>().text = SB_Utils.SanitizeString(title);
+      error("-- END HandleMenuPageSetChanged(" + pageSet + ")");
     }
 
     private void DownloadFailedPacks(KeyValueObject failedPacks)
@@ -340,21 +339,21 @@ namespace ValnoNor.Scenes.Shop
     {
       error("-- HandleOnPopupEvent() " + eventType);
       base.HandleOnPopupEvent(popup, eventType);
-      error("HandleOnPopupEvent - SHOP STATE: " + (object) _shopState);
+      error("HandleOnPopupEvent - SHOP STATE: " + _shopState);
       switch (eventType)
       {
         case "gatingSuccess":
           break;
         case "optionOK":
           // Retries run only in state 10 and only when at least one pack failed.
-          if (_shopState != 10 || _failedPacks == null || _failedPacks.Count <= 0)
+          if (_shopState != SHOP_STATE_DOWNLOAD_FAILED || _failedPacks == null || _failedPacks.Count <= 0)
             break;
           DownloadFailedPacks(_failedPacks);
           break;
         case "optionClose":
-          if (_shopState != 10)
+          if (_shopState != SHOP_STATE_DOWNLOAD_FAILED)
             break;
-          _shopState = 2;
+          _shopState = SHOP_STATE_IDLE;
           break;
       }
     }
@@ -384,7 +383,7 @@ namespace ValnoNor.Scenes.Shop
     {
       error("-- SetupShopMenu() ");
       warn("********* SetupShopMenu");
-      warn("********* SB_IAPManager.instance.IAPItemCount() " + (object) SB_IAPManager.instance.IAPItemCount());
+      warn("********* SB_IAPManager.instance.IAPItemCount() " + SB_IAPManager.instance.IAPItemCount());
       _storeItemsPageSet = new ArrayList();
       for (int index = 0; index < SB_IAPManager.instance.IAPItemCount(); ++index)
       {
@@ -398,29 +397,29 @@ namespace ValnoNor.Scenes.Shop
         {
           error("*** creating menu item");
           // Each entry is a clone of the template item under the SwipeMenu.
-          Transform transform = this.transform.Find("SwipeMenu/SwipeMenuItem");
-          if (transform == null)
+          Transform swipeMenuItemTrans = transform.Find("SwipeMenu/SwipeMenuItem");
+          if (swipeMenuItemTrans == null)
             error("*** swipeMenuItemTrans is null!!!!!!!!!!!!");
-          GameObject gameObject = UnityEngine.Object.Instantiate(transform.gameObject) as GameObject;
-          if (gameObject == null)
+          GameObject menuItem = UnityEngine.Object.Instantiate(swipeMenuItemTrans.gameObject) as GameObject;
+          if (menuItem == null)
             error("*** menuItem is null!!!!!!!!!!!!");
           error("*** menuItem created");
-          ShopMenuItem component = gameObject.GetComponent<ShopMenuItem>();
+          ShopMenuItem menuItemData = menuItem.GetComponent<ShopMenuItem>();
           error("*** menuItemData created");
-          string str1 = string.Empty;
-          string str2 = string.Empty;
+          string price = string.Empty;
+          string cost = string.Empty;
           if (iapItemAtIndex == null)
             error("*** iapItem is null!!!!!!!!!!!!");
           if (iapItemAtIndex.toDownload)
-            str2 = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/buttons/button", "shop_iap_download", "id");
+            cost = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/buttons/button", "shop_iap_download", "id");
           else if (iapItemAtIndex.isFree)
           {
             warn("ITEM IS FREEEEEEEE!");
-            str2 = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/text", "item_free_price", "id");
+            cost = SB_Utils.GetNodeValueFromConfigXML("config/copy/shop/text", "item_free_price", "id");
           }
           else
           {
-            SkuDetails skuDetails = (SkuDetails) null;
+            SkuDetails skuDetails = null;
             if (_openIABWrapper.Inventory == null)
               error("*** (1) _openIABWrapper.Inventory is null!!!!!!");
             if (_openIABWrapper.Inventory.HasDetails(iapItemAtIndex.sku))
@@ -429,19 +428,19 @@ namespace ValnoNor.Scenes.Shop
               warn("tsku: " + skuDetails);
             }
             // Shown as the price when the store returns no SKU details for the item.
-            str1 = "99999";
+            price = "99999";
             if (skuDetails != null)
-              str1 = skuDetails.Price;
-            str2 = str1;
+              price = skuDetails.Price;
+            cost = price;
           }
-          iapItemAtIndex.cost = str2;
+          iapItemAtIndex.cost = cost;
           error("*** about to call menuItemData.SetupIAPItem()");
-          component.SetupIAPItem(iapItemAtIndex);
+          menuItemData.SetupIAPItem(iapItemAtIndex);
           // Items waiting to download go to the front so they appear before items for sale.
           if (iapItemAtIndex.toDownload)
-            _storeItemsPageSet.Insert(0, (object) component);
+            _storeItemsPageSet.Insert(0, menuItemData);
           else
-            _storeItemsPageSet.Add((object) component);
+            _storeItemsPageSet.Add(menuItemData);
         }
       }
       // An empty store adds no page set; HandleMenuPageSetChanged then shows the no-items message
@@ -449,7 +448,7 @@ namespace ValnoNor.Scenes.Shop
       if (_storeItemsPageSet.Count > 0)
       {
         // Laid out in 3 columns by 1 row of 155 x 220 cells, tagged as page set 0.
-        _menu.AddPageSet(_storeItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), 0);
+        _menu.AddPageSet(_storeItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), PAGESET_STORE);
       }
     }
 
@@ -465,21 +464,21 @@ namespace ValnoNor.Scenes.Shop
           flag = true;
         if (flag)
         {
-          GameObject gameObject = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject) as GameObject;
-          ShopMenuItem component = gameObject.GetComponent<ShopMenuItem>();
-          component.SetupPackItem(packItemAtIndex);
+          GameObject menuItem = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItem").gameObject) as GameObject;
+          ShopMenuItem menuItemData = menuItem.GetComponent<ShopMenuItem>();
+          menuItemData.SetupPackItem(packItemAtIndex);
           // Purchased packs are listed for display only; disabling the component keeps them from
           // acting as store items.
-          component.enabled = false;
-          _myPurchasedItemsPageSet.Add((object) component);
+          menuItemData.enabled = false;
+          _myPurchasedItemsPageSet.Add(menuItemData);
         }
         else
-          Debug.LogError((object) ("(2)_openIABWrapper.Inventory is null!!!!  pack details: " + packItemAtIndex.ToString()));
+          Debug.LogError("(2)_openIABWrapper.Inventory is null!!!!  pack details: " + packItemAtIndex.ToString());
       }
       if (_myPurchasedItemsPageSet.Count > 0)
       {
         // Same 3 x 1 grid as the store, tagged as page set 1.
-        _menu.AddPageSet(_myPurchasedItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), 1);
+        _menu.AddPageSet(_myPurchasedItemsPageSet, new Vector2(3f, 1f), new Vector2(155f, 220f), PAGESET_MY_PURCHASES);
       }
       error("-- END SetupMyPurchasedPacksMenu()");
     }
@@ -487,23 +486,23 @@ namespace ValnoNor.Scenes.Shop
     private ArrayList CreateEmptyPageSet()
     {
       error("-- CreateEmptyPageSet() ");
-      ArrayList arrayList = new ArrayList();
-      GameObject gameObject = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItemEmpty").gameObject) as GameObject;
-      ShopMenuItem component = gameObject.GetComponent<ShopMenuItem>();
-      arrayList.Add((object) component);
-      return arrayList;
+      ArrayList pageSet = new ArrayList();
+      GameObject menuItem = UnityEngine.Object.Instantiate(transform.Find("SwipeMenu/SwipeMenuItemEmpty").gameObject) as GameObject;
+      ShopMenuItem menuItemData = menuItem.GetComponent<ShopMenuItem>();
+      pageSet.Add(menuItemData);
+      return pageSet;
     }
 
     private void AddListeners()
     {
-      _menu.OnHandleTap = (Action<SwipeMenuItem>) (item => MenuItemSelected(item));
-      _menu.OnPageSetChanged = (Action<int>) (pageSet => HandleMenuPageSetChanged(pageSet));
+      _menu.OnHandleTap = item => MenuItemSelected(item);
+      _menu.OnPageSetChanged = pageSet => HandleMenuPageSetChanged(pageSet);
     }
 
     private void RemoveListeners()
     {
-      _menu.OnHandleTap = (Action<SwipeMenuItem>) null;
-      _menu.OnPageSetChanged = (Action<int>) null;
+      _menu.OnHandleTap = null;
+      _menu.OnPageSetChanged = null;
     }
 
     private void CheckCachedShopImages()
@@ -537,28 +536,28 @@ namespace ValnoNor.Scenes.Shop
     {
       return new ArrayList()
       {
-        (object) "pack1"
+        "pack1"
       };
     }
 
     protected override void OnDestroy()
     {
-      _menu = (SwipeMenu) null;
-      _shopMessageText = (Text) null;
+      _menu = null;
+      _shopMessageText = null;
       if (_storeItemsPageSet != null)
       {
         _storeItemsPageSet.Clear();
-        _storeItemsPageSet = (ArrayList) null;
+        _storeItemsPageSet = null;
       }
       if (_myPurchasedItemsPageSet != null)
       {
         _myPurchasedItemsPageSet.Clear();
-        _myPurchasedItemsPageSet = (ArrayList) null;
+        _myPurchasedItemsPageSet = null;
       }
-      _restorePurchasesBtn = (SB_Button) null;
-      _details = (ShopItemDetails) null;
-      _detailBackBtn = (SB_Button) null;
-      _buyBtn = (SB_Button) null;
+      _restorePurchasesBtn = null;
+      _details = null;
+      _detailBackBtn = null;
+      _buyBtn = null;
       // The info message object is destroyed here, when the scene is torn down.
       Destroy(transform.Find("ShopInfoMessage").gameObject);
       base.OnDestroy();
