@@ -9,7 +9,6 @@ using ValnoNor.Cam;
 using ValnoNor;
 
 using ValnoNor.Popups;
-using ValnoNor;
 using ValnoNor.MelmeVio.Games.StoryCreator;
 
 namespace ValnoNor.Games.Colouring
